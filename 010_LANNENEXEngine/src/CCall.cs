@@ -95,7 +95,7 @@ namespace LANNENEX.Engine
 						case "lannenex:flowControl":
 							// A flow control still of type NONE counts as unread, so a repeated
 							// element carrying NONE is not detected as a duplicate.
-							if (FlowControl.Type != EFlowControl.NONE)
+							if (FlowControl.Type != EFlowControl.None)
 							{
 								throw new CModelException(GetType().Name + ": multiple occurances of " + subNode.Name + " in " + node.Name + "!");
 							}

@@ -443,7 +443,7 @@ namespace LANNENEX.Engine
                             }
                         }
                         // A flow condition that tested the deleted return is reset.
-                        if (Calls[j].FlowControl.Type != EFlowControlType.None && Calls[j].FlowControl.SourceDataset.CompareTo(Calls[i].Dataset.Name) == 0 && Calls[j].FlowControl.SourceMember.CompareTo(returnee.Name) == 0)
+                        if (Calls[j].FlowControl.Type != EFlowControl.None && Calls[j].FlowControl.SourceDataset.CompareTo(Calls[i].Dataset.Name) == 0 && Calls[j].FlowControl.SourceMember.CompareTo(returnee.Name) == 0)
                         {
                             Calls[j].FlowControl.Reset();
                         }
@@ -555,7 +555,7 @@ namespace LANNENEX.Engine
                         }
                     }
                 }
-                if (call.FlowControl.Type != EFlowControlType.None && call.FlowControl.SourceMember.CompareTo(returnee.Name) == 0)
+                if (call.FlowControl.Type != EFlowControl.None && call.FlowControl.SourceMember.CompareTo(returnee.Name) == 0)
                 {
                     CCall fromCall = FindCallByDataset(call.FlowControl.SourceDataset);
                     if (fromCall != null && FindInterface(modelEvent.Model, fromCall.InterfaceName).Name.CompareTo(interf.Name) == 0
@@ -799,7 +799,7 @@ namespace LANNENEX.Engine
                     }
 
                     // remove controlling dataset if appropriate
-                    if (Calls[i].FlowControl.Type != EFlowControlType.None && Calls[i].FlowControl.SourceDataset.CompareTo(call.Dataset.Name) == 0)
+                    if (Calls[i].FlowControl.Type != EFlowControl.None && Calls[i].FlowControl.SourceDataset.CompareTo(call.Dataset.Name) == 0)
                     {
                         Calls[i].FlowControl.Reset();
                     }
@@ -1105,7 +1105,7 @@ namespace LANNENEX.Engine
                 }
                 foreach (CCall call in Calls)
                 {
-                    if (call.FlowControl.Type != EFlowControlType.None && call.FlowControl.SourceDataset.CompareTo(Input.Name) == 0 && call.FlowControl.SourceMember.CompareTo(member.Name) == 0)
+                    if (call.FlowControl.Type != EFlowControl.None && call.FlowControl.SourceDataset.CompareTo(Input.Name) == 0 && call.FlowControl.SourceMember.CompareTo(member.Name) == 0)
                     {
                         call.FlowControl.Reset();
                     }
@@ -1165,7 +1165,7 @@ namespace LANNENEX.Engine
                         }
                     }
                 }
-                if (call.FlowControl.Type != EFlowControlType.None && call.FlowControl.SourceDataset.CompareTo(dataset.Name) == 0)
+                if (call.FlowControl.Type != EFlowControl.None && call.FlowControl.SourceDataset.CompareTo(dataset.Name) == 0)
                 {
                     call.FlowControl.SourceDataset = newName;
                 }
@@ -1203,7 +1203,7 @@ namespace LANNENEX.Engine
                         member.SourceMember = newMemberName;
                     }
                 }
-                if (call.FlowControl.Type != EFlowControlType.None && call.FlowControl.SourceDataset.CompareTo(Input.Name) == 0 && call.FlowControl.SourceMember.CompareTo(inputMember.Name) == 0)
+                if (call.FlowControl.Type != EFlowControl.None && call.FlowControl.SourceDataset.CompareTo(Input.Name) == 0 && call.FlowControl.SourceMember.CompareTo(inputMember.Name) == 0)
                 {
                     call.FlowControl.SourceMember = newMemberName;
                 }

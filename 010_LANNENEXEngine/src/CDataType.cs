@@ -9,7 +9,7 @@ namespace LANNENEX.Engine
 	public class CDataType
 	{
 		public static bool IsIntNumber(EDataType dt) { return dt == EDataType.dtID || dt == EDataType.dtInt; }
-		public static bool IsTextual(EDataType dt) { return dt == EDataType.dtName || dt == EDataType.dtText; }
+		public static bool IsTextual(EDataType dt) { return dt == EDataType.dtString || dt == EDataType.dtText; }
 		public static bool IsExactNumeric(EDataType dt) { return CDataType.IsIntNumber(dt) || dt == EDataType.dtDecimal; }
 		public static bool IsNumeric(EDataType dt) { return dt == EDataType.dtFloat || CDataType.IsExactNumeric(dt); }
 	}

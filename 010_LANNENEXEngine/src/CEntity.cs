@@ -144,12 +144,12 @@ namespace LANNENEX.Engine
 			// An invalid wanted name falls back to "Attribute". Clashes get a counter that starts
 			// at 1: with "Attribute" and "Attribute1" taken, the result is "Attribute2". The name
 			// is left unchanged when it is already free.
-			string newAttrName = CModelElement.IsValidName(wantedName) ? wantedName : "Attribute";
+			string newAttrName = IsValidName(wantedName) ? wantedName : "Attribute";
 			int number = 0;
 			while (this.Attributes.Find(new CModelFinder(newAttrName).FindAttribute) != null)
 			{
 				++number;
-				newAttrName = (CModelElement.IsValidName(wantedName) ? wantedName : "Attribute")
+				newAttrName = (IsValidName(wantedName) ? wantedName : "Attribute")
 					+ number.ToString();
 			}
 			return newAttrName;
@@ -159,12 +159,12 @@ namespace LANNENEX.Engine
 		{
 			// Same scheme as NewAttributeName, with "Index" as the fallback. With "Index" taken,
 			// the result is "Index1".
-			string newIndexName = CModelElement.IsValidName(wantedName) ? wantedName : "Index";
+			string newIndexName = IsValidName(wantedName) ? wantedName : "Index";
 			int number = 0;
 			while (this.Indexes.Find(new CModelFinder(newIndexName).FindIndex) != null)
 			{
 				++number;
-				newIndexName = (CModelElement.IsValidName(wantedName) ? wantedName : "Index")
+				newIndexName = (IsValidName(wantedName) ? wantedName : "Index")
 					+ number.ToString();
 			}
 			return newIndexName;
@@ -451,7 +451,7 @@ namespace LANNENEX.Engine
 						{
 							if (attribute.DataType != null)
 							{
-								if ((EDataType)attribute.DataType == EDataType.dtAny || (EDataType)attribute.DataType == EDataType.dtText)
+								if ((EDataType)attribute.DataType == EDataType.dtString || (EDataType)attribute.DataType == EDataType.dtText)
 								{
 									anyStr = attributesValue[attribute.Name];
 									// Nothing can outrank this tier, so the rest of the attributes
@@ -469,7 +469,7 @@ namespace LANNENEX.Engine
 							{
 								if (attribute.DataType != null)
 								{
-									if ((EDataType)attribute.DataType == EDataType.dtAny || (EDataType)attribute.DataType == EDataType.dtText)
+									if ((EDataType)attribute.DataType == EDataType.dtString || (EDataType)attribute.DataType == EDataType.dtText)
 									{
 										mustExistStr = attributesValue[attribute.Name];
 										// This attribute has filled a higher tier, so it must not
@@ -484,7 +484,7 @@ namespace LANNENEX.Engine
 					{
 						if (attribute.DataType != null)
 						{
-							if ((EDataType)attribute.DataType == EDataType.dtAny || (EDataType)attribute.DataType == EDataType.dtText)
+							if ((EDataType)attribute.DataType == EDataType.dtString || (EDataType)attribute.DataType == EDataType.dtText)
 							{
 								stringTypeStr = attributesValue[attribute.Name];
 								continue;
@@ -560,7 +560,7 @@ namespace LANNENEX.Engine
 						column.type = EColumnType.Relation;
 						column.name = relation.Name;
 						column.subName = relation.Node2.Name;
-						List<string> instanceIDs = instanceID != null ? relation.FindAllRelatedEntityInstances(instanceID,relation.Node2.Name) : null;
+						Dictionary<string, string> instanceIDs = instanceID != null ? relation.FindAllRelatedEntityInstances(instanceID,relation.Node2.Name) : null;
 						instanceColumns.Add(column, instanceID != null ? instanceIDs.Count.ToString() : null);
 					}
 					if (relation.Node2.EntityName.CompareTo(this.Name) == 0)
@@ -569,7 +569,7 @@ namespace LANNENEX.Engine
 						column.type = EColumnType.Relation;
 						column.name = relation.Name;
 						column.subName = relation.Node1.Name;
-						List<string> instanceIDs = instanceID != null ? relation.FindAllRelatedEntityInstances(instanceID, relation.Node1.Name) : null;
+						Dictionary<string, string> instanceIDs = instanceID != null ? relation.FindAllRelatedEntityInstances(instanceID, relation.Node1.Name) : null;
 						instanceColumns.Add(column, instanceID != null ? instanceIDs.Count.ToString() : null);
 					}
 				}
@@ -600,9 +600,9 @@ namespace LANNENEX.Engine
 		public SRelatedObject[] GetRelatedObjects(CModel model, EObjectType objectType)
 		{
 			List<SRelatedObject> related = new List<SRelatedObject>();
-			// Unknown is treated like All here, but only for the entity part. Views and interfaces
-			// are added only for View, Interface or All.
-			if (objectType == EObjectType.Unknown || EObjectType.All == objectType)
+			// Related entities are added for Entity or All, views and interfaces only for View,
+			// Interface or All.
+			if (objectType == EObjectType.Entity || EObjectType.All == objectType)
 			{
 				List<CRelation> relations = model.Snapshot.Relations.FindAll(new CModelFinder(this.Name).FindRelationByEntity);
 				foreach (CRelation relation in relations)
@@ -849,7 +849,7 @@ namespace LANNENEX.Engine
 						relation.Node1.ToDocument(writer);
 						writer.WriteLine("</td></tr>");
 					}
-					if ((relation.Node1.EntityName.CompareTo(this.Name) == 0 || relation.Node2.EntityName.CompareTo(this.Name) == 0) && relation.Hint.Direction != EHintDirection.None)
+					if ((relation.Node1.EntityName.CompareTo(this.Name) == 0 || relation.Node2.EntityName.CompareTo(this.Name) == 0) && relation.Hint.Direction != ERelationDirection.Bi)
 					{
 						// The hint is rendered with the relation as parent, and the entity is set
 						// back as parent straight after.
@@ -1016,7 +1016,7 @@ namespace LANNENEX.Engine
 		public List<CNode> ListDependingNodes(CModel model, bool targetNodes)
 		{
 			List<CNode> list = new List<CNode>();
-			foreach (CModelElement modelItem in model.Snapshot.Relations)
+			foreach (CDataModelElement modelItem in model.Snapshot.Relations)
 			{
 				if (!modelItem.Deleted)
 				{

@@ -3,7 +3,7 @@ using System.Xml;
 
 namespace LANNENEX.Engine
 {
-	public class CParameter : CModelElement
+	public abstract class CParameter : CModelElement
 	{
 		private string m_name = string.Empty;
 		private EDataType? m_dataType;
@@ -167,7 +167,7 @@ namespace LANNENEX.Engine
 							{
 								// Names the argument after the super entity of the specialization,
 								// not the specialization itself.
-								CEntity entity = model.Snapshot.Specializations.Find(new CModelFinder(SpecializationName).FindSpecialization).SuperEntity;
+								string entity = model.Snapshot.Specializations.Find(new CModelFinder(SpecializationName).FindSpecialization).SuperEntity;
 								return model.Naming.MethodNaming.NodeArgumentName(entity);
 							}
 							else

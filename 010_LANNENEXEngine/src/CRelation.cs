@@ -314,8 +314,8 @@ namespace LANNENEX.Engine
             // With cardinalities zero on node 1 and one on node 2, the key goes into node 1's
             // entity; every other non-entity pairing not caught by the next test puts it in node
             // 2's entity.
-            if (Node1.Cardinality == ECardinality.zero && Node2.Cardinality == ECardinality.one) return Node1;
-            if ((Node1.Cardinality == ECardinality.oneToMany || Node1.Cardinality == ECardinality.zeroToMany) && (Node2.Cardinality == ECardinality.one || Node2.Cardinality == ECardinality.zero)) return Node1;
+            if (Node1.Cardinality == ECardinality.zeroOrOne && Node2.Cardinality == ECardinality.one) return Node1;
+            if ((Node1.Cardinality == ECardinality.oneToMany || Node1.Cardinality == ECardinality.zeroToMany) && (Node2.Cardinality == ECardinality.one || Node2.Cardinality == ECardinality.zeroOrOne)) return Node1;
             return Node2;
         }
 
@@ -331,8 +331,8 @@ namespace LANNENEX.Engine
             // FkNode always returns the node opposite to FkEntityNode, so FkName names the side
             // the key points to while FkEntityName names the table that holds it.
             if (IsAnEntity()) return null;
-            if (Node1.Cardinality == ECardinality.zero && Node2.Cardinality == ECardinality.one) return Node2;
-            if ((Node1.Cardinality == ECardinality.oneToMany || Node1.Cardinality == ECardinality.zeroToMany) && (Node2.Cardinality == ECardinality.one || Node2.Cardinality == ECardinality.zero)) return Node2;
+            if (Node1.Cardinality == ECardinality.zeroOrOne && Node2.Cardinality == ECardinality.one) return Node2;
+            if ((Node1.Cardinality == ECardinality.oneToMany || Node1.Cardinality == ECardinality.zeroToMany) && (Node2.Cardinality == ECardinality.one || Node2.Cardinality == ECardinality.zeroOrOne)) return Node2;
             return Node1;
         }
 
@@ -341,8 +341,8 @@ namespace LANNENEX.Engine
             // The mandatory test looks at the cardinality of the node chosen by FkNode, so a one
             // or oneToMany there makes the key required.
             if (IsAnEntity()) return false;
-            if (Node1.Cardinality == ECardinality.zero && Node2.Cardinality == ECardinality.one) return Node2.Cardinality == ECardinality.one || Node2.Cardinality == ECardinality.oneToMany;
-            if ((Node1.Cardinality == ECardinality.oneToMany || Node1.Cardinality == ECardinality.zeroToMany) && (Node2.Cardinality == ECardinality.one || Node2.Cardinality == ECardinality.zero)) return Node2.Cardinality == ECardinality.one || Node2.Cardinality == ECardinality.oneToMany;
+            if (Node1.Cardinality == ECardinality.zeroOrOne && Node2.Cardinality == ECardinality.one) return Node2.Cardinality == ECardinality.one || Node2.Cardinality == ECardinality.oneToMany;
+            if ((Node1.Cardinality == ECardinality.oneToMany || Node1.Cardinality == ECardinality.zeroToMany) && (Node2.Cardinality == ECardinality.one || Node2.Cardinality == ECardinality.zeroOrOne)) return Node2.Cardinality == ECardinality.one || Node2.Cardinality == ECardinality.oneToMany;
             return Node1.Cardinality == ECardinality.one || Node1.Cardinality == ECardinality.oneToMany;
         }
 
@@ -375,11 +375,11 @@ namespace LANNENEX.Engine
                 if (!entity2.Instances.Contains(copyFrom.Node2.References[instance])) throw new CModelInstanceException(GetType().Name + ": Entity '" + entity2.Name + "' instance '" + copyFrom.Node2.References[instance] + "' missing!");
                 // A one or zero cardinality on node 1 lets each node-2 entity instance appear at
                 // most once, both within the source and against references already held here.
-                if (Node1.Cardinality == ECardinality.one || Node1.Cardinality == ECardinality.zero)
+                if (Node1.Cardinality == ECardinality.one || Node1.Cardinality == ECardinality.zeroOrOne)
                 {
                     if (copyFrom.Node2.NumberOfRelations(copyFrom.Node2.References[instance]) > 1 || Node2.References.ContainsValue(copyFrom.Node2.References[instance])) throw new CInstanceCardinalityException(GetType().Name + ": Node '" + Node2.Name + "' of relation '" + Name + "' has multiple references for entity instance '" + copyFrom.Node2.References[instance] + "'! Only '" + Node1.Cardinality.ToString() + "' reference is allowed!");
                 }
-                if (Node2.Cardinality == ECardinality.one || Node2.Cardinality == ECardinality.zero)
+                if (Node2.Cardinality == ECardinality.one || Node2.Cardinality == ECardinality.zeroOrOne)
                 {
                     if (copyFrom.Node1.NumberOfRelations(copyFrom.Node1.References[instance]) > 1 || Node1.References.ContainsValue(copyFrom.Node1.References[instance])) throw new CInstanceCardinalityException(GetType().Name + ": Node '" + Node1.Name + "' of relation '" + Name + "' has multiple references for entity instance '" + copyFrom.Node1.References[instance] + "'! Only '" + Node2.Cardinality.ToString() + "' reference is allowed!");
                 }
@@ -478,7 +478,7 @@ namespace LANNENEX.Engine
             // For a one or zero target the answer is only 0 or 1, depending on whether this entity
             // instance is already referenced on the opposite node; other cardinalities count
             // candidates.
-            if (targetNode.Cardinality == ECardinality.one || targetNode.Cardinality == ECardinality.zero)
+            if (targetNode.Cardinality == ECardinality.one || targetNode.Cardinality == ECardinality.zeroOrOne)
             {
                 if (targetOppositeNode.References.ContainsValue(entityInstanceID))
                 {
@@ -499,7 +499,7 @@ namespace LANNENEX.Engine
             if (targetOppositeNode == null) throw new CModelException(GetType().Name + ": Unable to determine node opposite to node '" + targetNode.Name + "'!");
             CEntity targetEntity = model.Snapshot.Entities.Find(new CModelFinder(targetNode.EntityName).FindEntity);
             if (targetEntity == null) throw new CModelException(GetType().Name + ": Unable to find entity '" + targetNode.EntityName + "'!");
-            if (targetNode.Cardinality == ECardinality.one || targetNode.Cardinality == ECardinality.zero)
+            if (targetNode.Cardinality == ECardinality.one || targetNode.Cardinality == ECardinality.zeroOrOne)
             {
                 if (targetOppositeNode.References.ContainsValue(entityInstanceID))
                 {
@@ -513,7 +513,7 @@ namespace LANNENEX.Engine
                 if (Node1.EntityName == Node2.EntityName && instance == entityInstanceID) continue;
                 // An instance is offered when it has no relation yet on the target node, or when
                 // the opposite side allows many, in which case it may already be linked.
-                if (targetNode.NumberOfRelations(instance) == 0 || (targetOppositeNode.Cardinality != ECardinality.one && targetOppositeNode.Cardinality != ECardinality.zero)) entities.Add(instance);
+                if (targetNode.NumberOfRelations(instance) == 0 || (targetOppositeNode.Cardinality != ECardinality.one && targetOppositeNode.Cardinality != ECardinality.zeroOrOne)) entities.Add(instance);
             }
             return entities;
         }
@@ -587,8 +587,8 @@ namespace LANNENEX.Engine
             if (Node1 != null && Node1.IsScalar()) { AddHint(dict, new CRelationHint() { Direction = ERelationDirection.Uni_1to2, Aggregation = ERelationAggregation.Composite }); }
             if (Node2 != null && Node2.IsScalar()) { AddHint(dict, new CRelationHint() { Direction = ERelationDirection.Uni_2to1, Aggregation = ERelationAggregation.Composite }); }
             // Add inheritance
-            if (Node2 != null && Node2.Cardinality == ECardinality.one && Node1 != null && Node1.Cardinality == ECardinality.zero) { AddHint(dict, new CRelationHint() { Direction = ERelationDirection.Uni_1to2, Aggregation = ERelationAggregation.Inheritance }); }
-            if (Node1 != null && Node1.Cardinality == ECardinality.one && Node2 != null && Node2.Cardinality == ECardinality.zero) { AddHint(dict, new CRelationHint() { Direction = ERelationDirection.Uni_2to1, Aggregation = ERelationAggregation.Inheritance }); }
+            if (Node2 != null && Node2.Cardinality == ECardinality.one && Node1 != null && Node1.Cardinality == ECardinality.zeroOrOne) { AddHint(dict, new CRelationHint() { Direction = ERelationDirection.Uni_1to2, Aggregation = ERelationAggregation.Inheritance }); }
+            if (Node1 != null && Node1.Cardinality == ECardinality.one && Node2 != null && Node2.Cardinality == ECardinality.zeroOrOne) { AddHint(dict, new CRelationHint() { Direction = ERelationDirection.Uni_2to1, Aggregation = ERelationAggregation.Inheritance }); }
             return dict;
         }
 

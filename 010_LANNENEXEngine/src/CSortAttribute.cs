@@ -4,7 +4,6 @@ using System;
 using System.Xml;
 using System.Collections.Generic;
 
-using LANNENEX.Model;
 
 #endregion
 

@@ -4,7 +4,6 @@ using System.Xml;
 
 namespace LANNENEX.Engine
 {
-    public enum ETextLink {Entity, View, Interface, Relation, Specialization}
 
     /// <summary>
     /// Links by name and kind, not by object reference, so the rename and delete handlers must keep

@@ -193,7 +193,7 @@ namespace LANNENEX.Engine
 							// A return is renamed only if it still carries its suggested name and
 							// the new name is free among the returns. Its attribute link follows
 							// the rename in any case.
-							string newRetName = SuggestedNewNameByAttribute(modelEvent.Model, (CAttributeAccess)ret, ((CRenameViewAttributeEvent)modelEvent).NewName);
+							string newRetName = SuggestedNewNameByAttribute(modelEvent.Model, (CParameter)ret, ((CRenameViewAttributeEvent)modelEvent).NewName);
 							if(ReturnSet.Find(new CModelFinder(newRetName).FindReturn) == null)
 							{
 								TrySetText(ETTMStackOperation.RenameTag, "@out", ret.Name, newRetName);
@@ -210,7 +210,7 @@ namespace LANNENEX.Engine
 					{
 						if(arg.Name.CompareTo(arg.SuggestName(((CRenameViewAttributeEvent)modelEvent).Model)) == 0)
 						{
-							string newArgName = SuggestedNewNameByAttribute(modelEvent.Model, (CAttributeAccess)arg, ((CRenameViewAttributeEvent)modelEvent).NewName);
+							string newArgName = SuggestedNewNameByAttribute(modelEvent.Model, (CParameter)arg, ((CRenameViewAttributeEvent)modelEvent).NewName);
 							if(Arguments.Find(new CModelFinder(newArgName).FindArgument) == null)
 							{
 								TrySetText(ETTMStackOperation.RenameTag, "@in", arg.Name, newArgName);

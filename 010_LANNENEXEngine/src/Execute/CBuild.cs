@@ -228,7 +228,7 @@ namespace LANNENEX.Engine.Execute
             CScalarFunctions function = new CScalarFunctions(token.Token, token.Exits.Count);
             for (int i = 0; i < token.Exits.Count; i++)
             {
-                if (function.Arguments[i] == EScalarArgument.DataSource)
+                if (function.Arguments[i] == EFunctionArgument.Variable)
                 {
                     sources.Add(Link(context, token.Exits[i]));
                 }

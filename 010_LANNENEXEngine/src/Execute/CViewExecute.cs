@@ -385,7 +385,7 @@ namespace LANNENEX.Engine.Execute
 				// The where clause is evaluated against this view through CViewInstanceInner. This
 				// runs after Init because the filter reads row values out of Related.
 				CBuild build = new CBuild(new CViewInstanceInner(this), m_view.WhereClause);
-				CTreeObject tree = build.Build();
+				IDataSource tree = build.Build();
 				// Only the instance ID list is filtered. Related still holds every row built by
 				// Init, so Related can contain IDs that are not in Instances.
 				m_instances = new CFilterSet(tree).Filter(m_instances);

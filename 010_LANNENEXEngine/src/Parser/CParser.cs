@@ -459,7 +459,7 @@ namespace LANNENEX.Engine.Parser
             {
                 if (leftName != null && top.Exits.Count > 0 && top.Exits[0].Token.ToLower().CompareTo(leftName.ToLower()) == 0)
                 {
-                    if(replaceOperation == EParseReplace.LeftName)
+                    if(replaceOperation == EParseReplace.ObjectName)
                     {
                         top.Exits[0].Token = newName;
                         cnt += 1;
