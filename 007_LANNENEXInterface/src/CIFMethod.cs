@@ -72,7 +72,7 @@ namespace LANNENEX.Interface
             _table = new CSQLTable(false, null, _model, method.EntityName);
 
             // Filter and order texts are kept only for Read. Other operations leave them null.
-            if (_op == EOperation.Read)
+            if (_op == EOperation.opList)
             {
                 _filterBy = method.FilterBy;
                 _orderBy = method.OrderBy;
@@ -97,7 +97,7 @@ namespace LANNENEX.Interface
 
 
             _type = EIFMethodType.View;
-            _op = EOperation.Read;
+            _op = EOperation.opList;
             _view = new CSQLView(null, _model, _model.Publish.Views.Find(new CModelFinder(method.ViewName).FindView));
             _filterBy = method.FilterBy;
             _orderBy = method.OrderBy;
@@ -124,7 +124,7 @@ namespace LANNENEX.Interface
             _op = method.Operation;
             _table = new CSQLTable(false, null, _model, _model.Snapshot.Relations.Find(new CModelFinder(method.RelationName).FindRelation));
             
-            if (_op == EOperation.Read)
+            if (_op == EOperation.opList)
             {
                 _filterBy = method.FilterBy;
                 _orderBy = method.OrderBy;
@@ -245,7 +245,7 @@ namespace LANNENEX.Interface
         /// </summary>
         public bool          ReturnsArray()
         {
-            if (_op == EOperation.Read)
+            if (_op == EOperation.opList)
                 return true;
             else if (_customMethod != null)
                 return _customMethod.ReturnsArray(this._model);
@@ -286,7 +286,7 @@ namespace LANNENEX.Interface
         private string       _name = String.Empty;
         private string       _safeName = String.Empty;
         private string       _description = String.Empty;
-        private EOperation   _op = EOperation.None;
+        private EOperation   _op = EOperation.opUnknown;
         private CSQLTable    _table;
         private CSQLView     _view;
         private string       _filterBy;
@@ -319,7 +319,7 @@ namespace LANNENEX.Interface
         {
             // Bare @id is case-insensitive and becomes the view's ID column or the table's ID
             // column name.
-            if (token.Type == LANNENEX.Engine.Parser.EParserToken.SqlToken && token.Token.ToLower().CompareTo("@id") == 0)
+            if (token.Type == LANNENEX.Engine.Parser.EParserToken.AttributeName && token.Token.ToLower().CompareTo("@id") == 0)
             {   // *** @id ***
                 if (_view != null)
                 {
@@ -332,7 +332,7 @@ namespace LANNENEX.Interface
                     return;
                 }
             }
-            else if (token.Type == LANNENEX.Engine.Parser.EParserToken.SqlToken && _view != null)
+            else if (token.Type == LANNENEX.Engine.Parser.EParserToken.AttributeName && _view != null)
             {   // *** @named view column ***
                 CSQLViewColumn viewColumn;
                 viewColumn = (_view.Columns.Find(new CSQLViewColumnFinder(token.Token).FindNoCase));
@@ -342,7 +342,7 @@ namespace LANNENEX.Interface
                     return;
                 }
             }
-            else if (token.Type == LANNENEX.Engine.Parser.EParserToken.SqlToken && _table != null)
+            else if (token.Type == LANNENEX.Engine.Parser.EParserToken.AttributeName && _table != null)
             {   // *** @named table column ***
                 CSQLColumn tableColumn;
                 tableColumn = (_table.Columns.Find(new CSQLColumnFinder(token.Token).FindNoCase));
@@ -352,7 +352,7 @@ namespace LANNENEX.Interface
                     return;
                 }
             }
-            else if (token.Type == LANNENEX.Engine.Parser.EParserToken.Full && token.Exits[0].Token.ToLower().CompareTo("@in") == 0)
+            else if (token.Type == LANNENEX.Engine.Parser.EParserToken.CompositeName && token.Exits[0].Token.ToLower().CompareTo("@in") == 0)
             {   // *** @in-argument ***
                 // The @in tag's second part names an input argument. It is recorded in _bind and
                 // replaced by a placeholder, so the bind order equals the order of placeholders in
@@ -361,12 +361,12 @@ namespace LANNENEX.Interface
                 if (sourceMember != null)
                 {
                     _bind.Add(sourceMember);
-                    token.Type = LANNENEX.Engine.Parser.EParserToken.ParameterToken;
+                    token.Type = LANNENEX.Engine.Parser.EParserToken.Constant;
                     token.Token = (_parameterInserter != null) ? _parameterInserter() : "?";
                     return;
                 }
             }
-            else if (token.Type == LANNENEX.Engine.Parser.EParserToken.Full && token.Exits[0].Token.ToLower().CompareTo("@out") == 0)
+            else if (token.Type == LANNENEX.Engine.Parser.EParserToken.CompositeName && token.Exits[0].Token.ToLower().CompareTo("@out") == 0)
             {   // *** @out-argument ***
                 // An @out tag becomes the result's column name, so filtering and ordering can
                 // refer to a returned field.
@@ -375,26 +375,26 @@ namespace LANNENEX.Interface
                 {
                     if (_view != null)
                     {
-                        token.Type = LANNENEX.Engine.Parser.EParserToken.SqlToken;
+                        token.Type = LANNENEX.Engine.Parser.EParserToken.AttributeName;
                         token.Token = sourceMember.ViewColumn.Name;
                         return;
                     }
                     else if (_table != null)
                     {
-                        token.Type = LANNENEX.Engine.Parser.EParserToken.SqlToken;
+                        token.Type = LANNENEX.Engine.Parser.EParserToken.AttributeName;
                         token.Token = sourceMember.Column.MakeName();
                         return;
                     }
                 }
             }
-            else if (token.Type == LANNENEX.Engine.Parser.EParserToken.Full && token.Exits[1].Token.ToLower().CompareTo("@id") == 0)
+            else if (token.Type == LANNENEX.Engine.Parser.EParserToken.CompositeName && token.Exits[1].Token.ToLower().CompareTo("@id") == 0)
             {   // *** relation object id ***
                 if (_view != null)
                 {
                     CSQLViewColumn idColumn = _view.Columns.Find(new CSQLViewColumnFinder(token.Exits[0].Token + "ID").FindNoCase);
                     if (idColumn != null)
                     {
-                        token.Type = LANNENEX.Engine.Parser.EParserToken.SqlToken;
+                        token.Type = LANNENEX.Engine.Parser.EParserToken.AttributeName;
                         token.Token = idColumn.Name;
                         return;
                     }
@@ -407,13 +407,13 @@ namespace LANNENEX.Interface
                         idColumn = _table.Columns.Find(new CSQLColumnFinder(token.Exits[0].Token).FindFKNoCase);
                     if (idColumn != null)
                     {
-                        token.Type = LANNENEX.Engine.Parser.EParserToken.SqlToken;
+                        token.Type = LANNENEX.Engine.Parser.EParserToken.AttributeName;
                         token.Token = idColumn.MakeName();
                         return;
                     }
                 }
             }
-            else if (token.Type == LANNENEX.Engine.Parser.EParserToken.Full)
+            else if (token.Type == LANNENEX.Engine.Parser.EParserToken.CompositeName)
             {   // full (dotted) token: it must be the owner reference
                 if (_view != null)
                 {

@@ -86,17 +86,17 @@ namespace LANNENEX.Interface
 			// GetCount is treated as an array result, as are custom and composed methods whose
 			// result is an array.
 			ReturnsArray = 
-			    method.Operation == EOperation.GetCount || 
+			    method.Operation == EOperation.opList || 
 			    ((method.Type == EIFMethodType.Custom || method.Type == EIFMethodType.Composed) && method.ReturnsArray());
 			
 			//setup method parameters
-			if(method.Operation == EOperation.Insert || method.Operation == EOperation.Delete || method.Operation == EOperation.GetAll)
+			if(method.Operation == EOperation.opNew || method.Operation == EOperation.opDelete || method.Operation == EOperation.opSet)
 			{
 				// These operations have no result fields. ResultFields stays null, and the result
 				// section below is skipped for the same operations.
 				ResultFields = null;
 			}
-			else if(method.Operation == EOperation.GetCount)
+			else if(method.Operation == EOperation.opList)
 			{
 				Parameters.Add("maxRowsToReturn", new VariableInfo()
 					                                  {
@@ -126,7 +126,7 @@ namespace LANNENEX.Interface
 					                                        });
 				}
 			}
-			else if(method.Operation == EOperation.FileUploadStart)
+			else if(method.Operation == EOperation.opUpload)
             {
 				Parameters.Add("transactionId", new VariableInfo()
 					                                {
@@ -139,7 +139,7 @@ namespace LANNENEX.Interface
 					                                       Type = typeof(bool),
 					                                   });
             }
-		    else if(method.Operation == EOperation.FileDownloadStart)
+		    else if(method.Operation == EOperation.opDownload)
 			{
 				Parameters.Add("transactionId", new VariableInfo()
 					                                {
@@ -191,11 +191,11 @@ namespace LANNENEX.Interface
 			}
 		    
 			//custom return arguments
-			if(method.Operation != EOperation.GetAll && 
-			   method.Operation != EOperation.Insert && 
-			   method.Operation != EOperation.Delete)
+			if(method.Operation != EOperation.opSet && 
+			   method.Operation != EOperation.opNew && 
+			   method.Operation != EOperation.opDelete)
 			{
-				if(method.Operation == EOperation.FileDownloadStart)
+				if(method.Operation == EOperation.opDownload)
 				{
 					ResultFields.Add("transactionId", new VariableInfo()
 						                                  {
@@ -208,7 +208,7 @@ namespace LANNENEX.Interface
 						                                         Type = typeof(bool),
 						                                     });
 				}
-				else if(method.Operation == EOperation.FileUploadStart)
+				else if(method.Operation == EOperation.opUpload)
 				{
 					ResultFields.Add("transactionId", new VariableInfo()
 						                                  {
@@ -265,35 +265,35 @@ namespace LANNENEX.Interface
 		public static VariableInfo TranslateToVariableInfo(CModel model, EDataType? dt, bool columnNullable)
 		{
 			Type type;
-			switch(dt ?? EDataType.Unknown)
+			switch(dt ?? EDataType.dtUnknown)
 			{
-				case EDataType.Blob:
+				case EDataType.dtBlob:
 					type = typeof(byte[]);
 					break;
 					
-				case EDataType.Bool:
+				case EDataType.dtBool:
 					type = typeof(bool);
 					break;
 					
-				case EDataType.DateTime:
+				case EDataType.dtDateTime:
 					type = typeof(DateTime);
 					break;
 					
-				case EDataType.Decimal:
+				case EDataType.dtDecimal:
 					type = typeof(Decimal);
 					break;
 					
-				case EDataType.Float:
+				case EDataType.dtFloat:
 					type = typeof(Double);
 					break;
 					
-				case EDataType.Int:
-				case EDataType.Id:
+				case EDataType.dtInt:
+				case EDataType.dtID:
                     type = model.ModelInfo.IntegerSize == 64 ? typeof(Int64) : typeof(Int32);
 					break;
 					
-				case EDataType.String:
-				case EDataType.Text:
+				case EDataType.dtString:
+				case EDataType.dtText:
 					type = typeof(string);
 					break;
 					
@@ -304,7 +304,7 @@ namespace LANNENEX.Interface
 			
 		    return new VariableInfo()
 			{
-				EDataType = dt ?? EDataType.Unknown,
+				EDataType = dt ?? EDataType.dtUnknown,
 				Type = type,
 				Nullable = columnNullable
 			};

@@ -158,7 +158,7 @@ namespace LANNENEX.Interface
 		    _safeName = CIFSafe.Safe(_name);
 			// An ID argument is always typed Id; otherwise a null DataType is filled in by Init
 			// from the bound source.
-			_dataType = arg.IsID ? (EDataType?)EDataType.Id : arg.DataType;
+			_dataType = arg.IsID ? (EDataType?)EDataType.dtID : arg.DataType;
             // Leaves the default false when MustExist is unset.
             _defaultToNullable = arg.MustExist.HasValue ? !arg.MustExist.Value : _defaultToNullable;
             Init(arg);
@@ -170,7 +170,7 @@ namespace LANNENEX.Interface
             _parent = parent;
 			_name = ret.Name;
             _safeName = CIFSafe.Safe(_name);
-			_dataType = ret.IsID ? (EDataType?)EDataType.Id : ret.DataType;
+			_dataType = ret.IsID ? (EDataType?)EDataType.dtID : ret.DataType;
             _defaultToNullable = ret.MustExist.HasValue ? !ret.MustExist.Value : _defaultToNullable;
             Init(ret);
 		}
@@ -263,39 +263,39 @@ namespace LANNENEX.Interface
 				case "int":
 				case "bigint":
 				case "integer":
-					dt = EDataType.Int;
+					dt = EDataType.dtInt;
 					break;
 					
 				case "decimal":
-					dt = EDataType.Decimal;
+					dt = EDataType.dtDecimal;
 					break;
 					
 				case "float":
-					dt = EDataType.Float;
+					dt = EDataType.dtFloat;
 					break;
 					
 				case "string":
 				case "nvarchar":
-					dt = EDataType.String;
+					dt = EDataType.dtString;
 					break;
 					
 				case "text":
 				case "ntext":
-					dt = EDataType.Text;
+					dt = EDataType.dtText;
 					break;
 					
 				case "blob":
 				case "image":
-					dt = EDataType.Blob;
+					dt = EDataType.dtBlob;
 					break;
 					
 				case "datetime":
-					dt = EDataType.DateTime;
+					dt = EDataType.dtDateTime;
 					break;
 
 				case "bool":
 				case "bit":
-					dt = EDataType.Bool;
+					dt = EDataType.dtBool;
 					break;
 			}
 			

@@ -209,7 +209,7 @@ namespace LANNENEX.SQL
 			_type = "id";
 			// The entity argument is not used; every ID column is an int identity primary key with
 			// no name set here.
-			_dataType = CSQLTypeConverter.EDataTypeToSQLType(_model, EDataType.EInt);
+			_dataType = CSQLTypeConverter.EDataTypeToSQLType(_model, EDataType.dtID);
 			_specifiers = "identity(1,1) primary key clustered";
 			_nullable = false;
 		}

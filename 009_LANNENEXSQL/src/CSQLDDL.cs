@@ -302,8 +302,8 @@ namespace LANNENEX.SQL
                     CBuild cons = new CBuild(column.Table.Model.Snapshot.Entities.Find(new CModelFinder(column.Table.Name).FindEntity), column.Constraint, true);
                     foreach (CSQLColumn col in column.Table.Columns)
                     {
-                        cons.Replace(EParseReplace.Column, column.Table.Name, col.Name, col.MakeName(col.Name == column.Name ? newColumnName : col.Name));
-                        cons.Replace(EParseReplace.Column, null, col.Name, col.MakeName(col.Name == column.Name ? newColumnName : col.Name));
+                        cons.Replace(EParseReplace.AttributeName, column.Table.Name, col.Name, col.MakeName(col.Name == column.Name ? newColumnName : col.Name));
+                        cons.Replace(EParseReplace.AttributeName, null, col.Name, col.MakeName(col.Name == column.Name ? newColumnName : col.Name));
                     }
                     column.Constraint = new CLEX().Refactor(cons.Refactor());
                 }

@@ -50,12 +50,12 @@ namespace LANNENEX.SQL
 		{
 			// A ONE side holds the key only against a MANY side. An optional side (MCN or MCY)
 			// holds it against ONE or MANY.
-			if (node.Cardinality == ECardinality.ONE)
+			if (node.Cardinality == ECardinality.zeroOrOne)
 			{
-				return (otherNode.Cardinality == ECardinality.MANY);
+				return (otherNode.Cardinality == ECardinality.one);
 			}
 
-			return (node.Cardinality == ECardinality.MCN || node.Cardinality == ECardinality.MCY) && (otherNode.Cardinality == ECardinality.MANY || otherNode.Cardinality == ECardinality.ONE);
+			return (node.Cardinality == ECardinality.oneToMany || node.Cardinality == ECardinality.zeroToMany) && (otherNode.Cardinality == ECardinality.one || otherNode.Cardinality == ECardinality.zeroOrOne);
 		}
 
 		/// <summary>
@@ -67,7 +67,7 @@ namespace LANNENEX.SQL
 		{
 			// Equal cardinalities on both ends, or optional on both ends, need a separate relation
 			// table instead of a foreign key column.
-			return relation.Node1.Cardinality == relation.Node2.Cardinality || (relation.Node1.Cardinality == ECardinality.MCN || relation.Node1.Cardinality == ECardinality.MCY) && (relation.Node2.Cardinality == ECardinality.MCN || relation.Node2.Cardinality == ECardinality.MCY);
+			return relation.Node1.Cardinality == relation.Node2.Cardinality || (relation.Node1.Cardinality == ECardinality.oneToMany || relation.Node1.Cardinality == ECardinality.zeroToMany) && (relation.Node2.Cardinality == ECardinality.oneToMany || relation.Node2.Cardinality == ECardinality.zeroToMany);
 		}
 
 		/// <summary>
@@ -80,7 +80,7 @@ namespace LANNENEX.SQL
 		{
 			// The foreign key is unique only when both ends are ONE or MANY, never when either end
 			// is optional.
-			return (node.Cardinality == ECardinality.ONE || node.Cardinality == ECardinality.MANY) && (otherNode.Cardinality == ECardinality.ONE || otherNode.Cardinality == ECardinality.MANY);
+			return (node.Cardinality == ECardinality.zeroOrOne || node.Cardinality == ECardinality.one) && (otherNode.Cardinality == ECardinality.zeroOrOne || otherNode.Cardinality == ECardinality.one);
 		}
 
 		/// <summary>
@@ -93,7 +93,7 @@ namespace LANNENEX.SQL
 		{
 			// The column may be null only when the holding side is optional and the other side is
 			// ONE.
-			return (node.Cardinality == ECardinality.MCN || node.Cardinality == ECardinality.MCY) && otherNode.Cardinality == ECardinality.ONE;
+			return (node.Cardinality == ECardinality.oneToMany || node.Cardinality == ECardinality.zeroToMany) && otherNode.Cardinality == ECardinality.zeroOrOne;
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace LANNENEX.SQL
 			}
 			
 			// A relation table gets a unique key unless both ends are optional.
-			return relation.Node1.Cardinality != ECardinality.MCN && relation.Node1.Cardinality != ECardinality.MCY || relation.Node2.Cardinality != ECardinality.MCN && relation.Node2.Cardinality != ECardinality.MCY;
+			return relation.Node1.Cardinality != ECardinality.oneToMany && relation.Node1.Cardinality != ECardinality.zeroToMany || relation.Node2.Cardinality != ECardinality.oneToMany && relation.Node2.Cardinality != ECardinality.zeroToMany;
 		}
 
 		/// <summary>

@@ -16,34 +16,34 @@ namespace LANNENEX.SQL
 
             switch ((EDataType)dt)
             {
-                case EDataType.Binary:
+                case EDataType.dtBlob:
                     return "image";
 
-                case EDataType.Bool:
+                case EDataType.dtBool:
                     return "bit";
 
-                case EDataType.Date:
+                case EDataType.dtDateTime:
                     return "datetime";
 
-                case EDataType.Decimal:
+                case EDataType.dtDecimal:
                     return "decimal";
 
-                case EDataType.Double:
+                case EDataType.dtFloat:
                     return "float";
 
-                case EDataType.Integer:
+                case EDataType.dtInt:
                 // Integer and AutoID share one size setting: an IntegerSize of 64 gives bigint,
                 // and every other value gives int.
-                case EDataType.AutoID:
+                case EDataType.dtID:
                     if (model.ModelInfo.IntegerSize == 64)
                         return "bigint";
                     else
                         return "int";
 
-                case EDataType.String:
+                case EDataType.dtString:
                     return "nvarchar";
 
-                case EDataType.Text:
+                case EDataType.dtText:
                     return "ntext";
             }
 

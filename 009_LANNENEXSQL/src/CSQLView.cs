@@ -110,7 +110,7 @@ namespace LANNENEX.SQL
 
         public void ReplaceTextTag(CParserToken token)
         {
-            if (token.Type == EParserToken.Composite)
+            if (token.Type == EParserToken.CompositeName)
             {
                 if (token.Exits[0].Token.ToLower().CompareTo("@from") == 0)
                 {
@@ -163,16 +163,16 @@ namespace LANNENEX.SQL
                     }
                 }
             }
-            else if (token.Type == EParserToken.Name)
+            else if (token.Type == EParserToken.AttributeName)
             {
                 // A bare name is turned into a composite "t.column" node so that it points at the
                 // FROM table.
                 if (token.Token.ToLower().CompareTo("@id") == 0)
                 {
-                    token.Type = EParserToken.Composite;
+                    token.Type = EParserToken.CompositeName;
                     token.Token = ".";
-                    token.Exits.Add(new CParserToken(EParserToken.Name, "t", 0, 1));
-                    token.Exits.Add(new CParserToken(EParserToken.Name, FromTable.GetID().MakeName(), 0, 1));
+                    token.Exits.Add(new CParserToken(EParserToken.AttributeName, "t", 0, 1));
+                    token.Exits.Add(new CParserToken(EParserToken.AttributeName, FromTable.GetID().MakeName(), 0, 1));
                 }
                 else
                 {
@@ -180,10 +180,10 @@ namespace LANNENEX.SQL
 
                     if (col != null)
                     {
-                        token.Type = EParserToken.Composite;
+                        token.Type = EParserToken.CompositeName;
                         token.Token = ".";
-                        token.Exits.Add(new CParserToken(EParserToken.Name, "t", 0, 1));
-                        token.Exits.Add(new CParserToken(EParserToken.Name, col.MakeName(), 0, 1));
+                        token.Exits.Add(new CParserToken(EParserToken.AttributeName, "t", 0, 1));
+                        token.Exits.Add(new CParserToken(EParserToken.AttributeName, col.MakeName(), 0, 1));
                     }
                 }
             }
@@ -197,12 +197,12 @@ namespace LANNENEX.SQL
         public void UpdateTextTags()
         {
             CTextTagsInView ttiv = new CTextTagsInView(_view);
-            CParserTreeNode wc = ttiv.Build(_view.WhereClause);
+            CBuild wc = ttiv.Build(_view.WhereClause);
             _where = ttiv.UpdateNames(wc, ReplaceTextTag);
 
             foreach (string gby in _view.GroupBy)
             {
-                CParserTreeNode root = ttiv.Build(gby);
+                CBuild root = ttiv.Build(gby);
                 _groupBy.Add(ttiv.UpdateNames(root, ReplaceTextTag));
             }
         }
@@ -356,7 +356,7 @@ namespace LANNENEX.SQL
 
         private void ReplaceTextTags(CParserToken token)
         {
-            if (token.Type == EParserToken.Composite)
+            if (token.Type == EParserToken.CompositeName)
             {
                 CSQLJoin join = Join.View.Joins.Find(new CSQLJoinFinder(token.Exits[0].Token.ToLower()).FindNoCase);
 
@@ -378,7 +378,7 @@ namespace LANNENEX.SQL
                     }
                 }
             }
-            else if (token.Type == EParserToken.Name)
+            else if (token.Type == EParserToken.AttributeName)
             {
                 CSQLViewColumn col;
 
@@ -389,10 +389,10 @@ namespace LANNENEX.SQL
 
                 if (col != null)
                 {
-                    token.Type = EParserToken.Composite;
+                    token.Type = EParserToken.CompositeName;
                     token.Token = ".";
-                    token.Exits.Add(new CParserToken(EParserToken.Name, "t", 0, 1));
-                    token.Exits.Add(new CParserToken(EParserToken.Name, col.MakeTargetName(), 0, 1));
+                    token.Exits.Add(new CParserToken(EParserToken.AttributeName, "t", 0, 1));
+                    token.Exits.Add(new CParserToken(EParserToken.AttributeName, col.MakeTargetName(), 0, 1));
                 }
             }
         }
