@@ -17,7 +17,7 @@ namespace LANNENEX.CodeGenerator.AJAX
         private string _description = "Generates JavaScript source code, that uses jQuery, for accessing your JSON enabled web services.";
         private CGeneratedCode _generatedCode = new CGeneratedCode();
         private AJAXGeneratorProperties _propertyList = new AJAXGeneratorProperties();
-        private ETypeOfCodeGenerator _type = ETypeOfCodeGenerator.Client;
+        private ETypeOfCodeGenerator _type = ETypeOfCodeGenerator.APPLICATION;
 
         public AJAXCodeGenerator()
         {
@@ -25,7 +25,7 @@ namespace LANNENEX.CodeGenerator.AJAX
 
         public ELicenseMode LicenseMode
         {
-            get { return ELicenseMode.MIT; }
+            get { return ELicenseMode.NotApplicable; }
         }
 
         public string License
@@ -104,8 +104,8 @@ namespace LANNENEX.CodeGenerator.AJAX
                 file_properties.Encoding = System.Text.Encoding.UTF8;
                 // Files are always overwritten, so hand edits to a generated file are lost on the
                 // next run.
-                file_properties.OverwriteBehavior = EOverwriteBehavior.Always;
-                file_properties.Type = ETypeOfCode.Function;
+                file_properties.OverwriteBehavior = EOverwriteBehavior.OVERWRITE;
+                file_properties.Type = ETypeOfCode.APPLICATIONSOURCE;
 
                 var content = new Dictionary<string, string>();
                 content.Add("javascript", file.Value);

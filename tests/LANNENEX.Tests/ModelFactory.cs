@@ -5,6 +5,17 @@ namespace LANNENEX.Tests
     /// <summary>Builds models through the engine's own history, as the modeler does.</summary>
     static class ModelFactory
     {
+        /// <summary>The README's example model: four entities, a specialization, an index, a view and an interface.</summary>
+        public static readonly string ExampleFile = System.IO.Path.GetFullPath(System.IO.Path.Combine(
+            System.IO.Path.GetDirectoryName(typeof(ModelFactory).Assembly.Location), "../../../examples/Shop.xml"));
+
+        public static string NewFolder()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(folder);
+            return folder;
+        }
+
         public static CAttribute Attribute(string name, EDataType type, bool mustExist)
         {
             return new CAttribute { Name = name, DataType = type, MustExist = mustExist, MustBeUnique = false };

@@ -28,6 +28,33 @@ namespace LANNENEX.CodeGenerator.AJAX.JQuery
             this._lannenexMethod = method;
         }
 
+        /// <summary>
+        /// Picks the emitter for a method by what it does: entity and relation methods by their
+        /// operation, views as lists, custom and composed methods by whether they return an array.
+        /// Uploads and downloads move files in chunks, which a JSON call can't, so they get none.
+        /// </summary>
+        public static Method Instantiate(CModel model, CInterface iface, CMethod method)
+        {
+            EOperation operation = EOperation.opUnknown;
+            if (method is CEntityMethod)
+                operation = ((CEntityMethod)method).Operation;
+            else if (method is CRelationMethod)
+                operation = ((CRelationMethod)method).Operation;
+            else if (method is CViewMethod)
+                operation = EOperation.opList;
+            else
+                operation = method.ReturnsArray(model) ? EOperation.opList : EOperation.opGet;
+            switch (operation)
+            {
+                case EOperation.opNew: return new MethodNew(model, iface, method);
+                case EOperation.opGet: return new MethodGet(model, iface, method);
+                case EOperation.opSet: return new MethodSet(model, iface, method);
+                case EOperation.opDelete: return new MethodDelete(model, iface, method);
+                case EOperation.opList: return new MethodList(model, iface, method);
+                default: return null;
+            }
+        }
+
         protected virtual string StringEDataType(CParameter p)
         {
             EDataType? dataType = p.SourceDataType(this.LANNENEXModel, this.LANNENEXMethod);
@@ -90,11 +117,11 @@ namespace LANNENEX.CodeGenerator.AJAX.JQuery
                     // Date arguments are wrapped in DateToString. This wrapper uses the raw
                     // interface name, not CSafeName.Safe, so the two must agree for the call to
                     // resolve.
-                    data.Add("\"" + arg.Name + "\": " + (edt.HasValue && edt.Value == EDataType.eDate ? this.LANNENEXInterface.Name + ".JSONHelper.DateToString(" : "") + "(typeof(args[\"" + arg.Name + "\"]) !== 'undefined' ? args[\"" + arg.Name + "\"] : null)" + (edt.HasValue && edt.Value == EDataType.eDate ? ")" : ""));
+                    data.Add("\"" + arg.Name + "\": " + (edt.HasValue && edt.Value == EDataType.dtDateTime ? this.LANNENEXInterface.Name + ".JSONHelper.DateToString(" : "") + "(typeof(args[\"" + arg.Name + "\"]) !== 'undefined' ? args[\"" + arg.Name + "\"] : null)" + (edt.HasValue && edt.Value == EDataType.dtDateTime ? ")" : ""));
                 }
                 else 
                 {
-                    data.Add("\"" + arg.Name + "\": " + (edt.HasValue && edt.Value == EDataType.eDate ? this.LANNENEXInterface.Name + ".JSONHelper.DateToString(" : "") + "args[\"" + arg.Name + "\"]" + (edt.HasValue && edt.Value == EDataType.eDate ? ")" : ""));
+                    data.Add("\"" + arg.Name + "\": " + (edt.HasValue && edt.Value == EDataType.dtDateTime ? this.LANNENEXInterface.Name + ".JSONHelper.DateToString(" : "") + "args[\"" + arg.Name + "\"]" + (edt.HasValue && edt.Value == EDataType.dtDateTime ? ")" : ""));
                 }
             }
             return String.Join(", ", data.ToArray());
@@ -105,7 +132,7 @@ namespace LANNENEX.CodeGenerator.AJAX.JQuery
             {
                 EDataType? edt = ret.SourceDataType(this.LANNENEXModel, this.LANNENEXMethod);
                 // A missing data type counts as a string, so it never triggers date conversion.
-                if ((edt.HasValue ? edt.Value : EDataType.eString) == EDataType.eDate)
+                if ((edt.HasValue ? edt.Value : EDataType.dtString) == EDataType.dtDateTime)
                 {
                     return true;
                 }

@@ -90,7 +90,7 @@ namespace LANNENEX.CodeGenerator.AJAX.JQuery
 				// DATETIME outputs are the only fields converted; JSON carries dates as strings,
 				// and StringToDate turns them back into Date objects before the callback sees
 				// them.
-				if (output.SourceDataType(LANNENEXModel, LANNENEXMethod) == EDataType.DATETIME)
+				if (output.SourceDataType(LANNENEXModel, LANNENEXMethod) == EDataType.dtDateTime)
 					result += Generator.Indent(indentDepth + 4) + "result[\"" + output.Name + "\"] = " + CSafeName.Safe(LANNENEXInterface.Name) + ".JSONHelper.StringToDate(result[\"" + output.Name + "\"]);\r\n";
 			}
             // The callback is invoked with `this` bound to context when one is given; otherwise it

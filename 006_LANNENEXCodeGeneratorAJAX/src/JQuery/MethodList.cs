@@ -105,7 +105,7 @@ namespace LANNENEX.CodeGenerator.AJAX.JQuery
                 result += Generator.Indent(indentDepth + 4) + "for (var i = 0; i< results.length; i++) {\r\n";
 				foreach (CReturn output in LANNENEXMethod.ReturnSet)
 				{
-					if (output.SourceDataType(LANNENEXModel, LANNENEXMethod) == EDataType.DATETIME)
+					if (output.SourceDataType(LANNENEXModel, LANNENEXMethod) == EDataType.dtDateTime)
 						result += Generator.Indent(indentDepth + 5) + "results[i][\"" + output.Name + "\"] = " + CSafeName.Safe(LANNENEXInterface.Name) + ".JSONHelper.StringToDate(results[i][\"" + output.Name + "\"]);\r\n";
 				}
 				result += Generator.Indent(indentDepth + 4) + "}\r\n";
