@@ -60,7 +60,7 @@ namespace LANNENEX.Code.MySQL
 
 		public ELicenseMode LicenseMode
 		{
-			get { return ELicenseMode.free; }
+			get { return ELicenseMode.NotApplicable; }
 		}
 
 		public string License
@@ -76,7 +76,7 @@ namespace LANNENEX.Code.MySQL
 
 		public ETypeOfCodeGenerator Type
 		{
-			get { return ETypeOfCodeGenerator.NoGeneration; }
+			get { return ETypeOfCodeGenerator.DATABASE; }
 		}
 
 		public string Description
@@ -110,7 +110,7 @@ namespace LANNENEX.Code.MySQL
 				// Entry 0 is the text that CodePageAsString writes after every statement. The
 				// other two entries are the delimiter switches written around the file.
 				fileProp.Delimiter = new string[]{"GO -- 'end-of-command","DELIMITER GO", "DELIMITER ;"};
-				fileProp.Type = ETypeOfCode.SQL;
+				fileProp.Type = ETypeOfCode.INCREMENTALSQL;
 
 				fileDic.Add(fileProp, codeDictionary);
 
@@ -511,6 +511,59 @@ namespace LANNENEX.Code.MySQL
 		}
 
 		/// <summary>
+		/// Adds one change to the installer procedure as a logged step: the change's row in
+		/// t_lannenex_u_log is looked up, or inserted with no completion time, and unless it is
+		/// already completed, the change's DDL runs as numbered sub-steps and the row is then
+		/// marked completed. A rerun skips completed changes, and the sub-steps already done of a
+		/// change that broke off.
+		/// </summary>
+		public void Generate(CModel modelBeforeChange, CEvolution change)
+		{
+			this.Step++;
+			this.SubStep = 0;
+			string sql;
+			switch (change.GetType().Name)
+			{
+				case "CNewEntity": sql = new CSQLNewEntity(this, modelBeforeChange, (CNewEntity)change).GetSQL(); break;
+				case "CRenameEntity": sql = new CSQLRenameEntity(this, modelBeforeChange, (CRenameEntity)change).GetSQL(); break;
+				case "CDeleteEntity": sql = new CSQLDeleteEntity(this, modelBeforeChange, (CDeleteEntity)change).GetSQL(); break;
+				case "CNewRelation": sql = new CSQLNewRelation(this, modelBeforeChange, (CNewRelation)change).GetSQL(); break;
+				case "CRenameRelation": sql = new CSQLRenameRelation(this, modelBeforeChange, (CRenameRelation)change).GetSQL(); break;
+				case "CEditRelation": sql = new CSQLEditRelation(this, modelBeforeChange, (CEditRelation)change).GetSQL(); break;
+				case "CDeleteRelation": sql = new CSQLDeleteRelation(this, modelBeforeChange, (CDeleteRelation)change).GetSQL(); break;
+				case "CNewAttribute": sql = new CSQLNewAttribute(this, modelBeforeChange, (CNewAttribute)change).GetSQL(); break;
+				case "CRenameAttribute": sql = new CSQLRenameAttribute(this, modelBeforeChange, (CRenameAttribute)change).GetSQL(); break;
+				case "CEditAttribute": sql = new CSQLEditAttribute(this, modelBeforeChange, (CEditAttribute)change).GetSQL(); break;
+				case "CDeleteAttribute": sql = new CSQLDeleteAttribute(this, modelBeforeChange, (CDeleteAttribute)change).GetSQL(); break;
+				case "CNewSpecialization": sql = new CSQLNewSpecialization(this, modelBeforeChange, (CNewSpecialization)change).GetSQL(); break;
+				case "CDeleteSpecialization": sql = new CSQLDeleteSpecialization(this, modelBeforeChange, (CDeleteSpecialization)change).GetSQL(); break;
+				case "CNewIndex": sql = new CSQLNewIndex(this, modelBeforeChange, (CNewIndex)change).GetSQL(); break;
+				case "CDeleteIndex": sql = new CSQLDeleteIndex(this, modelBeforeChange, (CDeleteIndex)change).GetSQL(); break;
+				case "CRelease": sql = WrapIfNotSubstepExecuted(new CSQLRelease(this, modelBeforeChange, (CRelease)change).GetSQL() + this.Delimiter + this.NewLine).ToString(); break;
+				// Instances are written as data by End; snapshots and no-ops change no schema.
+				default: sql = Comment("Change " + change.GetType().Name + " has no DDL"); break;
+			}
+
+			string logOfChange = " FROM " + LOG_TABLE + " WHERE c_r_model = model_id AND c_u_sequenceNumber = " + change.SequenceNumber + this.Delimiter + this.NewLine;
+			this.CreateProcedureStatement.Statements.Add(new LANNENEX.MySQL.Statements.RawStatement(this, Comment("Step " + this.Step + ": change #" + change.SequenceNumber + " " + change.ToString())));
+			this.CreateProcedureStatement.Statements.Add(this.SelectNullIntoVars);
+			this.CreateProcedureStatement.Statements.Add(new LANNENEX.MySQL.Statements.RawStatement(this, "SELECT c_id, c_u_timeStamp INTO log_id, completed_timestamp" + logOfChange));
+
+			LANNENEX.MySQL.Statements.InsertStatement insertLog = new LANNENEX.MySQL.Statements.InsertStatement(this, LOG_TABLE);
+			insertLog.AddColumns("c_r_model", "c_u_sequenceNumber", "c_u_timeStamp");
+			insertLog.AddRow(new IdentifierExpression(this, "model_id"), new IntegerLiteralExpression(this, change.SequenceNumber), new LANNENEX.MySQL.Expressions.Null(this));
+			IfStatement newLog = new IfStatement(this, new IsNull(this, new IdentifierExpression(this, "log_id")));
+			newLog.Statements.Add(insertLog);
+			newLog.Statements.Add(new LANNENEX.MySQL.Statements.RawStatement(this, "SELECT c_id INTO log_id" + logOfChange));
+			this.CreateProcedureStatement.Statements.Add(newLog);
+
+			IfStatement notCompleted = new IfStatement(this, new IsNull(this, new IdentifierExpression(this, "completed_timestamp")));
+			notCompleted.Statements.Add(new LANNENEX.MySQL.Statements.RawStatement(this, sql));
+			notCompleted.Statements.Add(new LANNENEX.MySQL.Statements.RawStatement(this, "UPDATE " + LOG_TABLE + " SET c_u_timeStamp = NOW() WHERE c_id = log_id" + this.Delimiter + this.NewLine));
+			this.CreateProcedureStatement.Statements.Add(notCompleted);
+		}
+
+		/// <summary>
 		/// Wraps one generated statement so the installer runs it at most once per log entry. Each
 		/// call takes the next SubStep number, checks whether t_lannenex_u_sublog already has a row for
 		/// (log_id, SubStep), and when there is none runs the code and then records that number. A
@@ -565,11 +618,11 @@ namespace LANNENEX.Code.MySQL
             string code = "-- Add " + type.ToString() + "constraint: on " + column.Table.MakeName() + "." + column.MakeName() + " as " + name + NewLine;
 			switch (type)
 			{
-				case EConstraint.Check: return code + AddCheckConstraint(column, name);
-				case EConstraint.Default: return code + AddDefaultConstraint(column, name);
-				case EConstraint.Foreign: return code + AddForeignKeyConstraint(column, name);
-				case EConstraint.Unique: return code + AddUniqueConstraint(column, name);
-				case EConstraint.ExternalForeign: return code + AddExternalForeignKeyConstraint(column, name);
+				case EConstraint.ck_: return code + AddCheckConstraint(column, name);
+				case EConstraint.df_: return code + AddDefaultConstraint(column, name);
+				case EConstraint.fk_: return code + AddForeignKeyConstraint(column, name);
+				case EConstraint.ix_: return code + AddUniqueConstraint(column, name);
+				case EConstraint.xk_: return code + AddExternalForeignKeyConstraint(column, name);
 				default:
 					// Any type outside the five handled kinds is rejected rather than producing no
 					// SQL.
@@ -584,11 +637,11 @@ namespace LANNENEX.Code.MySQL
 			string code = "-- Drop " + type.ToString() + "constraint: on " + column.Table.MakeName() + "." + column.MakeName() + NewLine;
 			switch (type)
 			{
-				case EConstraint.Check: return code + DropCheckConstraint(column, name);
-				case EConstraint.Default: return code + DropDefaultConstraint(column, name);
-				case EConstraint.Foreign: return code + DropForeignKeyConstraint(column, name);
-				case EConstraint.Unique: return code + DropUniqueConstraint(column, name);
-				case EConstraint.ExternalForeign: return code + DropExternalForeignKeyConstraint(column, name);
+				case EConstraint.ck_: return code + DropCheckConstraint(column, name);
+				case EConstraint.df_: return code + DropDefaultConstraint(column, name);
+				case EConstraint.fk_: return code + DropForeignKeyConstraint(column, name);
+				case EConstraint.ix_: return code + DropUniqueConstraint(column, name);
+				case EConstraint.xk_: return code + DropExternalForeignKeyConstraint(column, name);
 				default:
 					throw new ArgumentOutOfRangeException("type");
 			}
@@ -644,13 +697,13 @@ namespace LANNENEX.Code.MySQL
 			foreach (CSQLIndexColumn indexColumn in index.IndexColumns)
 			{
 				if (indexColumn.Column.IsFK)
-					dropCode += DropConstraint(EConstraint.Foreign, indexColumn.Column);
+					dropCode += DropConstraint(EConstraint.fk_, indexColumn.Column);
 
 				if (indexColumn.Column.IsExternalRef)
-					dropCode += DropConstraint(EConstraint.ExternalForeign, indexColumn.Column);
+					dropCode += DropConstraint(EConstraint.xk_, indexColumn.Column);
 
 				if (indexColumn.Column.Unqiue)
-					dropCode += DropConstraint(EConstraint.Unique, indexColumn.Column);
+					dropCode += DropConstraint(EConstraint.ix_, indexColumn.Column);
 			}
 
 			dropCode += DropIndexExecute(index);
@@ -658,13 +711,13 @@ namespace LANNENEX.Code.MySQL
 			foreach (CSQLIndexColumn indexColumn in index.IndexColumns)
 			{
 				if (indexColumn.Column.Unqiue)
-					dropCode += AddConstraint(EConstraint.Unique, indexColumn.Column);
+					dropCode += AddConstraint(EConstraint.ix_, indexColumn.Column);
 
 				if (indexColumn.Column.IsFK)
-					dropCode += AddConstraint(EConstraint.Foreign, indexColumn.Column);
+					dropCode += AddConstraint(EConstraint.fk_, indexColumn.Column);
 
 				if (indexColumn.Column.IsExternalRef)
-					dropCode += AddConstraint(EConstraint.ExternalForeign, indexColumn.Column);
+					dropCode += AddConstraint(EConstraint.xk_, indexColumn.Column);
 			}
 
 			return dropCode;
@@ -672,7 +725,7 @@ namespace LANNENEX.Code.MySQL
 
 		protected string DropIndexExecute(CSQLIndex index)
 		{
-			return "-- Drop index: " + index.MakeName() + NewLine + WrapIfNotSubstepExecuted(new LANNENEX.MySQL.Statements.AlterTableStatement(this, index.Table.MakeName(), new DropIndexKey(this, IndexKeyEnum.Index, index.MakeName())).ToString()).ToString();
+			return "-- Drop index: " + index.MakeName() + NewLine + WrapIfNotSubstepExecuted(new LANNENEX.MySQL.Statements.AlterTableStatement(this, index.Table.MakeName(), new DropIndexKey(this, IndexKeyEnum.INDEX, index.MakeName())).ToString()).ToString();
 		}
 
 		/// <summary>
@@ -729,7 +782,7 @@ namespace LANNENEX.Code.MySQL
 			SelectExpression expression = new SelectExpression(this, null, new TableReference(this, view.FromTable.MakeName(), "t"), null);
 
 			expression.Distinct = view.Distinct ? DistinctEnum.DISTINCT : (DistinctEnum?)null;
-			LANNENEX.MySQL.Statements.CreateViewStatement viewStatement = new LANNENEX.MySQL.Statements.CreateViewStatement(this, viewName, expression);
+			LANNENEX.MySQL.Statements.CreateViewStatement viewStatement = new LANNENEX.MySQL.Statements.CreateViewStatement(this, viewName, expression, new string[0]);
 
 			#region Add columns
 
@@ -967,21 +1020,21 @@ namespace LANNENEX.Code.MySQL
 			foreach (CSQLColumn column in table.Columns)
 			{
 				if (column.Unqiue)
-					create += AddConstraint(EConstraint.Unique, column);
+					create += AddConstraint(EConstraint.ix_, column);
 
 				// Constraints are added after the indexes they may rely on. Foreign keys come
 				// last.
 				if (column.Default != null)
-					create += AddConstraint(EConstraint.Default, column);
+					create += AddConstraint(EConstraint.df_, column);
 
 				if (column.Constraint != null)
-					create += AddConstraint(EConstraint.Check, column);
+					create += AddConstraint(EConstraint.ck_, column);
 
 				if (column.IsFK)
-					create += AddConstraint(EConstraint.Foreign, column);
+					create += AddConstraint(EConstraint.fk_, column);
 
 				if (column.IsExternalRef)
-					create += AddConstraint(EConstraint.ExternalForeign, column);
+					create += AddConstraint(EConstraint.xk_, column);
 			}
 
 			return create;
@@ -994,19 +1047,19 @@ namespace LANNENEX.Code.MySQL
 				create += CreateIndex(index);
 
 			if (column.Unqiue)
-				create += AddConstraint(EConstraint.Unique, column);
+				create += AddConstraint(EConstraint.ix_, column);
 
 			if (column.Default != null)
-				create += AddConstraint(EConstraint.Default, column);
+				create += AddConstraint(EConstraint.df_, column);
 
 			if (column.Constraint != null)
-				create += AddConstraint(EConstraint.Check, column);
+				create += AddConstraint(EConstraint.ck_, column);
 
 			if (column.IsFK)
-				create += AddConstraint(EConstraint.Foreign, column);
+				create += AddConstraint(EConstraint.fk_, column);
 
 			if (column.IsExternalRef)
-				create += AddConstraint(EConstraint.ExternalForeign, column);
+				create += AddConstraint(EConstraint.xk_, column);
 
 			return create;
 		}
@@ -1019,19 +1072,19 @@ namespace LANNENEX.Code.MySQL
 			foreach (CSQLColumn column in table.Columns)
 			{
 				if (column.IsFK)
-					drop += DropConstraint(EConstraint.Foreign, column);
+					drop += DropConstraint(EConstraint.fk_, column);
 
 				if (column.IsExternalRef)
-					drop += DropConstraint(EConstraint.ExternalForeign, column);
+					drop += DropConstraint(EConstraint.xk_, column);
 
 				if (column.Unqiue)
-					drop += DropConstraint(EConstraint.Unique, column);
+					drop += DropConstraint(EConstraint.ix_, column);
 
 				if (column.Default != null)
-					drop += DropConstraint(EConstraint.Default, column);
+					drop += DropConstraint(EConstraint.df_, column);
 
 				if (column.Constraint != null)
-					drop += DropConstraint(EConstraint.Check, column);
+					drop += DropConstraint(EConstraint.ck_, column);
 			}
 
 			foreach (CSQLIndex index in table.Indexes)
@@ -1045,19 +1098,19 @@ namespace LANNENEX.Code.MySQL
 			string drop = string.Empty;
 
 			if (column.IsFK)
-				drop += DropConstraint(EConstraint.Foreign, column);
+				drop += DropConstraint(EConstraint.fk_, column);
 
 			if (column.IsExternalRef)
-				drop += DropConstraint(EConstraint.ExternalForeign, column);
+				drop += DropConstraint(EConstraint.xk_, column);
 
 			if (column.Unqiue)
-				drop += DropConstraint(EConstraint.Unique, column);
+				drop += DropConstraint(EConstraint.ix_, column);
 
 			if (column.Default != null)
-				drop += DropConstraint(EConstraint.Default, column);
+				drop += DropConstraint(EConstraint.df_, column);
 
 			if (column.Constraint != null)
-				drop += DropConstraint(EConstraint.Check, column);
+				drop += DropConstraint(EConstraint.ck_, column);
 
 			// hier worden alle indexen verwijderd van de kolom
 			List<CSQLIndex> searchIndexes = column.Table.Indexes.FindAll(new CSQLIndexFinder(column).Find);
@@ -1092,7 +1145,7 @@ namespace LANNENEX.Code.MySQL
 		protected string AddUniqueConstraint(CSQLColumn column, string name)
 		{
 			UniqueConstraint uniqueConstraint = new UniqueConstraint(this, name);
-            uniqueConstraint.IndexKey = new IndexKeyEnum?(IndexKeyEnum.Unique);
+            uniqueConstraint.IndexKey = new IndexKeyEnum?(IndexKeyEnum.INDEX);
             uniqueConstraint.ColumnNames.Add(new IdentifierExpression(this, column.MakeName()));
             AlterTableStatement alterTableStatement = new AlterTableStatement(this, column.Table.MakeName(), new AddConstraint(this, uniqueConstraint));
             return (this.WrapIfNotSubstepExecuted(alterTableStatement.ToString()).ToString());
@@ -1119,7 +1172,7 @@ namespace LANNENEX.Code.MySQL
 
 		protected string DropUniqueConstraint(CSQLColumn column, string name)
 		{
-            return (this.WrapIfNotSubstepExecuted(new AlterTableStatement(this, column.Table.MakeName(), new DropIndexKey(this, IndexKeyEnum.Unique, name)).ToString()).ToString());
+            return (this.WrapIfNotSubstepExecuted(new AlterTableStatement(this, column.Table.MakeName(), new DropIndexKey(this, IndexKeyEnum.INDEX, name)).ToString()).ToString());
 		}
 
 		protected string AddExternalForeignKeyConstraint(CSQLColumn column, string name)

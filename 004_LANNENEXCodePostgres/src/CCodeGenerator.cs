@@ -20,7 +20,7 @@ namespace LANNENEX.Code.Postgres
 
     public ELicenseMode LicenseMode
     {
-      get { return ELicenseMode.Free; }
+      get { return ELicenseMode.NotApplicable; }
     }
 
     public string License
@@ -29,7 +29,7 @@ namespace LANNENEX.Code.Postgres
       set { }
     }
     
-    public ETypeOfCodeGenerator Type { get { return ETypeOfCodeGenerator.SQL; } }
+    public ETypeOfCodeGenerator Type { get { return ETypeOfCodeGenerator.DATABASE; } }
 
     public string Description
     {
@@ -67,7 +67,7 @@ namespace LANNENEX.Code.Postgres
     {
       _sql = new PostgresSqlGenerator( m_properties );
       _pageProp = new CFileProperties( modelBeforeSnapshot.ModelInfo.Prefix + ".sql" );
-      _pageProp.Type = ETypeOfCode.SQL;
+      _pageProp.Type = ETypeOfCode.INCREMENTALSQL;
       _data = new CSQLData( _sql, modelBeforeSnapshot );
       m_codePages.Clear();
       // Start clears earlier output, so a generator instance produces one script per Start/End

@@ -199,7 +199,7 @@ namespace LANNENEX.Code.Postgres
         column.Type,column.Name));
 
       // Defaults run unguarded because set default can be repeated without error.
-      if (type==LANNENEX.SQL.EConstraint.ColumnDefault &&
+      if (type==LANNENEX.SQL.EConstraint.df_ &&
         column.Default!=null && column.Default!=string.Empty)
       {
         result+=@"
@@ -210,7 +210,7 @@ alter table """ +_properties.schema
    + column.Default+@";
 ";
       }
-      else if (type==LANNENEX.SQL.EConstraint.Unique
+      else if (type==LANNENEX.SQL.EConstraint.ix_
         && column.Unqiue)
       {
         result+=ConstraintExists(false,MapType(type),constraintName);
@@ -223,7 +223,7 @@ alter table """ +_properties.schema
         result+=@"end if;
 ";
       }
-      else if (type==LANNENEX.SQL.EConstraint.ForeignKey
+      else if (type==LANNENEX.SQL.EConstraint.fk_
         && column.IsFK  && column.TargetName!=null
         && column.TargetName!=string.Empty)
       {
@@ -243,7 +243,7 @@ alter table """ +_properties.schema
         result+=@"end if;
 ";
       }
-      else if (type==LANNENEX.SQL.EConstraint.Check
+      else if (type==LANNENEX.SQL.EConstraint.ck_
         && column.Constraint!=null
         && column.Constraint!=string.Empty)
       {
@@ -258,7 +258,7 @@ alter table """ +_properties.schema
         result+=@"end if;
 ";
       }
-      else if (type==LANNENEX.SQL.EConstraint.ExternalRef
+      else if (type==LANNENEX.SQL.EConstraint.xk_
         && column.IsExternalRef
         && column.ExtTable!=null && column.ExtTable!=string.Empty
         && column.ExtColumn!=null && column.ExtColumn!=string.Empty)
@@ -295,28 +295,28 @@ alter table """ +_properties.schema
 
         if (column.Unqiue)
         {
-          result+=AddConstraint(LANNENEX.SQL.EConstraint.Unique,column);
+          result+=AddConstraint(LANNENEX.SQL.EConstraint.ix_,column);
         }
 
         if (column.Default != null)
         {
-          result+=AddConstraint(LANNENEX.SQL.EConstraint.ColumnDefault,column);
+          result+=AddConstraint(LANNENEX.SQL.EConstraint.df_,column);
         }
 
         if (column.Constraint!=null)
         {
-          result+=AddConstraint(LANNENEX.SQL.EConstraint.Check,column);
+          result+=AddConstraint(LANNENEX.SQL.EConstraint.ck_,column);
         }
 
         if (column.IsFK)
         {
-          result+=AddConstraint(LANNENEX.SQL.EConstraint.ForeignKey,column);
+          result+=AddConstraint(LANNENEX.SQL.EConstraint.fk_,column);
         }
 
         if (column.IsExternalRef)
         {
           result+=AddConstraint(
-            LANNENEX.SQL.EConstraint.ExternalRef,column);
+            LANNENEX.SQL.EConstraint.xk_,column);
         }
       }
       foreach (LANNENEX.SQL.CSQLIndex index in table.Indexes)
@@ -339,27 +339,27 @@ alter table """ +_properties.schema
 
       if (column.Unqiue)
       {
-        result+=AddConstraint(LANNENEX.SQL.EConstraint.Unique,column);
+        result+=AddConstraint(LANNENEX.SQL.EConstraint.ix_,column);
       }
 
       if (column.Default != null)
       {
-        result+=AddConstraint(LANNENEX.SQL.EConstraint.ColumnDefault,column);
+        result+=AddConstraint(LANNENEX.SQL.EConstraint.df_,column);
       }
 
       if (column.Constraint!=null)
       {
-        result+=AddConstraint(LANNENEX.SQL.EConstraint.Check,column);
+        result+=AddConstraint(LANNENEX.SQL.EConstraint.ck_,column);
       }
 
       if (column.IsFK)
       {
-        result+=AddConstraint(LANNENEX.SQL.EConstraint.ForeignKey,column);
+        result+=AddConstraint(LANNENEX.SQL.EConstraint.fk_,column);
       }
 
       if (column.IsExternalRef)
       {
-        result+=AddConstraint(LANNENEX.SQL.EConstraint.ExternalRef,column);
+        result+=AddConstraint(LANNENEX.SQL.EConstraint.xk_,column);
       }
 
       // add indices last so the reference columns are already properly
@@ -395,28 +395,28 @@ alter table """ +_properties.schema
       {
         if (column.Unqiue)
         {
-          result+=DropConstraint(LANNENEX.SQL.EConstraint.Unique,column);
+          result+=DropConstraint(LANNENEX.SQL.EConstraint.ix_,column);
         }
 
         if (column.Default != null)
         {
-          result+=DropConstraint(LANNENEX.SQL.EConstraint.ColumnDefault,column);
+          result+=DropConstraint(LANNENEX.SQL.EConstraint.df_,column);
         }
 
         if (column.Constraint!=null)
         {
-          result+=DropConstraint(LANNENEX.SQL.EConstraint.Check,column);
+          result+=DropConstraint(LANNENEX.SQL.EConstraint.ck_,column);
         }
 
         if (column.IsFK)
         {
-          result+=DropConstraint(LANNENEX.SQL.EConstraint.ForeignKey,column);
+          result+=DropConstraint(LANNENEX.SQL.EConstraint.fk_,column);
         }
 
         if (column.IsExternalRef)
         {
           result+=DropConstraint(
-            LANNENEX.SQL.EConstraint.ExternalRef,column);
+            LANNENEX.SQL.EConstraint.xk_,column);
         }
       }
 
@@ -442,28 +442,28 @@ alter table """ +_properties.schema
 
       if (column.Unqiue)
       {
-        result+=DropConstraint(LANNENEX.SQL.EConstraint.Unique,column);
+        result+=DropConstraint(LANNENEX.SQL.EConstraint.ix_,column);
       }
 
       if (column.Default != null)
       {
-        result+=DropConstraint(LANNENEX.SQL.EConstraint.ColumnDefault,column);
+        result+=DropConstraint(LANNENEX.SQL.EConstraint.df_,column);
       }
 
       if (column.Constraint!=null)
       {
-        result+=DropConstraint(LANNENEX.SQL.EConstraint.Check,column);
+        result+=DropConstraint(LANNENEX.SQL.EConstraint.ck_,column);
       }
 
       if (column.IsFK)
       {
-        result+=DropConstraint(LANNENEX.SQL.EConstraint.ForeignKey,column);
+        result+=DropConstraint(LANNENEX.SQL.EConstraint.fk_,column);
       }
 
       if (column.IsExternalRef)
       {
         result+=DropConstraint(
-          LANNENEX.SQL.EConstraint.ExternalRef,column);
+          LANNENEX.SQL.EConstraint.xk_,column);
       }
 
       return result;
@@ -494,7 +494,7 @@ end if;
 
       // Dropping a default needs no guard because drop default does not fail when no default is
       // set.
-      if ( type==LANNENEX.SQL.EConstraint.ColumnDefault
+      if ( type==LANNENEX.SQL.EConstraint.df_
         && column.Default!=null && column.Default!=string.Empty)
       {
         result+=@"
@@ -505,28 +505,28 @@ end if;
 ";
       }
       // is it a unqiue constraint?
-      else if (type==LANNENEX.SQL.EConstraint.Unique
+      else if (type==LANNENEX.SQL.EConstraint.ix_
         && column.Unqiue)
       {
         result+=ConstraintExists(true,MapType(type),constraintName);
         result+=sql;
       }
       // is it a foreign key constraint?
-      else if (type==LANNENEX.SQL.EConstraint.ForeignKey
+      else if (type==LANNENEX.SQL.EConstraint.fk_
         && column.IsFK
         && column.TargetName!=null && column.TargetName!=string.Empty)
       {
         result+=ConstraintExists(true,MapType(type),constraintName);
         result+=sql;
       }
-      else if ((type==LANNENEX.SQL.EConstraint.Check
+      else if ((type==LANNENEX.SQL.EConstraint.ck_
         && column.Constraint!=null)
         && column.Constraint!=string.Empty)
       {
         result+=ConstraintExists(true,MapType(type),constraintName);
         result+=sql;
       }
-      else if ((type==LANNENEX.SQL.EConstraint.ExternalRef
+      else if ((type==LANNENEX.SQL.EConstraint.xk_
         && column.IsExternalRef
         && column.ExtTable!=null && column.ExtTable!=string.Empty
         && column.ExtColumn!=null && column.ExtColumn!=string.Empty))
@@ -1271,18 +1271,18 @@ end if;
     {
       switch (type)
       {
-        case LANNENEX.SQL.EConstraint.Check:
+        case LANNENEX.SQL.EConstraint.ck_:
            return "c";
         // Column defaults are set with alter column ... set default and never show up in
         // pg_constraint, so no lookup code exists for them.
-        case LANNENEX.SQL.EConstraint.ColumnDefault:
+        case LANNENEX.SQL.EConstraint.df_:
            throw new System.Exception("Postgres column default value is not "+
             "a constraint!");
-        case LANNENEX.SQL.EConstraint.ForeignKey:
+        case LANNENEX.SQL.EConstraint.fk_:
            return "f";
-        case LANNENEX.SQL.EConstraint.Unique:
+        case LANNENEX.SQL.EConstraint.ix_:
            return "u";
-        case LANNENEX.SQL.EConstraint.ExternalRef:
+        case LANNENEX.SQL.EConstraint.xk_:
            return "f";
         // An empty code makes ConstraintExists match no row.
         default:

@@ -48,14 +48,14 @@ namespace LANNENEX.Code.TSQL {
     private CGeneratedCode m_codePages = new CGeneratedCode();
     //ICodeGenerator impl
     public ELicenseMode LicenseMode {
-      get { return ELicenseMode.Free; }
+      get { return ELicenseMode.NotApplicable; }
     }
     public string License {
       get { return string.Empty; }
       set { ; }
     }
     public ETypeOfCodeGenerator Type {
-      get { return ETypeOfCodeGenerator.File; }
+      get { return ETypeOfCodeGenerator.DATABASE; }
     }
     public string Description {
       get { return "Sql Server (TSQL) code generator"; }
@@ -95,7 +95,7 @@ namespace LANNENEX.Code.TSQL {
       // The delimiter is a GO batch separator followed by a T-SQL comment, so the marker text is
       // ignored by the server.
       _pageProp.Delimiter = new string[] { "GO -- 'end-of-command" };
-      _pageProp.Type = ETypeOfCode.sourceFile;
+      _pageProp.Type = ETypeOfCode.INCREMENTALSQL;
       _data = new CSQLData(_sql, modelBeforeSnapshot);
       m_codePages.Clear();
       // The page starts empty; every later block is appended to this one dictionary in call order,

@@ -97,31 +97,31 @@ namespace LANNENEX.Code.TSQL
 				// unique
 				if(column.Unqiue)
 				{
-					sql+=AddConstraint(EConstraint.ConUnique, column);
+					sql+=AddConstraint(EConstraint.ix_, column);
 				}
 
 				// default
 				if(column.Default != null)
 				{
-					sql+=AddConstraint(EConstraint.ConDefault, column);
+					sql+=AddConstraint(EConstraint.df_, column);
 				}
 
 				// constraint
 				if(column.Constraint != null)
 				{
-					sql+=AddConstraint(EConstraint.ConCheck, column);
+					sql+=AddConstraint(EConstraint.ck_, column);
 				}
 
 				// FK
 				if(column.IsFK)
 				{
-					sql+=AddConstraint(EConstraint.ConFK, column);
+					sql+=AddConstraint(EConstraint.fk_, column);
 				}
 
 				// ExternalRef
 				if(column.IsExternalRef)
 				{
-					sql+=AddConstraint(EConstraint.ConExternalRef, column);
+					sql+=AddConstraint(EConstraint.xk_, column);
 				}
 			}
 
@@ -140,31 +140,31 @@ namespace LANNENEX.Code.TSQL
 			// unique
 			if(column.Unqiue)
 			{
-				sql+=AddConstraint(EConstraint.ConUnique, column);
+				sql+=AddConstraint(EConstraint.ix_, column);
 			}
 
 			// default
 			if(column.Default != null)
 			{
-				sql+=AddConstraint(EConstraint.ConDefault, column);
+				sql+=AddConstraint(EConstraint.df_, column);
 			}
 
 			// constraint
 			if(column.Constraint != null)
 			{
-				sql+=AddConstraint(EConstraint.ConCheck, column);
+				sql+=AddConstraint(EConstraint.ck_, column);
 			}
 
 			// FK
 			if(column.IsFK)
 			{
-				sql+=AddConstraint(EConstraint.ConFK, column);
+				sql+=AddConstraint(EConstraint.fk_, column);
 			}
 
 			// ExternalRef
 			if(column.IsExternalRef)
 			{
-				sql+=AddConstraint(EConstraint.ConExternalRef, column);
+				sql+=AddConstraint(EConstraint.xk_, column);
 			}
 
 			List<CSQLIndex> indexes = column.Table.Indexes.FindAll(new Predicate<CSQLIndex>(new CSQLIndexFinder(column).Find));
@@ -181,9 +181,9 @@ namespace LANNENEX.Code.TSQL
 			string sql = string.Empty;
 
 			string name = column.Model.Naming.DbNaming.ConstraintName(type.ToString(), new CDBNamingArgs(column.Model.ModelInfo.Prefix, column.Table.Type, column.Table.Name, column.Type, column.Name));
-			if(type == EConstraint.ConDefault && column.Default != null && column.Default != string.Empty)
+			if(type == EConstraint.df_ && column.Default != null && column.Default != string.Empty)
 			{
-				sql+=ConstraintExists(false, MapType(EConstraint.ConDefault), name);
+				sql+=ConstraintExists(false, MapType(EConstraint.df_), name);
 				// If adding the default fails, @@error makes the script print a notice and carry
 				// on instead of stopping.
 				sql+="\r\nbegin\r\n  " + ExecuteScope("alter table [" + column.Table.MakeName() + "] add constraint [" + name + "] default (" + column.Default + ") for [" + column.MakeName() + "] with values") + "\r\n";
@@ -206,30 +206,30 @@ namespace LANNENEX.Code.TSQL
 				}
 				sql+="\r\nend\r\n";
 			}
-			else if(type == EConstraint.ConUnique && column.Unqiue)
+			else if(type == EConstraint.ix_ && column.Unqiue)
 			{
-				sql+=ConstraintExists(false, MapType(EConstraint.ConUnique), name);
+				sql+=ConstraintExists(false, MapType(EConstraint.ix_), name);
 				sql+="\r\n  alter table [" + column.Table.MakeName() + "] add constraint [" + name + "] unique nonclustered ([" + column.MakeName() + "])\r\n";
 			}
-			else if(type == EConstraint.ConFK && column.IsFK && column.TargetName != null && column.TargetName != string.Empty)
+			else if(type == EConstraint.fk_ && column.IsFK && column.TargetName != null && column.TargetName != string.Empty)
 			{
-				sql+=ConstraintExists(false, MapType(EConstraint.ConFK), name);
+				sql+=ConstraintExists(false, MapType(EConstraint.fk_), name);
 				// The referenced table and its key column are named through the model's naming
 				// rules, not taken from the column. The key column is always the one built from
 				// "c" and "id".
 				sql+="\r\n  alter table [" + column.Table.MakeName() + "] add constraint [" + name + "] foreign key ([" + column.MakeName() + "]) references [" + column.Model.Naming.DbNaming.TableName("t", column.Model.ModelInfo.Prefix, "u", column.TargetName) + "]([" + column.Model.Naming.DbNaming.ColumnName("c", "id", "") + "])\r\n";
 			}
-			else if(type == EConstraint.ConCheck && column.Constraint != null && column.Constraint != string.Empty)
+			else if(type == EConstraint.ck_ && column.Constraint != null && column.Constraint != string.Empty)
 			{
-				sql+=ConstraintExists(false, MapType(EConstraint.ConCheck), name);
+				sql+=ConstraintExists(false, MapType(EConstraint.ck_), name);
 				sql+="\r\nbegin\r\n  " + ExecuteScope("alter table [" + column.Table.MakeName() + "] add constraint [" + name + "] check (" + column.Constraint + ")") + "\r\n";
 				sql+="  if(@@error <> 0) print 'constraint ignored!'\r\nend\r\n";
 			}
-			else if(type == EConstraint.ConExternalRef && column.IsExternalRef && column.ExtTable != null && column.ExtTable != string.Empty && column.ExtColumn != null && column.ExtColumn != string.Empty)
+			else if(type == EConstraint.xk_ && column.IsExternalRef && column.ExtTable != null && column.ExtTable != string.Empty && column.ExtColumn != null && column.ExtColumn != string.Empty)
 			{
 				// External references are foreign keys in the database, so their existence is
 				// checked with the foreign-key object type.
-				sql+=ConstraintExists(false, MapType(EConstraint.ConFK), name);
+				sql+=ConstraintExists(false, MapType(EConstraint.fk_), name);
 				sql+="\r\n  alter table [" + column.Table.MakeName() + "] add constraint [" + name + "] foreign key ([" + column.MakeName() + "]) references [" + column.ExtTable + "]([" + column.ExtColumn + "])\r\n";
 			}
 			
@@ -244,29 +244,29 @@ namespace LANNENEX.Code.TSQL
 			// Every constraint type is removed with the same statement; only the existence check
 			// differs.
 			string drop = "\r\n  alter table [" + column.Table.MakeName() + "] drop constraint [" + name + "]\r\n";
-			if(type == EConstraint.ConDefault && column.Default != null && column.Default != string.Empty)
+			if(type == EConstraint.df_ && column.Default != null && column.Default != string.Empty)
 			{
-				sql+=ConstraintExists(true, MapType(EConstraint.ConDefault), name);
+				sql+=ConstraintExists(true, MapType(EConstraint.df_), name);
 				sql+=drop;
 			}
-			else if(type == EConstraint.ConUnique && column.Unqiue)
+			else if(type == EConstraint.ix_ && column.Unqiue)
 			{
-				sql+=ConstraintExists(true, MapType(EConstraint.ConUnique), name);
+				sql+=ConstraintExists(true, MapType(EConstraint.ix_), name);
 				sql+=drop;
 			}
-			else if(type == EConstraint.ConFK && column.IsFK && column.TargetName != null && column.TargetName != string.Empty)
+			else if(type == EConstraint.fk_ && column.IsFK && column.TargetName != null && column.TargetName != string.Empty)
 			{
-				sql+=ConstraintExists(true, MapType(EConstraint.ConFK), name);
+				sql+=ConstraintExists(true, MapType(EConstraint.fk_), name);
 				sql+=drop;
 			}
-			else if(type == EConstraint.ConCheck && column.Constraint != null && column.Constraint != string.Empty)
+			else if(type == EConstraint.ck_ && column.Constraint != null && column.Constraint != string.Empty)
 			{
-				sql+=ConstraintExists(true, MapType(EConstraint.ConCheck), name);
+				sql+=ConstraintExists(true, MapType(EConstraint.ck_), name);
 				sql+=drop;
 			}
-			else if(type == EConstraint.ConExternalRef && column.IsExternalRef && column.ExtTable != null && column.ExtTable != string.Empty && column.ExtColumn != null && column.ExtColumn != string.Empty)
+			else if(type == EConstraint.xk_ && column.IsExternalRef && column.ExtTable != null && column.ExtTable != string.Empty && column.ExtColumn != null && column.ExtColumn != string.Empty)
 			{
-				sql+=ConstraintExists(true, MapType(EConstraint.ConFK), name);
+				sql+=ConstraintExists(true, MapType(EConstraint.fk_), name);
 				sql+=drop;
 			}
 
@@ -316,31 +316,31 @@ namespace LANNENEX.Code.TSQL
 				// unique
 				if(column.Unqiue)
 				{
-					sql+=DropConstraint(EConstraint.ConUnique, column);
+					sql+=DropConstraint(EConstraint.ix_, column);
 				}
 
 				// default
 				if(column.Default != null)
 				{
-					sql+=DropConstraint(EConstraint.ConDefault, column);
+					sql+=DropConstraint(EConstraint.df_, column);
 				}
 
 				// constraint
 				if(column.Constraint != null)
 				{
-					sql+=DropConstraint(EConstraint.ConCheck, column);
+					sql+=DropConstraint(EConstraint.ck_, column);
 				}
 
 				// FK
 				if(column.IsFK)
 				{
-					sql+=DropConstraint(EConstraint.ConFK, column);
+					sql+=DropConstraint(EConstraint.fk_, column);
 				}
 
 				// ExternalRef
 				if(column.IsExternalRef)
 				{
-					sql+=DropConstraint(EConstraint.ConExternalRef, column);
+					sql+=DropConstraint(EConstraint.xk_, column);
 				}
 			}
 
@@ -360,31 +360,31 @@ namespace LANNENEX.Code.TSQL
 			// unique
 			if(column.Unqiue)
 			{
-				sql+=DropConstraint(EConstraint.ConUnique, column);
+				sql+=DropConstraint(EConstraint.ix_, column);
 			}
 
 			// default
 			if(column.Default != null)
 			{
-				sql+=DropConstraint(EConstraint.ConDefault, column);
+				sql+=DropConstraint(EConstraint.df_, column);
 			}
 
 			// constraint
 			if(column.Constraint != null)
 			{
-				sql+=DropConstraint(EConstraint.ConCheck, column);
+				sql+=DropConstraint(EConstraint.ck_, column);
 			}
 
 			// FK
 			if(column.IsFK)
 			{
-				sql+=DropConstraint(EConstraint.ConFK, column);
+				sql+=DropConstraint(EConstraint.fk_, column);
 			}
 
 			// ExternalRef
 			if(column.IsExternalRef)
 			{
-				sql+=DropConstraint(EConstraint.ConExternalRef, column);
+				sql+=DropConstraint(EConstraint.xk_, column);
 			}
 
 			return sql;
@@ -412,31 +412,31 @@ namespace LANNENEX.Code.TSQL
 					// unique
 					if(column.Unqiue)
 					{
-						sql+=RenameConstraint(EConstraint.ConUnique, column, newTableName, column.Name);
+						sql+=RenameConstraint(EConstraint.ix_, column, newTableName, column.Name);
 					}
 
 					// default
 					if(column.Default != null)
 					{
-						sql+=RenameConstraint(EConstraint.ConDefault, column, newTableName, column.Name);
+						sql+=RenameConstraint(EConstraint.df_, column, newTableName, column.Name);
 					}
 
 					// constraint
 					if(column.Constraint != null)
 					{
-						sql+=RenameConstraint(EConstraint.ConCheck, column, newTableName, column.Name);
+						sql+=RenameConstraint(EConstraint.ck_, column, newTableName, column.Name);
 					}
 
 					// FK
 					if(column.IsFK)
 					{
-						sql+=RenameConstraint(EConstraint.ConFK, column, newTableName, column.Name);
+						sql+=RenameConstraint(EConstraint.fk_, column, newTableName, column.Name);
 					}
 							
 					// Ext. Ref.
 					if(column.IsExternalRef)
 					{
-						sql+=RenameConstraint(EConstraint.ConExternalRef, column, newTableName, column.Name);
+						sql+=RenameConstraint(EConstraint.xk_, column, newTableName, column.Name);
 					}
 				}
 			}
@@ -459,12 +459,12 @@ namespace LANNENEX.Code.TSQL
 			string newName = column.Model.Naming.DbNaming.ConstraintName(type.ToString(), new CDBNamingArgs(column.Model.ModelInfo.Prefix, column.Table.Type, newTableName, column.Type, newColumnName));
 			// Check constraints are dropped and added again under the new name rather than
 			// renamed.
-			if(type == EConstraint.ConCheck)
+			if(type == EConstraint.ck_)
 			{
 				return
-					  ConstraintExists(true, MapType(EConstraint.ConCheck), oldName)
+					  ConstraintExists(true, MapType(EConstraint.ck_), oldName)
 					+ "\r\n  alter table [" + column.Table.MakeName() + "] drop constraint [" + oldName + "]\r\n"
-					+ ConstraintExists(false, MapType(EConstraint.ConCheck), newName)
+					+ ConstraintExists(false, MapType(EConstraint.ck_), newName)
 					+ "\r\n  " + ExecuteScope("alter table [" + column.Table.MakeName() + "] add constraint [" + newName + "] check (" + column.Constraint + ")")
 					+ "\r\n"
 					;
@@ -496,13 +496,13 @@ namespace LANNENEX.Code.TSQL
 				// unique
 				if(column.Unqiue)
 				{
-					sql+=RenameConstraint(EConstraint.ConUnique, column, column.Table.Name, newColumnName);
+					sql+=RenameConstraint(EConstraint.ix_, column, column.Table.Name, newColumnName);
 				}
 
 				// default
 				if(column.Default != null)
 				{
-					sql+=RenameConstraint(EConstraint.ConDefault, column, column.Table.Name, newColumnName);
+					sql+=RenameConstraint(EConstraint.df_, column, column.Table.Name, newColumnName);
 				}
 
 				// constraint
@@ -510,19 +510,19 @@ namespace LANNENEX.Code.TSQL
 				{
 					// The check constraint is dropped before the column rename. It is added again
 					// on a copy of the column that carries the new name, once the rename has run.
-					sql+=DropConstraint(EConstraint.ConCheck, column);
+					sql+=DropConstraint(EConstraint.ck_, column);
 				}
 
 				// FK
 				if(column.IsFK)
 				{
-					sql+=RenameConstraint(EConstraint.ConFK, column, column.Table.Name, newColumnName);
+					sql+=RenameConstraint(EConstraint.fk_, column, column.Table.Name, newColumnName);
 				}
 
 				// ExternalRef
 				if(column.IsExternalRef)
 				{
-					sql+=RenameConstraint(EConstraint.ConExternalRef, column, column.Table.Name, newColumnName);
+					sql+=RenameConstraint(EConstraint.xk_, column, column.Table.Name, newColumnName);
 				}
 			}
 
@@ -535,7 +535,7 @@ namespace LANNENEX.Code.TSQL
 
 				if(renameRelated && column.Constraint != null)
 				{
-					sql+=AddConstraint(EConstraint.ConCheck, CSQLDDL.CloneColumn(column, newColumnName));
+					sql+=AddConstraint(EConstraint.ck_, CSQLDDL.CloneColumn(column, newColumnName));
 				}
 			}
 
@@ -859,11 +859,11 @@ namespace LANNENEX.Code.TSQL
 		{
 			switch(type)
 			{
-				case EConstraint.ConCheck: return "C";
-				case EConstraint.ConDefault: return "D";
-				case EConstraint.ConFK: return "F";
-				case EConstraint.ConUnique: return "UQ";
-				case EConstraint.ConExternalRef: return "F";
+				case EConstraint.ck_: return "C";
+				case EConstraint.df_: return "D";
+				case EConstraint.fk_: return "F";
+				case EConstraint.ix_: return "UQ";
+				case EConstraint.xk_: return "F";
 			}
 			return string.Empty;
 		}
