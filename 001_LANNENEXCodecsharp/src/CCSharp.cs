@@ -148,7 +148,7 @@ namespace LANNENEX.Code.csharp
 			// The branches are exclusive, so an operation such as GetMany never also gets the
 			// Action or Function extra arguments. Extra arguments always come before the modelled
 			// in-arguments.
-			if (method.Operation == EOperation.GetMany)
+			if (method.Operation == EOperation.opList)
 			{
 
 				result += (result == string.Empty ? "" : ", ") + "int? maxRowsToReturn";
@@ -159,22 +159,22 @@ namespace LANNENEX.Code.csharp
 					result += (result == string.Empty ? "" : ", ") + "string extendedSortOrder";
 				}
 			}
-			else if (method.Operation == EOperation.Write)
+			else if (method.Operation == EOperation.opUpload)
 			{
 				result += (result == string.Empty ? "" : ", ") + "string transactionId";
 				result += (result == string.Empty ? "" : ", ") + "bool endOfTransaction";
 			}
-			else if (method.Operation == EOperation.Read)
+			else if (method.Operation == EOperation.opDownload)
 			{
 				result += (result == string.Empty ? "" : ", ") + "string transactionId";
 				result += (result == string.Empty ? "" : ", ") + "int startReadingAt";
 				result += (result == string.Empty ? "" : ", ") + "int maxBytesToRead";
 			}
-			else if (method.Type == EIFMethodType.Action && method.ReturnsArray())
+			else if (method.Type == EIFMethodType.Composed && method.ReturnsArray())
 			{
 				result += (result == string.Empty ? "" : ", ") + "int? maxRowsToReturn";
 			}
-			else if (method.Type == EIFMethodType.Function && method.ReturnsArray())
+			else if (method.Type == EIFMethodType.Custom && method.ReturnsArray())
 			{
 				result += (result == string.Empty ? "" : ", ") + "int? maxRowsToReturn";
 			}
@@ -195,7 +195,7 @@ namespace LANNENEX.Code.csharp
 		{
 			string result = string.Empty;
 
-			if (method.Operation == EOperation.GetMany)
+			if (method.Operation == EOperation.opList)
 			{
 				result += (result == string.Empty ? "" : ", ") + "maxRowsToReturn";
 				if (method.ExtendedQuery)
@@ -205,22 +205,22 @@ namespace LANNENEX.Code.csharp
 					result += (result == string.Empty ? "" : ", ") + "extendedSortOrder";
 				}
 			}
-			else if (method.Operation == EOperation.Write)
+			else if (method.Operation == EOperation.opUpload)
 			{
 				result += (result == string.Empty ? "" : ", ") + "transactionId";
 				result += (result == string.Empty ? "" : ", ") + "endOfTransaction";
 			}
-			else if (method.Operation == EOperation.Read)
+			else if (method.Operation == EOperation.opDownload)
 			{
 				result += (result == string.Empty ? "" : ", ") + "transactionId";
 				result += (result == string.Empty ? "" : ", ") + "startReadingAt";
 				result += (result == string.Empty ? "" : ", ") + "maxBytesToRead";
 			}
-			else if (method.Type == EIFMethodType.Action && method.ReturnsArray())
+			else if (method.Type == EIFMethodType.Composed && method.ReturnsArray())
 			{
 				result += (result == string.Empty ? "" : ", ") + "maxRowsToReturn";
 			}
-			else if (method.Type == EIFMethodType.Function && method.ReturnsArray())
+			else if (method.Type == EIFMethodType.Custom && method.ReturnsArray())
 			{
 				result += (result == string.Empty ? "" : ", ") + "maxRowsToReturn";
 			}
@@ -237,30 +237,30 @@ namespace LANNENEX.Code.csharp
 		{
 			string result = string.Empty;
 
-			if (method.Operation == EOperation.ConnectionHandle)
+			if (method.Operation == EOperation.opNew)
 			{
 				// A 64-bit model makes handles long, matching the long Integer mapping in
 				// EDataTypeToCSharp.
 				result += method.Model.ModelInfo.IntegerSize == 64 ? "long" : "int";
 			}
-			else if (method.Operation == EOperation.Connect)
+			else if (method.Operation == EOperation.opSet)
 			{
 				result += "int";
 			}
-			else if (method.Operation == EOperation.Disconnect)
+			else if (method.Operation == EOperation.opDelete)
 			{
 				result += "int";
 			}
-			else if (method.Operation == EOperation.Get || method.Operation == EOperation.Write || method.Operation == EOperation.Read)
+			else if (method.Operation == EOperation.opGet || method.Operation == EOperation.opUpload || method.Operation == EOperation.opDownload)
 			{
 				result += method.ReturnValueTypeName();
 			}
-			else if (method.Operation == EOperation.GetMany)
+			else if (method.Operation == EOperation.opList)
 			{
 				// GetMany returns an array whether or not ReturnsArray is true.
 				result += method.ReturnValueTypeName() + "[]";
 			}
-			else if (method.Type == EIFMethodType.Action || method.Type == EIFMethodType.Function)
+			else if (method.Type == EIFMethodType.Composed || method.Type == EIFMethodType.Custom)
 			{
 				if (method.ReturnsArray())
 					result += method.ReturnValueTypeName() + "[]";
@@ -279,27 +279,27 @@ namespace LANNENEX.Code.csharp
 		{
 			string result = string.Empty;
 
-			if (method.Operation == EOperation.ConnectionHandle)
+			if (method.Operation == EOperation.opNew)
 			{
 				result += "0";
 			}
-			else if (method.Operation == EOperation.Connect)
+			else if (method.Operation == EOperation.opSet)
 			{
 				result += "0";
 			}
-			else if (method.Operation == EOperation.Disconnect)
+			else if (method.Operation == EOperation.opDelete)
 			{
 				result += "0";
 			}
-			else if (method.Operation == EOperation.Get || method.Operation == EOperation.Write || method.Operation == EOperation.Read)
+			else if (method.Operation == EOperation.opGet || method.Operation == EOperation.opUpload || method.Operation == EOperation.opDownload)
 			{
 				result += "new " + method.ReturnValueTypeName() + "()";
 			}
-			else if (method.Operation == EOperation.GetMany)
+			else if (method.Operation == EOperation.opList)
 			{
 				result += "null";
 			}
-			else if (method.Type == EIFMethodType.Action || method.Type == EIFMethodType.Function)
+			else if (method.Type == EIFMethodType.Composed || method.Type == EIFMethodType.Custom)
 			{
 				if (method.ReturnsArray())
 					result += "null";
@@ -333,7 +333,7 @@ namespace LANNENEX.Code.csharp
 				// parameters are ignored.
 				if (!parameter.IsID && parameter.Column != null)
 				{
-					if (parameter.DataType == EDataType.Blob)
+					if (parameter.DataType == EDataType.dtBlob)
 					{
 						return parameter;
 					}
@@ -351,33 +351,33 @@ namespace LANNENEX.Code.csharp
 
 			switch (dt)
 			{
-				case EDataType.Blob:
+				case EDataType.dtBlob:
 					result = "byte[]";
 					break;
-				case EDataType.Bool:
+				case EDataType.dtBool:
 					// Nullable value types get a "?" suffix; byte[] and string are reference types
 					// and never take one.
 					result = "bool" + (isNullable ? "?" : "");
 					break;
-				case EDataType.DateTime:
+				case EDataType.dtDateTime:
 					result = "DateTime" + (isNullable ? "?" : "");
 					break;
-				case EDataType.Decimal:
+				case EDataType.dtDecimal:
 					result = "decimal" + (isNullable ? "?" : "");
 					break;
-				case EDataType.Float:
+				case EDataType.dtFloat:
 					result = "double" + (isNullable ? "?" : "");
 					break;
-				case EDataType.Integer:
-				case EDataType.Long:
+				case EDataType.dtInt:
+				case EDataType.dtID:
 					// Integer and Long map alike, following the model's IntegerSize: 64 gives
 					// "long", any other size gives "int", e.g. nullable at 32 bits gives "int?".
 					result = (_interface.Model.ModelInfo.IntegerSize == 64 ? "long" : "int") + (isNullable ? "?" : "");
 					break;
-				case EDataType.String:
+				case EDataType.dtString:
 					result = "string";
 					break;
-				case EDataType.Time:
+				case EDataType.dtText:
 					result = "string";
 					break;
 				default:

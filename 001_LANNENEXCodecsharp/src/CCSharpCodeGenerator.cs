@@ -22,7 +22,7 @@ namespace LANNENEX.Code.csharp
 
 		public LANNENEX.Engine.ELicenseMode LicenseMode
 		{
-			get { return ELicenseMode.Paid; }
+			get { return ELicenseMode.Required; }
 		}
 
 		public string License
@@ -39,7 +39,7 @@ namespace LANNENEX.Code.csharp
 
 		public LANNENEX.Engine.ETypeOfCodeGenerator Type
 		{
-			get { return ETypeOfCodeGenerator.Data; }
+			get { return ETypeOfCodeGenerator.APPLICATION; }
 		}
 
 		public string Description
@@ -121,7 +121,7 @@ namespace LANNENEX.Code.csharp
 				CCSharpDB db = new CCSharpDB(new CIFInterface(model, publishInterface), this);
 
 				CFileProperties file = new CFileProperties(db.GetFileName());
-				file.Type = ETypeOfCode.Data;
+				file.Type = ETypeOfCode.APPLICATIONSOURCE;
 				// Each file gets its own dictionary, keyed by the kind of content it holds.
 				m_codePages.Add(file, new Dictionary<string, string>());
 				m_codePages[file].Add("cs", db.GenerateCode());
@@ -145,12 +145,12 @@ namespace LANNENEX.Code.csharp
 					ws.SupportJSON = m_properties.supportJSON;
 
 					CFileProperties file = new CFileProperties(ws.GetAsmxFileName());
-					file.Type = ETypeOfCode.Data;
+					file.Type = ETypeOfCode.APPLICATIONSOURCE;
 					m_codePages.Add(file, new Dictionary<string, string>());
 					m_codePages[file].Add("asmx", ws.GenerateAsmxCode());
 
 					CFileProperties file2 = new CFileProperties(ws.GetFileName());
-					file2.Type = ETypeOfCode.Data;
+					file2.Type = ETypeOfCode.APPLICATIONSOURCE;
 					// Parent ties the code-behind file to its asmx page so they are grouped
 					// together.
 					file2.Parent = ws.GetAsmxFileName();
@@ -173,14 +173,14 @@ namespace LANNENEX.Code.csharp
 					CCSharpWCF ws = new CCSharpWCF(new CIFInterface(model, publishInterface), this);
 
 					CFileProperties file = new CFileProperties(ws.GetSvcFileName());
-					file.Type = ETypeOfCode.Data;
+					file.Type = ETypeOfCode.APPLICATIONSOURCE;
 					m_codePages.Add(file, new Dictionary<string, string>());
 					// The svc page is stored under the "asmx" key; CodePageAsString ignores keys,
 					// so the output is not affected.
 					m_codePages[file].Add("asmx", ws.GenerateSvcCode());
 
 					CFileProperties file2 = new CFileProperties(ws.GetFileName());
-					file2.Type = ETypeOfCode.Data;
+					file2.Type = ETypeOfCode.APPLICATIONSOURCE;
 					file2.Parent = ws.GetSvcFileName();
 					m_codePages.Add(file2, new Dictionary<string, string>());
 					m_codePages[file2].Add("cs", ws.GenerateCode());

@@ -161,20 +161,20 @@ namespace LANNENEX.Code.csharp
 			string ret = string.Empty;
 			foreach(CIFMethod method in Interface.Methods)
 			{
-				if(method.Operation!=EOperation.Create &&
-				   method.Operation!=EOperation.Delete &&
-				   method.Operation!=EOperation.Update)
+				if(method.Operation!=EOperation.opNew &&
+				   method.Operation!=EOperation.opDelete &&
+				   method.Operation!=EOperation.opSet)
 				{
 					ret += "\t/// <summary>\r\n";
 					ret += "\t/// Return value from method "+method.SafeName+"\r\n";
 					ret += "\t/// </summary>\r\n";
 					ret += "\tpublic struct "+method.ReturnValueTypeName()+"\r\n\t{\r\n";
-					if(method.Operation==EOperation.Download)
+					if(method.Operation==EOperation.opDownload)
 					{
 						ret += "\t\tpublic string transactionId;\r\n";
 						ret += "\t\tpublic bool endOfTransaction;\r\n";
 					}
-					else if(method.Operation==EOperation.Upload)
+					else if(method.Operation==EOperation.opUpload)
 					{
 						ret += "\t\tpublic string transactionId;\r\n";
 						ret += "\t\tpublic int totalBytesUploaded;\r\n";
@@ -201,25 +201,25 @@ namespace LANNENEX.Code.csharp
 			ret += WriteBeginMethod(method);
 			switch(method.Operation)
 			{
-				case EOperation.Create:
+				case EOperation.opNew:
 					ret += WriteNewMethodCode(method);
 					break;
-				case EOperation.Delete:
+				case EOperation.opDelete:
 					ret += WriteDeleteMethodCode(method);
 					break;
-				case EOperation.Read:
+				case EOperation.opGet:
 					ret += WriteGetMethodCode(method);
 					break;
-				case EOperation.Update:
+				case EOperation.opSet:
 					ret += WriteSetMethodCode(method);
 					break;
-				case EOperation.Download:
+				case EOperation.opDownload:
 					ret += WriteDownloadMethodCode(method);
 					break;
-				case EOperation.Upload:
+				case EOperation.opUpload:
 					ret += WriteUploadMethodCode(method);
 					break;
-				case EOperation.List:
+				case EOperation.opList:
 					ret += WriteListMethodCode(method);
 					break;
 				default:
@@ -267,25 +267,25 @@ namespace LANNENEX.Code.csharp
 			{
 				switch(method.Operation)
 				{
-					case EOperation.Create:
+					case EOperation.opNew:
 						ret += "insert a row in table "+method.Table.MakeName();
 						break;
-					case EOperation.Delete:
+					case EOperation.opDelete:
 						ret += "delete a row from table "+method.Table.MakeName();
 						break;
-					case EOperation.Read:
+					case EOperation.opGet:
 						ret += "select a row from table "+method.Table.MakeName();
 						break;
-					case EOperation.Update:
+					case EOperation.opSet:
 						ret += "update a row in table "+method.Table.MakeName();
 						break;
-					case EOperation.List:
+					case EOperation.opList:
 						ret += "select a set of rows from table "+method.Table.MakeName();
 						break;
-					case EOperation.Upload:
+					case EOperation.opUpload:
 						ret += "update a large column of a row in table "+method.Table.MakeName();
 						break;
-					case EOperation.Download:
+					case EOperation.opDownload:
 						ret += "select a large column of a row in table "+method.Table.MakeName();
 						break;
 				}
@@ -311,7 +311,7 @@ namespace LANNENEX.Code.csharp
 			ret += ".\r\n";
 			
 			ret += "\t\t/// </summary>\r\n";
-			if(method.Operation==EOperation.List)
+			if(method.Operation==EOperation.opList)
 			{
 				ret += "\t\t/// <param name=\"maxRowsToReturn\">Max number of rows to return. If null or 0 all rows are returned.</param>\r\n";
 				if(method.ExtendedQuery)
@@ -321,12 +321,12 @@ namespace LANNENEX.Code.csharp
 					ret += "\t\t/// <param name=\"extendedSortOrder\">Statement appended to the end of the ORDER BY-clause</param>\r\n";
 				}
 			}
-			else if(method.Operation==EOperation.Upload)
+			else if(method.Operation==EOperation.opUpload)
 			{
 				ret += "\t\t/// <param name=\"transactionId\"></param>\r\n";
 				ret += "\t\t/// <param name=\"endOfTransaction\"></param>\r\n";
 			}
-			else if(method.Operation==EOperation.Download)
+			else if(method.Operation==EOperation.opDownload)
 			{
 				ret += "\t\t/// <param name=\"transactionId\"></param>\r\n";
 				ret += "\t\t/// <param name=\"startReadingAt\"></param>\r\n";
@@ -342,11 +342,11 @@ namespace LANNENEX.Code.csharp
 			}
 			
 			ret += "\t\t/// <returns>";
-			if(method.Operation==EOperation.Create)
+			if(method.Operation==EOperation.opNew)
 			{
 				ret += "The integer ID of the new object.";
 			}
-			else if(method.Operation==EOperation.Delete || method.Operation==EOperation.Update)
+			else if(method.Operation==EOperation.opDelete || method.Operation==EOperation.opSet)
 			{
 				ret += "Number of affected rows.";
 			}
@@ -496,7 +496,7 @@ namespace LANNENEX.Code.csharp
 				codeIndent + "		using (OdbcDataReader dri = cmdid.ExecuteReader())\r\n" +
 				codeIndent + "		{\r\n" +
 				codeIndent + "			dri.Read();\r\n" +
-				codeIndent + "			rv = (dri.IsDBNull(0) ? 0 : (typeof(long).Equals(dri.GetFieldType(0)) ? (" + EDataTypeToCSharp(EDataType.BigInt, false) + ")dri.GetInt64(0) : (" + EDataTypeToCSharp(EDataType.BigInt, false) + ")dri.GetInt32(0)));\r\n" +
+				codeIndent + "			rv = (dri.IsDBNull(0) ? 0 : (typeof(long).Equals(dri.GetFieldType(0)) ? (" + EDataTypeToCSharp(EDataType.dtID, false) + ")dri.GetInt64(0) : (" + EDataTypeToCSharp(EDataType.dtID, false) + ")dri.GetInt32(0)));\r\n" +
 				codeIndent + "		}\r\n" +
 				codeIndent + "	}\r\n" +
 				codeIndent + "}\r\n" +
@@ -507,7 +507,7 @@ namespace LANNENEX.Code.csharp
 				codeIndent + "	using (OdbcDataReader dri = cmd.ExecuteReader())\r\n" +
 				codeIndent + "	{\r\n" +
 				codeIndent + "		dri.Read();\r\n" +
-				codeIndent + "		rv = (dri.IsDBNull(0) ? 0 : (typeof(long).Equals(dri.GetFieldType(0)) ? (" + EDataTypeToCSharp(EDataType.BigInt, false) + ")dri.GetInt64(0) : (" + EDataTypeToCSharp(EDataType.BigInt, false) + ")dri.GetInt32(0)));\r\n" +
+				codeIndent + "		rv = (dri.IsDBNull(0) ? 0 : (typeof(long).Equals(dri.GetFieldType(0)) ? (" + EDataTypeToCSharp(EDataType.dtID, false) + ")dri.GetInt64(0) : (" + EDataTypeToCSharp(EDataType.dtID, false) + ")dri.GetInt32(0)));\r\n" +
 				codeIndent + "	}\r\n" +
 				codeIndent + "}\r\n" +
 				
@@ -1047,7 +1047,7 @@ namespace LANNENEX.Code.csharp
 
 				if(method.Parent.Name.CompareTo(call.Method.Parent.Name)!=0)
 				{
-					if(call.Method.Operation==EOperation.Read || call.Method.Operation==EOperation.List || call.Method.Type==EIFMethodType.Composed || call.Method.Type == EIFMethodType.Custom)
+					if(call.Method.Operation==EOperation.opGet || call.Method.Operation==EOperation.opList || call.Method.Type==EIFMethodType.Composed || call.Method.Type == EIFMethodType.Custom)
 					{
 						ret += call.Method.Model.ModelInfo.Prefix + ".DB." + call.Method.Parent.SafeName + ".";
 					}
@@ -1069,7 +1069,7 @@ namespace LANNENEX.Code.csharp
 					}
 					else
 					{
-						if(call.Call.PostProcess == ECallPostProcess.ExtractScalar)
+						if(call.Call.PostProcess == ECallPostProcess.MUST_BE_ONE)
 						{
 							ret +=
 								indent + "if (prv" + call.SafeName + ".Length != 1) throw new Exception(\"Scalar operation did not return one row!\");\r\n";
@@ -1128,22 +1128,22 @@ namespace LANNENEX.Code.csharp
 		protected string ReadRowColumnValue(CIFMethod method, int paramNumber)
 		{
 			string ret = string.Empty;
-			if(method.OutArgs[paramNumber].DataType == EDataType.BigInt || method.OutArgs[paramNumber].DataType == EDataType.Int)
+			if(method.OutArgs[paramNumber].DataType == EDataType.dtID || method.OutArgs[paramNumber].DataType == EDataType.dtInt)
 			{
 				string intType = Interface.Model.ModelInfo.IntegerSize == 64 ? "long" : "int";
 				ret += "typeof(long).Equals(dr.GetFieldType("+paramNumber+"))? ("+intType+")dr.GetInt64("+paramNumber+") : ("+intType+")dr.GetInt32("+paramNumber+")";
 			}
-			else if(method.OutArgs[paramNumber].DataType == EDataType.Float)
+			else if(method.OutArgs[paramNumber].DataType == EDataType.dtFloat)
 			{
 				ret +=
 					"typeof(float).Equals(dr.GetFieldType("+paramNumber+"))? (double)dr.GetFloat("+paramNumber+"): dr.GetDouble("+paramNumber+")";
 			}
-			else if(method.OutArgs[paramNumber].DataType == EDataType.Boolean)
+			else if(method.OutArgs[paramNumber].DataType == EDataType.dtBool)
 			{
 				ret += // MS SQL Server doesn't have a boolean datatype. They use a SmallInt instead, and sometimes text (MS Access) too.
 					"typeof(short).IsAssignableFrom(dr.GetFieldType("+paramNumber+"))? (dr.GetInt16("+paramNumber+") != 0): dr.GetFieldType("+paramNumber+")==typeof(string) ? (dr.GetString("+paramNumber+") == \"1\") : dr.GetBoolean("+paramNumber+")";
 			}
-			else if(method.OutArgs[paramNumber].DataType == EDataType.Blob)
+			else if(method.OutArgs[paramNumber].DataType == EDataType.dtBlob)
 			{
 				ret +=
 					"(byte[])dr."+EDataTypeToODBCGet(method.OutArgs[paramNumber].DataType)+"("+paramNumber+")";
@@ -1172,7 +1172,7 @@ namespace LANNENEX.Code.csharp
 			}
 			if(param.DataType!=null)
 			{
-				if(param.DataType.Value==EDataType.DateTime)
+				if(param.DataType.Value==EDataType.dtDateTime)
 				{
 					ret += indent + "cmd.Parameters[\"" + paramNumber.ToString() + "_" + param.SafeName + "\"].Scale = " + DATETIME_SCALE + ";\r\n";
 				}
@@ -1205,7 +1205,7 @@ namespace LANNENEX.Code.csharp
 				}
 				if(param.DataType!=null)
 				{
-					if(param.DataType.Value==EDataType.DateTime)
+					if(param.DataType.Value==EDataType.dtDateTime)
 					{
 						ret += indent + "cmd.Parameters[\"" + param.Column.MakeName() + "\"].Scale = " + DATETIME_SCALE + ";\r\n";
 					}
@@ -1226,7 +1226,7 @@ namespace LANNENEX.Code.csharp
 			}
 			
 			ret +=
-				indent + "cmd.Parameters.Add(\"c_id\", " + EDataTypeToODBC(EDataType.BigInt) + ");\r\n";
+				indent + "cmd.Parameters.Add(\"c_id\", " + EDataTypeToODBC(EDataType.dtID) + ");\r\n";
 			ret +=
 				indent + "cmd.Parameters[\"c_id\"].Value = (object)" + idParam.SafeName + ";\r\n";
 
@@ -1251,7 +1251,7 @@ namespace LANNENEX.Code.csharp
 			
 			if(uniqueParam.DataType!=null)
 			{
-				if(uniqueParam.DataType.Value==EDataType.DateTime)
+				if(uniqueParam.DataType.Value==EDataType.dtDateTime)
 				{
 					ret += indent + "cmd.Parameters[\"" + uniqueParam.Column.MakeName() + "\"].Scale = " + DATETIME_SCALE + ";\r\n";
 				}
@@ -1280,7 +1280,7 @@ namespace LANNENEX.Code.csharp
 		
 		protected bool ArgumentCanBeNullAtRunTime(CIFParameter param)
 		{
-			return param.IsNullable || param.DataType == EDataType.Blob || param.DataType == EDataType.VarChar;
+			return param.IsNullable || param.DataType == EDataType.dtBlob || param.DataType == EDataType.dtString;
 		}
 		
 		protected string EDataTypeToODBCGet(EDataType? dt) {
@@ -1288,29 +1288,29 @@ namespace LANNENEX.Code.csharp
 			string ret = string.Empty;
 			switch(dt)
 			{
-				case EDataType.Blob:
+				case EDataType.dtBlob:
 					ret = "GetValue";
 					break;
-				case EDataType.Boolean:
+				case EDataType.dtBool:
 					ret = "GetBoolean";
 					break;
-				case EDataType.DateTime:
+				case EDataType.dtDateTime:
 					ret = "GetDateTime";
 					break;
-				case EDataType.Decimal:
+				case EDataType.dtDecimal:
 					ret = "GetDecimal";
 					break;
-				case EDataType.Float:
+				case EDataType.dtFloat:
 					ret = "GetDouble";
 					break;
-				case EDataType.BigInt:
-				case EDataType.Int:
+				case EDataType.dtID:
+				case EDataType.dtInt:
 					ret = Interface.Model.ModelInfo.IntegerSize == 64 ? "GetInt64" : "GetInt32";
 					break;
-				case EDataType.Text:
+				case EDataType.dtText:
 					ret = "GetString";
 					break;
-				case EDataType.VarChar:
+				case EDataType.dtString:
 					ret = "GetString";
 					break;
 				default:
@@ -1325,31 +1325,31 @@ namespace LANNENEX.Code.csharp
 			string ret = string.Empty;
 			switch(dt)
 			{
-				case EDataType.Blob:
+				case EDataType.dtBlob:
 					ret = "OdbcType.Image";
 					break;
-				case EDataType.Boolean:
+				case EDataType.dtBool:
 					ret = "OdbcType.Bit";
 					break;
-				case EDataType.DateTime:
+				case EDataType.dtDateTime:
 					ret = "OdbcType.DateTime";
 					break;
-				case EDataType.Float:
+				case EDataType.dtFloat:
 					ret = "OdbcType.Real";
 					break;
-				case EDataType.Decimal:
+				case EDataType.dtDecimal:
 					ret = "OdbcType.Decimal";
 					break;
-				case EDataType.BigInt:
+				case EDataType.dtID:
 					ret = Interface.Model.ModelInfo.IntegerSize == 64 ? "OdbcType.BigInt" : "OdbcType.Int";
 					break;
-				case EDataType.Int:
+				case EDataType.dtInt:
 					ret = "OdbcType.Int";
 					break;
-				case EDataType.VarChar:
+				case EDataType.dtString:
 					ret = "OdbcType.NVarChar";
 					break;
-				case EDataType.Text:
+				case EDataType.dtText:
 					ret = "OdbcType.NText";
 					break;
 				default:
@@ -1367,7 +1367,7 @@ namespace LANNENEX.Code.csharp
 			string ret = string.Empty;
 			if(call.Method.ReturnsArray())
 			{
-				ret += (ret==string.Empty ? "" : ", ") + (call.ReturnsArray() ? call.Parent.ReturnsArray() ? "maxRowsToReturn" : "null" : call.Call.PostProcess == ECallPostProcess.ExtractScalar ? "2" : "1");
+				ret += (ret==string.Empty ? "" : ", ") + (call.ReturnsArray() ? call.Parent.ReturnsArray() ? "maxRowsToReturn" : "null" : call.Call.PostProcess == ECallPostProcess.MUST_BE_ONE ? "2" : "1");
 				
 				if(call.Method.ExtendedQuery)
 				{
@@ -1375,11 +1375,11 @@ namespace LANNENEX.Code.csharp
 				}
 			}
 			else {
-				if(call.Method.Operation==EOperation.Upload)
+				if(call.Method.Operation==EOperation.opUpload)
 				{
 					throw new CIFException("Composed method invokes an upload method.");
 				}
-				if(call.Method.Operation==EOperation.Download)
+				if(call.Method.Operation==EOperation.opDownload)
 				{
 					throw new CIFException("Composed method invokes a download method.");
 				}
@@ -1393,7 +1393,7 @@ namespace LANNENEX.Code.csharp
 				}
 				else if(source.Call.Method.ReturnsArray())
 				{
-					if(source.Call.Call.PostProcess == ECallPostProcess.Exists)
+					if(source.Call.Call.PostProcess == ECallPostProcess.HAS_RESULTS)
 					{
 						ret += (ret==string.Empty ? "prv" : ", prv") + source.Call.SafeName + source.Parameter.SafeName;
 					}
@@ -1402,7 +1402,7 @@ namespace LANNENEX.Code.csharp
 						ret += (ret==string.Empty ? "prv" : ", prv") + source.Call.SafeName + "[idx" + source.Call.SafeName + "]." + source.Parameter.SafeName;
 					}
 				}
-				else if(source.Call.Method.Operation==EOperation.Read || source.Call.Method.Type == EIFMethodType.Composed || source.Call.Method.Type == EIFMethodType.Custom)
+				else if(source.Call.Method.Operation==EOperation.opGet || source.Call.Method.Type == EIFMethodType.Composed || source.Call.Method.Type == EIFMethodType.Custom)
 				{
 					ret += (ret==string.Empty ? "prv" : ", prv") + source.Call.SafeName + "." + source.Parameter.SafeName;
 				}
@@ -1477,7 +1477,7 @@ namespace LANNENEX.Code.csharp
 						if(call.Method.ReturnsArray())
 						{
 							found_p = true;
-							if(call.Call.PostProcess == ECallPostProcess.Exists)
+							if(call.Call.PostProcess == ECallPostProcess.HAS_RESULTS)
 							{
 								ret +=
 									indent + "crv." + arg.SafeName + " = prv" + call.SafeName + call.OutArgs[0].SafeName + ";\r\n";
@@ -1490,7 +1490,7 @@ namespace LANNENEX.Code.csharp
 								break;
 							}
 						}
-						else if(call.Method.Operation==EOperation.Read || call.Method.Type == EIFMethodType.Composed || call.Method.Type == EIFMethodType.Custom)
+						else if(call.Method.Operation==EOperation.opGet || call.Method.Type == EIFMethodType.Composed || call.Method.Type == EIFMethodType.Custom)
 						{
 							found_p = true;
 							ret +=
@@ -1549,7 +1549,7 @@ namespace LANNENEX.Code.csharp
 					}
 					else if(source.Call.Method.ReturnsArray())
 					{
-						if(source.Call.Call.PostProcess == ECallPostProcess.Exists)
+						if(source.Call.Call.PostProcess == ECallPostProcess.HAS_RESULTS)
 						{
 							ret += (nullMismatch.Count==0 ? "" : " && ") + WriteComposedConditionComparision("prv" + source.Call.SafeName + source.Parameter.SafeName, method.Calls[callIndex].Call.FlowControl.Type == EFlowControl.IfNot, source);
 						}
@@ -1577,7 +1577,7 @@ namespace LANNENEX.Code.csharp
 			{
 				return variableName + (negate ? " == null" : " != null");
 			}
-			else if(source.Parameter.DataType!=null && source.Parameter.DataType.Value==EDataType.Boolean)
+			else if(source.Parameter.DataType!=null && source.Parameter.DataType.Value==EDataType.dtBool)
 			{
 				return variableName + (negate ? " != true" : " == true");
 			}

@@ -180,9 +180,9 @@ using System.IO;
 
 			Interface.Methods.ForEach(method =>
 			                          	{
-			                          		if (method.Operation != EOperation.EInsert &&
-			                          		    method.Operation != EOperation.EDelete &&
-			                          		    method.Operation != EOperation.EUpdate)
+			                          		if (method.Operation != EOperation.opNew &&
+			                          		    method.Operation != EOperation.opDelete &&
+			                          		    method.Operation != EOperation.opSet)
 			                          		{
 			                          			string dataType = WriteReturnValue(method).TrimEnd('[', ']');
 			                          			code += "\t[DataContract]\r\n";
@@ -194,12 +194,12 @@ using System.IO;
 			                          			// fields instead of out args; "methodReturnsNothing"
 			                          			// is used only when there are no out args, likely so
 			                          			// the contract still has a member.
-			                          			if (method.Operation == EOperation.EReadLargeColumn)
+			                          			if (method.Operation == EOperation.opDownload)
 			                          			{
 			                          				code += WriteDataContractMember("\t\t", "string", "transactionId");
 			                          				code += WriteDataContractMember("\t\t", "bool", "endOfTransaction");
 			                          			}
-			                          			else if (method.Operation == EOperation.EWriteLargeColumn)
+			                          			else if (method.Operation == EOperation.opUpload)
 			                          			{
 			                          				code += WriteDataContractMember("\t\t", "string", "transactionId");
 			                          				code += WriteDataContractMember("\t\t", "int", "totalBytesUploaded");
@@ -301,15 +301,15 @@ using System.IO;
 				}
 				code += "\t\t\t" + _csharpDB.GetClassPath() + " obj = new " + _csharpDB.GetClassPath() +
 						"(dbconn, GetQueryTimeout(\"" + Interface.Model.ModelInfo.Prefix + "\"));\r\n";
-				if(method.Operation == EOperation.EReadLargeColumn || method.Operation == EOperation.EWriteLargeColumn)
+				if(method.Operation == EOperation.opDownload || method.Operation == EOperation.opUpload)
 				{
 					code += "\t\t\tAssignTemporaryDirectory(obj);\r\n";
 				}
 
 				// Must match WriteDataContracts: only operations with a wrapper class go through
 				// CopyDBReturn.
-				if (method.Operation != EOperation.EInsert && method.Operation != EOperation.EUpdate &&
-					method.Operation != EOperation.EDelete)
+				if (method.Operation != EOperation.opNew && method.Operation != EOperation.opSet &&
+					method.Operation != EOperation.opDelete)
 				{
 					code += "\t\t\treturn " +
 							GetDataContractName(method) + ".CopyDBReturn(obj." + method.SafeName + "(" + WritePassArgumentList(method) + "));\r\n";

@@ -175,7 +175,7 @@ using System.IO;
 				}
 				code += "\t\t\t" + _csharpDB.GetClassPath() + " obj = new " + _csharpDB.GetClassPath() +
 						"(dbconn, GetQueryTimeout(\"" + Interface.Model.ModelInfo.Prefix + "\"));\r\n";
-				if (method.Operation == EOperation.EReadLargeColumn || method.Operation == EOperation.EWriteLargeColumn)
+				if (method.Operation == EOperation.opDownload || method.Operation == EOperation.opUpload)
 				{
 					code += "\t\t\tAssignTemporaryDirectory(obj);\r\n";
 				}
@@ -224,25 +224,25 @@ using System.IO;
 			{
 				switch (method.Operation)
 				{
-					case EOperation.EInsert:
+					case EOperation.opNew:
 						code += "insert a row in table " + method.Table.MakeName();
 						break;
-					case EOperation.EDelete:
+					case EOperation.opDelete:
 						code += "delete a row from table " + method.Table.MakeName();
 						break;
-					case EOperation.ESelect:
+					case EOperation.opGet:
 						code += "select a row from table " + method.Table.MakeName();
 						break;
-					case EOperation.EUpdate:
+					case EOperation.opSet:
 						code += "update a row in table " + method.Table.MakeName();
 						break;
-					case EOperation.ESelectSet:
+					case EOperation.opList:
 						code += "select a set of rows from table " + method.Table.MakeName();
 						break;
-					case EOperation.EWriteLargeColumn:
+					case EOperation.opUpload:
 						code += "update a large column of a row in table " + method.Table.MakeName();
 						break;
-					case EOperation.EReadLargeColumn:
+					case EOperation.opDownload:
 						code += "select a large column of a row in table " + method.Table.MakeName();
 						break;
 				}
@@ -279,7 +279,7 @@ using System.IO;
 				code += "\t\t/// <param name=\"password\">Password for the specified <code>userid</code>.</param>\r\n";
 			}
 
-			if (method.Operation == EOperation.ESelectSet)
+			if (method.Operation == EOperation.opList)
 			{
 				code +=
 					"\t\t/// <param name=\"maxRowsToReturn\">Max number of rows to return. If null or 0 all rows are returned.</param>\r\n";
@@ -291,18 +291,18 @@ using System.IO;
 					code += "\t\t/// <param name=\"extendedSortOrder\">Statement appended to the end of the ORDER BY-clause</param>\r\n";
 				}
 			}
-			else if (method.Operation == EOperation.EWriteLargeColumn)
+			else if (method.Operation == EOperation.opUpload)
 			{
 				code += "\t\t/// <param name=\"transactionId\"></param>\r\n";
 				code += "\t\t/// <param name=\"endOfTransaction\"></param>\r\n";
 			}
-			else if (method.Operation == EOperation.EReadLargeColumn)
+			else if (method.Operation == EOperation.opDownload)
 			{
 				code += "\t\t/// <param name=\"transactionId\"></param>\r\n";
 				code += "\t\t/// <param name=\"startReadingAt\"></param>\r\n";
 				code += "\t\t/// <param name=\"maxBytesToRead\"></param>\r\n";
 			}
-			else if (method.Type == EIFMethodType.EReportCount || method.Type == EIFMethodType.EReportTable)
+			else if (method.Type == EIFMethodType.Custom || method.Type == EIFMethodType.Composed)
 			{
 				if (method.ReturnsArray())
 				{
@@ -318,11 +318,11 @@ using System.IO;
 			code += "\t\t/// <returns>";
 			// Insert documents an integer ID and delete/update a row count; anything else prints
 			// the return type name as the text.
-			if (method.Operation == EOperation.EInsert)
+			if (method.Operation == EOperation.opNew)
 			{
 				code += "The integer ID of the new object.";
 			}
-			else if (method.Operation == EOperation.EDelete || method.Operation == EOperation.EUpdate)
+			else if (method.Operation == EOperation.opDelete || method.Operation == EOperation.opSet)
 			{
 				code += "Number of affected rows.";
 			}
