@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using System.Linq;
+using LANNENEX.Engine;
+using LANNENEX.SQL;
+using Xunit;
+
+namespace LANNENEX.Tests
+{
+    /// <summary>The DDL generators (jobs 10, 13, 14) and the SQL library's rules they rest on.</summary>
+    public class SqlGeneratorTests
+    {
+        static string Script(string typeName, CModel model)
+        {
+            return GeneratorTests.Generate(GeneratorTests.Load(typeName), model).Values.Single();
+        }
+
+        [Fact]
+        public void MySqlInstallerCreatesTablesKeysIndexesAndViews()
+        {
+            Dictionary<string, string> files = GeneratorTests.Generate(GeneratorTests.Load("LANNENEX.Code.MySQL.CMySQLCodeGenerator"), GeneratorTests.Example());
+            Assert.Equal("Shop-shp-mysql.sql", files.Keys.Single());
+            string sql = files.Values.Single();
+            foreach (string table in new[] { "t_shp_u_Customer", "t_shp_u_VipCustomer", "t_shp_u_Order", "t_shp_u_Product", "t_shp_r_OrderProduct" })
+                Assert.Contains("CREATE TABLE \"" + table + "\"(", sql);
+            Assert.Contains("\"c_u_Name\" VARCHAR(50) NOT NULL", sql);
+            Assert.Contains("ADD CONSTRAINT \"fk_shp_u_Order_r_Customer\" FOREIGN KEY (\"c_r_Customer\") REFERENCES \"t_shp_u_Customer\" (\"c_id\")", sql);
+            Assert.Contains("CREATE INDEX \"idx_shp_u_Customer_CustomerName\" ON \"t_shp_u_Customer\" (\"c_u_Name\")", sql);
+            Assert.Contains("VIEW \"v_shp_CustomerOrders\" (\"ID\", \"Placed\", \"Total\", \"CustomerName\")", sql);
+            Assert.Contains("AND c_u_sequenceNumber = 8;", sql);
+            Assert.EndsWith("CALL sp_install_lannenex_model;\r\nGO -- 'end-of-command\r\nDELIMITER ;\r\n-- End\r\n", sql);
+        }
+
+        [Fact]
+        public void MySqlInstallerFollowsRenameDeleteAndNewAttributeSteps()
+        {
+            string sql = Script("LANNENEX.Code.MySQL.CMySQLCodeGenerator", GeneratorTests.ExampleWithHistory());
+            Assert.Contains("ALTER TABLE \"t_shp_u_Customer\" CHANGE COLUMN \"c_u_Age\" \"c_u_Years\" BIGINT NULL;", sql);
+            Assert.Contains("ALTER TABLE \"t_shp_u_Customer\" DROP COLUMN \"c_u_Notes\";", sql);
+            Assert.Contains("ALTER TABLE \"t_shp_u_Order\" ADD COLUMN \"c_u_Note\" VARCHAR(80) NULL;", sql);
+            Assert.Contains("ALTER TABLE \"t_shp_u_Product\" RENAME TO \"t_shp_u_Article\";", sql);
+            // each change is its own logged step, run once
+            Assert.True(sql.IndexOf("c_u_sequenceNumber = 9;") < sql.IndexOf("CHANGE COLUMN \"c_u_Age\""));
+            Assert.True(sql.IndexOf("c_u_sequenceNumber = 10;") < sql.IndexOf("DROP COLUMN \"c_u_Notes\""));
+        }
+
+        [Fact]
+        public void PostgresScriptCreatesTheModelAndFollowsItsHistory()
+        {
+            string sql = Script("LANNENEX.Code.Postgres.CPostgreSQLCodeGenerator", GeneratorTests.Example());
+            Assert.Contains("create table  \"public\".\"t_shp_u_Customer\"", sql);
+            Assert.Contains("add constraint \"fk_shp_u_Order_r_Customer\" foreign key (\"c_r_Customer\") references \"public\".\"t_shp_u_Customer\" (\"c_id\")", sql);
+            Assert.Contains("create index \"idx_shp_u_Customer_CustomerName\" on \"public\".\"t_shp_u_Customer\" (\"c_u_Name\")", sql);
+            Assert.Contains("create view \"public\".\"v_shp_CustomerOrders\"", sql);
+
+            string later = Script("LANNENEX.Code.Postgres.CPostgreSQLCodeGenerator", GeneratorTests.ExampleWithHistory());
+            Assert.Contains("rename column \"c_u_Age\" to \"c_u_Years\"", later);
+            Assert.Contains("rename column \"c_u_Notes\" to \"d_u_Notes\"", later);
+            Assert.Contains("add column \"c_u_Note\" varchar(80) null", later);
+        }
+
+        [Fact]
+        public void SqlServerScriptCreatesTheModelAndFollowsItsHistory()
+        {
+            string sql = Script("LANNENEX.Code.TSQL.CSqlServerCodeGenerator", GeneratorTests.Example());
+            Assert.Contains("create table [t_shp_r_OrderProduct]", sql);
+            Assert.Contains("add constraint [fk_shp_u_Order_r_Customer] foreign key ([c_r_Customer]) references [t_shp_u_Customer]([c_id])", sql);
+            Assert.Contains("create index [idx_shp_u_Customer_CustomerName] on [t_shp_u_Customer] ([c_u_Name] ASC)", sql);
+            Assert.Contains("create view [v_shp_CustomerOrders]", sql);
+
+            string later = Script("LANNENEX.Code.TSQL.CSqlServerCodeGenerator", GeneratorTests.ExampleWithHistory());
+            Assert.Contains("exec sp_rename N'[t_shp_u_Customer].[c_u_Age]',N'c_u_Years','COLUMN'", later);
+            Assert.Contains("exec sp_rename N'[t_shp_u_Customer].[c_u_Notes]',N'd_u_Notes','COLUMN'", later);
+            Assert.Contains("alter table [t_shp_u_Order] add [c_u_Note] nvarchar(80) null", later);
+        }
+
+        static CRelation Relation(ECardinality one, ECardinality other)
+        {
+            return new CRelation("R", new CNode { Name = "A", EntityName = "A", Cardinality = one }, new CNode { Name = "B", EntityName = "B", Cardinality = other });
+        }
+
+        [Fact]
+        public void CardinalitiesDecideForeignKeySideNullabilityOrRelationTable()
+        {
+            // one customer, many orders: the order holds a mandatory key
+            CRelation r = Relation(ECardinality.one, ECardinality.zeroToMany);
+            Assert.False(CSQLForeignKey.RelationImplementsFK(r));
+            Assert.False(r.IsAnEntity());
+            Assert.True(CSQLForeignKey.NodeImplementsFK(r.Node2, r.Node1));
+            Assert.False(CSQLForeignKey.NodeImplementsFK(r.Node1, r.Node2));
+            Assert.Equal("B", r.FkEntityName());
+            Assert.False(CSQLForeignKey.FKIsNullable(r.Node2, r.Node1));
+            Assert.False(CSQLForeignKey.FKIsUnqiue(r.Node2, r.Node1));
+            // an optional owner makes the key nullable
+            CRelation optional = Relation(ECardinality.zeroOrOne, ECardinality.oneToMany);
+            Assert.True(CSQLForeignKey.FKIsNullable(optional.Node2, optional.Node1));
+            // one to one: a unique key on the optional side
+            CRelation single = Relation(ECardinality.one, ECardinality.zeroOrOne);
+            Assert.Equal("B", single.FkEntityName());
+            Assert.True(CSQLForeignKey.NodeImplementsFK(single.Node2, single.Node1));
+            Assert.True(CSQLForeignKey.FKIsUnqiue(single.Node2, single.Node1));
+            // many to many: a relation table, as the engine sees it
+            CRelation many = Relation(ECardinality.zeroToMany, ECardinality.oneToMany);
+            Assert.True(CSQLForeignKey.RelationImplementsFK(many));
+            Assert.True(many.IsAnEntity());
+        }
+    }
+}
