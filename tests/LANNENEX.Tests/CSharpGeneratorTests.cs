@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using LANNENEX.Code.csharp;
+using LANNENEX.Engine;
+using Xunit;
+
+namespace LANNENEX.Tests
+{
+    /// <summary>Job 9: the C# data layer, web services and WCF services.</summary>
+    public class CSharpGeneratorTests
+    {
+        [Fact]
+        public void DataLayerHasEveryInterfaceMethodWithItsArguments()
+        {
+            ICodeGenerator generator = GeneratorTests.Load("LANNENEX.Code.csharp.CCSharpCodeGenerator");
+            Dictionary<string, string> files = GeneratorTests.Generate(generator, GeneratorTests.Example());
+            Assert.Equal(new[] { "shp.DB.ShopService.cs", "shp.WS.ShopService.asmx", "shp.WS.ShopService.asmx.cs" }, new List<string>(files.Keys).ToArray());
+            string db = files["shp.DB.ShopService.cs"];
+            foreach (string signature in new[] {
+                "public long NewCustomer(string Name)",
+                "public returnGetCustomer GetCustomer(long ID)",
+                "public int SetCustomer(long ID, string Name, long? Age, decimal? Balance, double? Rating, DateTime? Born, bool? Active, string Notes)",
+                "public int DeleteCustomer(long ID)",
+                "public returnListCustomer[] ListCustomer(int? maxRowsToReturn)",
+                "public returnUploadCustomerPhoto UploadCustomerPhoto(string transactionId, bool endOfTransaction, long ID, byte[] Photo)",
+                "public returnDownloadCustomerPhoto DownloadCustomerPhoto(string transactionId, int startReadingAt, int maxBytesToRead, long ID)",
+                "public returnCustomerOrders[] CustomerOrders(int? maxRowsToReturn)",
+                "public long NewOrderProduct(long OrderID, long ProductID)",
+                "public returnListOrderProduct[] ListOrderProduct(int? maxRowsToReturn)",
+                "public returnRenameCustomer RenameCustomer(long ID, string NewName)" })
+                Assert.Contains(signature, db);
+            Assert.Contains("runs a sequence of connected methods in a transaction: GetCustomer, SetCustomer", db);
+        }
+
+        [Fact]
+        public void PropertiesChooseWebServicesAndWcf()
+        {
+            ICodeGenerator generator = GeneratorTests.Load("LANNENEX.Code.csharp.CCSharpCodeGenerator");
+            CCSharpProperties properties = (CCSharpProperties)generator.GeneratorProperties;
+            properties.generateWS = false;
+            properties.generateWCF = true;
+            Dictionary<string, string> files = GeneratorTests.Generate(generator, GeneratorTests.Example());
+            Assert.DoesNotContain("shp.WS.ShopService.asmx", files.Keys);
+            Assert.Contains("shp.DB.ShopService.cs", files.Keys);
+            Assert.Contains(files.Keys, name => name.EndsWith(".svc"));
+            Assert.Contains(files.Values, text => text.Contains("[OperationContract]") && text.Contains("RenameCustomer("));
+        }
+    }
+}
