@@ -73,7 +73,7 @@ namespace LANNENEX.Code.PHP
 		}
 
 		public virtual string Description { get { return "PHP Code Generator"; } }
-		public ETypeOfCodeGenerator Type { get { return ETypeOfCodeGenerator.PHP; } }
+		public ETypeOfCodeGenerator Type { get { return ETypeOfCodeGenerator.APPLICATION; } }
 
 		#region Generator Settings
 
@@ -107,13 +107,13 @@ namespace LANNENEX.Code.PHP
 					{
 						codeFragements.Add(Guid.NewGuid().ToString(), fileNameCode.Value.ToString());
 					}
-					type = fileNameCode.Key.ToLower().EndsWith(".config.php") ? ETypeOfCode.Configuration :
-						fileNameCode.Key.ToLower().EndsWith(".php") ? ETypeOfCode.Code :
-						fileNameCode.Key.ToLower().EndsWith(".xml") ? ETypeOfCode.Configuration :
-						ETypeOfCode.Generic;
+					type = fileNameCode.Key.ToLower().EndsWith(".config.php") ? ETypeOfCode.CONFIGURATION :
+						fileNameCode.Key.ToLower().EndsWith(".php") ? ETypeOfCode.APPLICATIONSOURCE :
+						fileNameCode.Key.ToLower().EndsWith(".xml") ? ETypeOfCode.CONFIGURATION :
+						ETypeOfCode.CUSTOM;
 					overwriteBehavior = fileNameCode.Key.ToLower().EndsWith(".config.php") ?
-						EOverwriteBehavior.IgnoreOldFile :
-						EOverwriteBehavior.Default;
+						EOverwriteBehavior.LEAVE :
+						EOverwriteBehavior.OVERWRITE;
 					generatedCode.Add(
 						new CFileProperties(fileNameCode.Key) { BOM = !fileNameCode.Key.EndsWith(FileExtension), Type = type, OverwriteBehavior = overwriteBehavior },
 						codeFragements
@@ -293,30 +293,30 @@ namespace LANNENEX.Code.PHP
 
 					switch (method.Operation)
 					{
-						case EOperation.New:
+						case EOperation.opNew:
 							WriteNewMethodReturnInt(methodInfo, func, ReturnVar);
 							break;
-						case EOperation.Delete:
+						case EOperation.opDelete:
 							WriteDeleteMethodReturnInt(methodInfo, func, ReturnVar);
 							func.CodeBlock.Add(If(BinOp(ReturnVar, "!==", _(1)), ThrowException(Concat(_("Operation resulted in "), ReturnVar, _(" row(s) being deleted")))));
 							break;
-						case EOperation.Get:
+						case EOperation.opGet:
 							func.CodeBlock.Add(Stmt(Assign(ReturnVar, Null)));
 							WriteGetMethodReturnObject(methodInfo, func, ReturnVar);
 							func.CodeBlock.Add(If(is_null(ReturnVar), ThrowException("Operation selected no rows")));
 							break;
-						case EOperation.Set:
+						case EOperation.opSet:
 							WriteSetMethodReturnInt(methodInfo, func, ReturnVar);
 							func.CodeBlock.Add(If(BinOp(ReturnVar, "!==", _(1)), ThrowException(Concat(_("Operation resulted in "), ReturnVar, _(" row(s) being updated")))));
 							break;
-						case EOperation.List:
+						case EOperation.opList:
 							func.CodeBlock.Add(Stmt(Assign(ReturnVar, array())));
 							WriteListMethodReturnArray(methodInfo, func, ReturnVar);
 							break;
-						case EOperation.Upload:
+						case EOperation.opUpload:
 							WriteUploadMethodCode(methodInfo, func, ReturnVar);
 							break;
-						case EOperation.Download:
+						case EOperation.opDownload:
 							WriteDownloadMethodCode(methodInfo, func, ReturnVar, new List<Statement>());
 							break;
 						default:
@@ -469,16 +469,16 @@ namespace LANNENEX.Code.PHP
 
 						switch (method.Operation)
 						{
-							case EOperation.List:
+							case EOperation.opList:
 								wsfunc.CodeBlock.AddStatement(If(Call("property_exists", ReturnVar, _(method.Model.Naming.MethodNaming.MethodReturnValue(method.SafeName))), Stmt(Assign(ReturnVar, ReturnVar.InstAttr(method.Model.Naming.MethodNaming.MethodReturnValue(method.SafeName))))));
 								wsfunc.CodeBlock.AddStatement(If(Not(Call("is_array", ReturnVar)), Stmt(Assign(ReturnVar, IfElse(Call("property_exists", ReturnVar, _("ID")), array(ReturnVar), array())))));
 								break;
-							case EOperation.New:
-							case EOperation.Delete:
-							case EOperation.Get:
-							case EOperation.Set:
-							case EOperation.Upload:
-							case EOperation.Download:
+							case EOperation.opNew:
+							case EOperation.opDelete:
+							case EOperation.opGet:
+							case EOperation.opSet:
+							case EOperation.opUpload:
+							case EOperation.opDownload:
 								break;
 							default:
 								if (method.Type == EIFMethodType.Composed || method.Type == EIFMethodType.Custom)
@@ -633,8 +633,8 @@ namespace LANNENEX.Code.PHP
 				if (method.Parent.Name.CompareTo(call.Method.Parent.Name) != 0)
 				{
 					if (
-						call.Method.Operation == EOperation.Get ||
-						call.Method.Operation == EOperation.List ||
+						call.Method.Operation == EOperation.opGet ||
+						call.Method.Operation == EOperation.opList ||
 						call.Method.Type == EIFMethodType.Composed ||
 						call.Method.Type == EIFMethodType.Custom
 						)
@@ -667,7 +667,7 @@ namespace LANNENEX.Code.PHP
 					}
 					else // call returns array image boolean
 					{
-						if (call.Call.PostProcess == ECallPostProcess.ShrinkResultValue)
+						if (call.Call.PostProcess == ECallPostProcess.MUST_BE_ONE)
 						{
 							statements.Add(If(BinOp(count(Var("prv" + call.SafeName)), "!=", _(1)),
 								Throw("Exception", "Scalar operation did not return one row!")));
@@ -750,7 +750,7 @@ namespace LANNENEX.Code.PHP
 					{
 						if (call.Method.ReturnsArray())
 						{
-							if (call.Call.PostProcess == ECallPostProcess.UnwrapImpliedValue)
+							if (call.Call.PostProcess == ECallPostProcess.HAS_RESULTS)
 							{
 								statements.Add(
 									Stmt(
@@ -775,7 +775,7 @@ namespace LANNENEX.Code.PHP
 						}
 						else
 						{
-							if (call.Method.Operation == EOperation.Get ||
+							if (call.Method.Operation == EOperation.opGet ||
 								call.Method.Type == EIFMethodType.Composed ||
 								call.Method.Type == EIFMethodType.Custom)
 							{
@@ -822,7 +822,7 @@ namespace LANNENEX.Code.PHP
 			{
 				passArguments.Add(
 					!call.ReturnsArray() ?
-					(call.Call.PostProcess != ECallPostProcess.ShrinkResultValue ? _(1) : _(2)) :
+					(call.Call.PostProcess != ECallPostProcess.MUST_BE_ONE ? _(1) : _(2)) :
 						!call.Parent.ReturnsArray() ?
 						Null :
 						Var("maxRowsToReturn")
@@ -834,11 +834,11 @@ namespace LANNENEX.Code.PHP
 			}
 			else
 			{
-				if (call.Method.Operation == EOperation.Upload)
+				if (call.Method.Operation == EOperation.opUpload)
 				{
 					throw new CIFException("Composed method invokes an upload method.");
 				}
-				if (call.Method.Operation == EOperation.Download)
+				if (call.Method.Operation == EOperation.opDownload)
 				{
 					throw new CIFException("Composed method invokes a download method.");
 				}
@@ -854,7 +854,7 @@ namespace LANNENEX.Code.PHP
 				}
 				else if (source.Call.Method.ReturnsArray())
 				{
-					if (source.Call.Call.PostProcess == ECallPostProcess.UnwrapImpliedValue)
+					if (source.Call.Call.PostProcess == ECallPostProcess.HAS_RESULTS)
 					{
 						passArguments.Add(
 							Var("prv" + source.Call.SafeName + source.Parameter.SafeName)
@@ -870,7 +870,7 @@ namespace LANNENEX.Code.PHP
 				}
 				else
 				{
-					if (source.Call.Method.Operation == EOperation.Get ||
+					if (source.Call.Method.Operation == EOperation.opGet ||
 					source.Call.Method.Type == EIFMethodType.Composed ||
 					source.Call.Method.Type == EIFMethodType.Custom)
 					{
@@ -934,7 +934,7 @@ namespace LANNENEX.Code.PHP
 					}
 					else if (source.Call.Method.ReturnsArray())
 					{
-						if (source.Call.Call.PostProcess == ECallPostProcess.UnwrapImpliedValue)
+						if (source.Call.Call.PostProcess == ECallPostProcess.HAS_RESULTS)
 						{
 							sourceValue = Var("prv" + source.Call.SafeName + source.Parameter.SafeName);
 						}
@@ -948,13 +948,13 @@ namespace LANNENEX.Code.PHP
 					{
 						sourceValue = Var("prv" + source.Call.SafeName).InstAttr(source.Parameter.SafeName);
 					}
-					bool negate = (method.Calls[callIndex].Call.FlowControl.Type == EFlowControl.Break);
+					bool negate = (method.Calls[callIndex].Call.FlowControl.Type == EFlowControl.IfNot);
 					Expression testExpression = null;
 					if (source.Parameter.IsNullable)
 					{
 						testExpression = negate ? is_null(sourceValue) : Not(is_null(sourceValue));
 					}
-					else if (source.Parameter.DataType != null && source.Parameter.DataType == EDataType.Boolean)
+					else if (source.Parameter.DataType != null && source.Parameter.DataType == EDataType.dtBool)
 					{
 						testExpression = negate? Not(sourceValue) : sourceValue;
 					}
@@ -1175,7 +1175,7 @@ namespace LANNENEX.Code.PHP
 		{
 			foreach (CIFParameter check in paramList)
 			{
-				if (!check.IsID && check.Column != null && check.DataType == EDataType.Blob)
+				if (!check.IsID && check.Column != null && check.DataType == EDataType.dtBlob)
 				{
 					return check;
 				}
@@ -1198,21 +1198,21 @@ namespace LANNENEX.Code.PHP
 					{
 						switch (parameter.DataType.Value)
 						{
-							case EDataType.Boolean:
+							case EDataType.dtBool:
 								pairs.Add(Pair(parameter.SafeName, _(false)));
 								break;
-							case EDataType.DateTime:
+							case EDataType.dtDateTime:
 								pairs.Add(Pair(parameter.SafeName, Call("date_format", New(Id("DateTime"), _("@0"), New(Id("DateTimeZone"), _("UTC"))), _("Y-m-d\\TH:i:s"))));
 								break;
-							case EDataType.Number:
-							case EDataType.Decimal:
-							case EDataType.Double:
-							case EDataType.String:
+							case EDataType.dtInt:
+							case EDataType.dtDecimal:
+							case EDataType.dtFloat:
+							case EDataType.dtString:
 								pairs.Add(Pair(parameter.SafeName, _(0)));
 								break;
-							case EDataType.Blob:
-							case EDataType.GUID:
-							case EDataType.Binary:
+							case EDataType.dtBlob:
+							case EDataType.dtID:
+							case EDataType.dtUnknown:
 							default:
 								// unsupported type value is null
 								pairs.Add(Pair(parameter.SafeName, Null));

@@ -1,7 +1,5 @@
 using LANNENEX.Interface;
-using LANNENEX.Interface.CIFMethod2;
-using LANNENEX.Interface.Metadata;
-using LANNENEX.Interface.PostProcessor;
+using static LANNENEX.Interface.CIFMethod2;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -4,7 +4,6 @@ using System.Linq;
 
 
 using LANNENEX.Code.PHP.lang;
-using LANNENEX.Code.PHP.lang.components.type_strings;
 using LANNENEX.Code.PHP.lang.expressions;
 using LANNENEX.Code.PHP.lang.statements.control;
 using LANNENEX.Code.PHP.lang.statements;
@@ -20,6 +19,10 @@ using LANNENEX.SQL;
 using LANNENEX.Engine;
 
 using CParameter = LANNENEX.Interface.CIFParameter;
+using Statement = LANNENEX.Code.PHP.lang.Statement;
+using Expression = LANNENEX.Code.PHP.lang.Expression;
+using IdentifierExpression = LANNENEX.Code.PHP.lang.expressions.IdentifierExpression;
+using FunctionCallExpression = LANNENEX.Code.PHP.lang.expressions.FunctionCallExpression;
 
 using LANNENEX.Code.PHP.Generators;
 
@@ -46,7 +49,7 @@ namespace LANNENEX.Code.PHP.Generators
     #endregion
     #region CGCommunicator members
 
-    public ELicenseMode LicenseMode { get { return ELicenseMode.Open; } }
+    public ELicenseMode LicenseMode { get { return ELicenseMode.NotApplicable; } }
 
     public string License { get { return string.Empty; } set { } }
 
@@ -362,7 +365,7 @@ namespace LANNENEX.Code.PHP.Generators
     {
       CIFMethod m = meth.Method;
 
-      InsertStatement InsertSql = new InsertStatement(MySQL, new IdentifierExpression(MySQL, m.Table.MakeName()));
+      InsertStatement InsertSql = new InsertStatement(MySQL, new LANNENEX.MySQL.Expressions.IdentifierExpression(MySQL, m.Table.MakeName()));
 
       List<CSQLColumn> WritableColumns = new List<CSQLColumn>(m.Table.Columns);
       List<object> BindableValues = new System.Collections.Generic.List<object>();
@@ -436,7 +439,7 @@ namespace LANNENEX.Code.PHP.Generators
       TryStatement tryStmt = this.Try();
 
       // The id is always bound as an integer, whatever its declared column type.
-      statements.AddRange(this.ToolboxPrepareBindExec(this.sql_stmt, tryStmt, ToolboxTypeToBindChar(m.Model, EDataType.Integer), this.Var(ToolboxGetIDParameter(m).SafeName)));
+      statements.AddRange(this.ToolboxPrepareBindExec(this.sql_stmt, tryStmt, ToolboxTypeToBindChar(m.Model, EDataType.dtID), this.Var(ToolboxGetIDParameter(m).SafeName)));
 
       tryStmt.CodeBlock.Add(this.Stmt(this.Assign(ReturnVar, this.CastInt(this.mysqli_stmt.InstAttr("affected_rows")))));
       tryStmt.CodeBlock.Add(this.Stmt(this.mysqli_stmt_close));
@@ -454,10 +457,10 @@ namespace LANNENEX.Code.PHP.Generators
 
       CParameter param = ToolboxGetUniqueParameter(method);
 
-      SelectStatement sqlSelect = new SelectStatement(MySQL, new SelectExpression(MySQL, null, method.Table.MakeName(), new BinaryExpression(MySQL, "=", new IdentifierExpression(MySQL, param.Column.MakeName()), new RawExpression(MySQL, "?"))));
+      SelectStatement sqlSelect = new SelectStatement(MySQL, new SelectExpression(MySQL, null, method.Table.MakeName(), new BinaryExpression(MySQL, "=", new LANNENEX.MySQL.Expressions.IdentifierExpression(MySQL, param.Column.MakeName()), new RawExpression(MySQL, "?"))));
 
       foreach (string col in meth.ResultColumns.Keys)
-        sqlSelect.SelectExpression.SelectionExpressions.Add(new IdentifierExpression(MySQL, col));
+        sqlSelect.SelectExpression.SelectionExpressions.Add(new LANNENEX.MySQL.Expressions.IdentifierExpression(MySQL, col));
 
       // We limit to 2 rows to see, if there are more than one - the input wasn't good
       sqlSelect.SelectExpression.Limit = 2;
@@ -502,7 +505,7 @@ namespace LANNENEX.Code.PHP.Generators
             (
               this.MySQL,
               "=",
-              new IdentifierExpression(this.MySQL, col),
+              new LANNENEX.MySQL.Expressions.IdentifierExpression(this.MySQL, col),
               new RawExpression(this.MySQL, "?")
             )
           );

@@ -9,7 +9,6 @@ using LANNENEX.Code.PHP.lang.expressions;
 using LANNENEX.Code.PHP.lang.statements;
 using LANNENEX.Code.PHP.lang.statements.control;
 using LANNENEX.Code.PHP.lang.statements.Exception;
-using LANNENEX.Code.PHP.lang.statements.terminal;
 using LANNENEX.Engine;
 
 namespace LANNENEX.Code.PHP.Generators
@@ -49,7 +48,7 @@ namespace LANNENEX.Code.PHP.Generators
     {
       get
       {
-        return ELicenseMode.None;
+        return ELicenseMode.NotApplicable;
       }
     }
 
@@ -105,7 +104,7 @@ namespace LANNENEX.Code.PHP.Generators
       cls.Functions.Add(constructor = Func(Mod(Visibility.PUBLIC), "__construct"));
       // The constructor stores a connection that was opened elsewhere. The class never opens the
       // connection itself.
-      constructor.Parameters.Add(Var(ConnectionResourceName));
+      constructor.Parameters.Add(Var(ConnectionResourceName), null);
       constructor.CodeBlock.AddStatement(
         Stmt(Assign(ThisAttr(ConnectionResourceName), Var(ConnectionResourceName))));
 
@@ -151,7 +150,7 @@ namespace LANNENEX.Code.PHP.Generators
       {
         // BLOB columns are unescaped from bytea text form. All other values stay as the strings
         // returned by pg_fetch_result.
-        if (c.EDataType != EDataType.BLOB)
+        if (c.EDataType != EDataType.dtBlob)
           statements.Add(Stmt(Assign(rowArrayVar.InstAttr(c.Name), Call("pg_fetch_result", pg_result, rowIndex, @_(i++)))));
         else
           statements.Add(Stmt(Assign(rowArrayVar.InstAttr(c.Name), (Expression)Call("pg_unescape_bytea", Call("pg_fetch_result", pg_result, rowIndex, @_(i++))))));
@@ -161,7 +160,7 @@ namespace LANNENEX.Code.PHP.Generators
       // string becomes false, and SQL NULL stays null.
       foreach (CIFMethod2.VariableInfo c in method.ResultColumns.Values)
       {
-        if (c.EDataType == EDataType.BOOL)
+        if (c.EDataType == EDataType.dtBool)
         {
           statements.Add(Stmt(Assign(rowArrayVar.InstAttr(c.Name),
                                      IfElse(Not(is_null(rowArrayVar.InstAttr(c.Name))),
@@ -222,7 +221,7 @@ namespace LANNENEX.Code.PHP.Generators
       return parm;
     }
 
-    protected override void WriteNewMethodReturnInt(Generators.MethodInfo meth, FunctionStatement func, VariableExpression ReturnVar)
+    protected override void WriteNewMethodReturnInt(MethodInfo meth, FunctionStatement func, VariableExpression ReturnVar)
     {
       CIFMethod method = meth.Method;
       List<string>
@@ -243,7 +242,7 @@ namespace LANNENEX.Code.PHP.Generators
           // order, so $n lines up with bindParams index n-1.
           positions.Add("$" + (positions.Count + 1));
 
-          if (meth.Parameters[meth.Columns[column.MakeName()]].EDataType != EDataType.BLOB)
+          if (meth.Parameters[meth.Columns[column.MakeName()]].EDataType != EDataType.dtBlob)
             bindParams.Add(Var(meth.Columns[column.MakeName()]));
           else
             bindParams.Add((Expression)Call("str_replace",
@@ -251,7 +250,7 @@ namespace LANNENEX.Code.PHP.Generators
                                             array(@_(@"\"), @_("'")), // replace
                                             Call("pg_escape_bytea", Var(meth.Columns[column.MakeName()])))); // subject
 
-          if (meth.Parameters[meth.Columns[column.MakeName()]].EDataType == EDataType.BOOL)
+          if (meth.Parameters[meth.Columns[column.MakeName()]].EDataType == EDataType.dtBool)
             boolColsToChange.Add(meth.Columns[column.MakeName()]);
         }
 
@@ -300,7 +299,7 @@ namespace LANNENEX.Code.PHP.Generators
       tryStmt.CodeBlock.Add(Stmt(pg_result_close));
     }
 
-    protected override void WriteDeleteMethodReturnInt(Generators.MethodInfo meth, FunctionStatement func, VariableExpression ReturnVar)
+    protected override void WriteDeleteMethodReturnInt(MethodInfo meth, FunctionStatement func, VariableExpression ReturnVar)
     {
       CIFMethod method = meth.Method;      
 
@@ -320,7 +319,7 @@ namespace LANNENEX.Code.PHP.Generators
       tryStmt.CodeBlock.Add(Stmt(pg_result_close));
     }
 
-    protected override void WriteGetMethodReturnObject(Generators.MethodInfo meth, FunctionStatement func, VariableExpression ReturnVar)
+    protected override void WriteGetMethodReturnObject(MethodInfo meth, FunctionStatement func, VariableExpression ReturnVar)
     {
       CIFMethod method = meth.Method;
 
@@ -354,7 +353,7 @@ namespace LANNENEX.Code.PHP.Generators
       ForStatement forStmt;
       tryStmt.CodeBlock.Add(forStmt = For(Assign(Var("i"), @_(0)),
                                           BinOp(Var("i"), "<", Var("rows")),
-                                          BinOp(Var("i"), "++")));
+                                          BinOp(Var("i"), "++", null)));
 
       ToolboxGenerateReadRow(meth, null, ReturnVar, Var("i"), forStmt.CodeBlock.Statements);
 
@@ -362,7 +361,7 @@ namespace LANNENEX.Code.PHP.Generators
       tryStmt.CodeBlock.Add(Stmt(pg_result_close));
     }
 
-    protected override void WriteSetMethodReturnInt(Generators.MethodInfo meth, FunctionStatement func, VariableExpression ReturnVar)
+    protected override void WriteSetMethodReturnInt(MethodInfo meth, FunctionStatement func, VariableExpression ReturnVar)
     {
       CIFMethod method = meth.Method;
 
@@ -386,7 +385,7 @@ namespace LANNENEX.Code.PHP.Generators
         // $4.
         columns.Add("\"" + cp.Key + "\"" + "=$" + (columns.Count + 1));
 
-        if (meth.Parameters[cp.Value].EDataType != EDataType.BLOB)
+        if (meth.Parameters[cp.Value].EDataType != EDataType.dtBlob)
           bindParams.Add(Var(cp.Value));
         else
           bindParams.Add((Expression)Call("str_replace",
@@ -394,7 +393,7 @@ namespace LANNENEX.Code.PHP.Generators
                                          array(@_(@"\"), @_("'")), // replace
                                          Call("pg_escape_bytea", Var(cp.Value)))); // subject
 
-        if (meth.Parameters[cp.Value].EDataType == EDataType.BOOL)
+        if (meth.Parameters[cp.Value].EDataType == EDataType.dtBool)
           boolColsToChange.Add(cp.Value);
       }
       // The ID value is bound last, so the WHERE placeholder number equals bindParams.Count at the
@@ -419,7 +418,7 @@ namespace LANNENEX.Code.PHP.Generators
       tryStmt.CodeBlock.Add(Stmt(pg_result_close));
     }
 
-    protected override void WriteListMethodReturnArray(Generators.MethodInfo meth, FunctionStatement func, VariableExpression ReturnVar)
+    protected override void WriteListMethodReturnArray(MethodInfo meth, FunctionStatement func, VariableExpression ReturnVar)
     {
       CIFMethod method = meth.Method;
 
@@ -463,7 +462,7 @@ namespace LANNENEX.Code.PHP.Generators
         tryStmt.CodeBlock.Add(Stmt(Assign(bindVar, array(parameters.ToArray()))));
         tryStmt.CodeBlock.Add(For(Assign(Var("i"), @_(0)), 
                                   BinOp(Var("i"), "<", count(Var("extendedParameters"))), 
-                                  BinOp(Var("i"), "++"), 
+                                  BinOp(Var("i"), "++", null), 
                           Stmt(bindVar.AddArrayElement(Var("extendedParameters")[Var("i")]))));
                                
         // This repeats the prepare/execute path of ToolboxPrepareBindExec, but executes with the
@@ -489,7 +488,7 @@ namespace LANNENEX.Code.PHP.Generators
       ForStatement forStmt;
       tryStmt.CodeBlock.Add(forStmt = For(Assign(Var("i"), @_(0)),
                                           BinOp(Var("i"), "<", Var("rows")),
-                                          BinOp(Var("i"), "++")));
+                                          BinOp(Var("i"), "++", null)));
 
       ToolboxGenerateReadRow(meth, null, rowVar, Var("i"), forStmt.CodeBlock.Statements);
 
@@ -498,7 +497,7 @@ namespace LANNENEX.Code.PHP.Generators
       tryStmt.CodeBlock.Add(Stmt(pg_result_close));
     }
 
-    protected override void WriteUploadMethodCode(Generators.MethodInfo meth, FunctionStatement func, VariableExpression ReturnVar)
+    protected override void WriteUploadMethodCode(MethodInfo meth, FunctionStatement func, VariableExpression ReturnVar)
     {
       CIFMethod method = meth.Method;
 
@@ -534,7 +533,7 @@ namespace LANNENEX.Code.PHP.Generators
       ifStmt.CodeBlock.Add(Stmt(Call("unlink", Var("fileHandle"))));
     }
 
-    protected override void WriteDownloadMethodCode(Generators.MethodInfo meth, FunctionStatement func, VariableExpression ReturnVar, List<Statement> statements)
+    protected override void WriteDownloadMethodCode(MethodInfo meth, FunctionStatement func, VariableExpression ReturnVar, List<Statement> statements)
     {
       CIFMethod method = meth.Method;
 

@@ -19,7 +19,7 @@ namespace LANNENEX.Code.PHP.lang.expressions
 
                 // Bare values are wrapped in a pair with a null key, which renders as the value
                 // alone, e.g. array(1, 'k' => 2).
-                OrderedMap.Add(typeof(PairExpression).IsAssignableFrom(value.GetType())?(PairExpression)value : Pair(null, value));
+                OrderedMap.Add(typeof(PairExpression).IsAssignableFrom(value.GetType())?(PairExpression)value : Pair((Expression)null, value));
             }
         }
 

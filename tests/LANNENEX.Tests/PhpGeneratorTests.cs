@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using LANNENEX.Code.PHP;
+using Xunit;
+
+namespace LANNENEX.Tests
+{
+    /// <summary>Jobs 11 and 12: PHP classes and WSDL for MySQL and PostgreSQL, and the PHP writer's rules.</summary>
+    public class PhpGeneratorTests
+    {
+        static readonly string[] Functions = {
+            "NewCustomer($Name)", "GetCustomer($ID)", "SetCustomer($ID, $Name, $Age, $Balance, $Rating, $Born, $Active, $Notes)",
+            "DeleteCustomer($ID)", "ListCustomer($maxRowsToReturn)", "UploadCustomerPhoto($transactionId, $endOfTransaction, $ID, $Photo)",
+            "DownloadCustomerPhoto($transactionId, $startReadingAt, $maxBytesToRead, $ID)", "CustomerOrders($maxRowsToReturn)",
+            "NewOrderProduct($OrderID, $ProductID)", "ListOrderProduct($maxRowsToReturn)", "RenameCustomer($ID, $NewName)" };
+
+        static Dictionary<string, string> Generate(string generator)
+        {
+            Dictionary<string, string> files = GeneratorTests.Generate(GeneratorTests.Load("LANNENEX.Code.PHP.Generators." + generator), GeneratorTests.Example());
+            Assert.Equal(new[] { "shp.config.php", "shp.DB.ShopService.php", "shp.Proxy.ShopService.php", "shp.WS.ShopService.php", "shp.WSDL.ShopService.xml" },
+                new List<string>(files.Keys).ToArray());
+            foreach (string function in Functions)
+                Assert.Contains("public function " + function, files["shp.DB.ShopService.php"]);
+            foreach (string function in Functions)
+                Assert.Contains("<wsdl:operation name=\"" + function.Substring(0, function.IndexOf('(')) + "\">", files["shp.WSDL.ShopService.xml"]);
+            return files;
+        }
+
+        [Fact]
+        public void MySqlForPhpWritesMysqliClassesAndWsdl()
+        {
+            Dictionary<string, string> files = Generate("MySQLforPHP");
+            string db = files["shp.DB.ShopService.php"];
+            Assert.Contains("$sql_stmt = 'INSERT INTO \"t_shp_u_Customer\"(\"c_u_Name\") VALUES (?)';", db);
+            Assert.Contains("$mysqli_stmt = $this->ConnectionResource->prepare($sql_stmt);", db);
+            Assert.Contains("$ConnectionResource->options(MYSQLI_INIT_COMMAND, \"SET sql_mode = 'ANSI'\");", files["shp.WS.ShopService.php"]);
+        }
+
+        [Fact]
+        public void PostgresForPhpWritesPgClassesAndWsdl()
+        {
+            Dictionary<string, string> files = Generate("PostgresForPHP");
+            Assert.Contains("pg_prepare($this->ConnectionResource", files["shp.DB.ShopService.php"]);
+            Assert.Contains("$ConnectionResource = pg_connect(shp_ConnectionString);", files["shp.WS.ShopService.php"]);
+        }
+
+        [Fact]
+        public void OperatorsAreWrittenAsPhp()
+        {
+            PHP5 php = new PHP5();
+            Assert.Equal("$a = ($b.$c.'x')", php.Assign(php.Var("a"), php.Concat(php.Var("b"), php.Var("c"), php._("x"))).ToString());
+            Assert.Equal("$this->db", php.ThisAttr("db").ToString(true));
+            Assert.Equal("($i++)", php.BinOp(php.Var("i"), "++", null).ToString(true));
+            Assert.Equal("$i<3", php.BinOp(php.Var("i"), "<", php._(3)).ToString());
+        }
+    }
+}
