@@ -1,4 +1,8 @@
 using LANNENEX.Engine;
+using Xunit;
+
+// The engine keeps its object ID counters in one static table, as a single program does.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace LANNENEX.Tests
 {
