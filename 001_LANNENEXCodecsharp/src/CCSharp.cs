@@ -145,7 +145,7 @@ namespace LANNENEX.Code.csharp
 		{
 			string result = string.Empty;
 
-			// The branches are exclusive, so an operation such as GetMany never also gets the
+			// The branches are exclusive, so an operation such as a list never also gets the
 			// Action or Function extra arguments. Extra arguments always come before the modelled
 			// in-arguments.
 			if (method.Operation == EOperation.opList)
@@ -257,7 +257,7 @@ namespace LANNENEX.Code.csharp
 			}
 			else if (method.Operation == EOperation.opList)
 			{
-				// GetMany returns an array whether or not ReturnsArray is true.
+				// A list returns an array whether or not ReturnsArray is true.
 				result += method.ReturnValueTypeName() + "[]";
 			}
 			else if (method.Type == EIFMethodType.Composed || method.Type == EIFMethodType.Custom)

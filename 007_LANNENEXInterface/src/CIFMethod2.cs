@@ -83,7 +83,7 @@ namespace LANNENEX.Interface
 			Method = method;
 			Name = method.SafeName;
 			Table = method.Table == null ? null : method.Table.MakeName();
-			// GetCount is treated as an array result, as are custom and composed methods whose
+			// A list is treated as an array result, as are custom and composed methods whose
 			// result is an array.
 			ReturnsArray = 
 			    method.Operation == EOperation.opList || 
