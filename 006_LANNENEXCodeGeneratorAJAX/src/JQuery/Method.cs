@@ -35,7 +35,7 @@ namespace LANNENEX.CodeGenerator.AJAX.JQuery
         /// </summary>
         public static Method Instantiate(CModel model, CInterface iface, CMethod method)
         {
-            EOperation operation = EOperation.opUnknown;
+            EOperation operation;
             if (method is CEntityMethod)
                 operation = ((CEntityMethod)method).Operation;
             else if (method is CRelationMethod)
