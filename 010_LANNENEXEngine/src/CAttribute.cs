@@ -657,8 +657,9 @@ namespace LANNENEX.Engine
 
         public string ValueOf(string instanceID)
         {
-            // Throws KeyNotFoundException for an ID that has no stored instance.
-            return Instances[instanceID];
+            // An ID that has no stored value reads as null.
+            string value;
+            return Instances.TryGetValue(instanceID, out value) ? value : null;
         }
 
         public List<string> Filter(List<string> filterSet, bool notOperator, EFilterOperation compareOperator, string filter)

@@ -208,7 +208,7 @@ namespace LANNENEX.Engine
 		public CDBNamingArgs(string modelPrefix, string tableType, string tableName, string columnType, string columnName)
 		{
 			// Type codes: tableType "u" means entity and "r" means relation. columnType "id" means
-			// id, "u" means attribute and "r" means foreign key. Any other code leaves the
+			// id, "u" means attribute and "r" or "p" (a specialization's link) means foreign key. Any other code leaves the
 			// matching field empty.
 			ModelPrefix = modelPrefix;
 			// Each CompareTo call below throws if its string argument is null.
@@ -218,7 +218,7 @@ namespace LANNENEX.Engine
 			// Example: ("p", "u", "Person", "u", "Age") gives Entity "Person", Attribute "Age", Id
 			// false, Relation and PkNode empty.
 			Attribute = Id || columnType.CompareTo("u") == 0 ? columnName : string.Empty;
-			PkNode = columnType.CompareTo("r") == 0 ? columnName : string.Empty;
+			PkNode = columnType.CompareTo("r") == 0 || columnType.CompareTo("p") == 0 ? columnName : string.Empty;
 		}
 	}
 }

@@ -287,7 +287,8 @@ namespace LANNENEX.Engine
 
         /// <summary>
         /// A state of "d" selects the deleted column prefix. A type of "id", "u" or "r" selects the
-        /// kind of column. Any other type gives an empty typed column part.
+        /// kind of column; a specialization's "p" column is a foreign key column as "r" is. Any
+        /// other type gives an empty typed column part.
         /// </summary>
         public string ColumnName(string state, string type, string name)
         {
@@ -295,7 +296,7 @@ namespace LANNENEX.Engine
 
             names.Id = (type.CompareTo("id") == 0);
 
-            names.PkNode = (type.CompareTo("r") == 0) ? name : String.Empty;
+            names.PkNode = (type.CompareTo("r") == 0 || type.CompareTo("p") == 0) ? name : String.Empty;
             // An id column also gets its name as the attribute. IsIdColumn is checked first in
             // Evaluate, so IdColumn is still the one used.
             names.Attribute = (names.Id || type.CompareTo("u") == 0) ? name : String.Empty;

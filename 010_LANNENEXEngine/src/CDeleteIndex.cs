@@ -20,10 +20,7 @@ namespace LANNENEX.Engine
         {   
         }
         
-        /// <summary>
-        /// Does not chain to the base copy constructor, so shared base fields are not copied here.
-        /// </summary>
-        public /*#50. */ CDeleteIndex(CDeleteIndex copyFrom)
+        public /*#50. */ CDeleteIndex(CDeleteIndex copyFrom) : base(copyFrom)
         {
             EntityName = copyFrom.EntityName;
             IndexName = copyFrom.IndexName;

@@ -279,10 +279,11 @@ namespace LANNENEX.Engine
             foreach ( CEvolution e in copyEvolutions )
             {
                 // The base sequence number moves forward with each added change, ending at the
-                // last imported one.
-                intoModel.ModelInfo.Base.SequenceNumber = e.SequenceNumber;
-                intoModel.ModelInfo.Base.TimeStamp = DateTime.Now.ToString();
+                // last imported one; AddChange renumbers the change, so its base number is kept.
+                int baseSequenceNumber = e.SequenceNumber;
                 intoModel.AddChange(e);
+                intoModel.ModelInfo.Base.SequenceNumber = baseSequenceNumber;
+                intoModel.ModelInfo.Base.TimeStamp = DateTime.Now.ToString();
             }
         }
     }

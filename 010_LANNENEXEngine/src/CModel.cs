@@ -465,10 +465,16 @@ namespace LANNENEX.Engine
                 throw new CChangeHasNoEffectException(this.GetType().Name + ": attempt to add evolution item with no effect!");
             }
 
-            // The change is applied before it is appended; if Evolve throws, the history is
-            // unchanged but the snapshot may already be partly altered.
-            change.Evolve(this);
+            // The change is in the history while it is applied, so that its events find their
+            // parent; if Evolve throws, it is taken out again, but the snapshot may already be
+            // partly altered.
             Evolutions.Add(change);
+            try {
+                change.Evolve(this);
+            } catch {
+                Evolutions.Remove(change);
+                throw;
+            }
             this.Dirty = true;
         }
         public void AddChangeFromSnapshot() {

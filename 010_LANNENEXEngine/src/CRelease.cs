@@ -29,10 +29,8 @@ namespace LANNENEX.Engine
 		/// <summary>
 		/// Copy constructor
 		/// </summary>
-		public CRelease(CRelease copyFrom)
+		public CRelease(CRelease copyFrom) : base(copyFrom)
 		{
-			// The copy constructor does not call base(copyFrom), unlike the other evolutions, so
-			// only Comment is copied here.
 			Comment = copyFrom.Comment;
 		}
 

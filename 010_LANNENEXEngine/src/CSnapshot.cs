@@ -58,9 +58,9 @@ namespace LANNENEX.Engine
 		/// </summary>
 		public CSnapshot(CSnapshot copyFrom)
 		{
-			// Releases and ReleaseSequenceNumber are not copied, so a copy starts with zero for
-			// both.
 			this.SequenceNumber = copyFrom.SequenceNumber;
+			m_releases = copyFrom.Releases;
+			m_releaseSequenceNumber = copyFrom.ReleaseSequenceNumber;
 			foreach (CEntity fromEntity in copyFrom.Entities)
 			{
 				// Entities, relations and specializations are copied item by item into new

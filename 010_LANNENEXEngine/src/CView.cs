@@ -867,7 +867,7 @@ namespace LANNENEX.Engine
 
         public EDataType ValueType
         {
-            get { return EDataType.dtString; }
+            get { return EDataType.dtUnknown; }
         }
 
         public String ValueOf(String instanceID)

@@ -41,6 +41,7 @@ namespace LANNENEX.Tests
             data.AddNewInstance(Snap(model, "Customer"), new Dictionary<string, string> { { "Name", "Ann" }, { "Years", "30" } });
             model.AddChange(new CNewInstance { Entity = data });
             model.AddChange(new CRelease { Comment = "first" });
+            Assert.Equal(1, model.Version);
             model.AddChange(new CDeleteIndex { EntityName = "Customer", IndexName = "ByName" });
             model.AddChange(new CDeleteSpecialization { SpecializationName = "VipExtendsCustomer" });
             model.AddChange(new CDeleteEntity { EntityName = "Vip" });
@@ -61,6 +62,14 @@ namespace LANNENEX.Tests
             Assert.True(model.Evolutions.Count < changes);
             model.TakeSnapshot();
             Assert.Equal(expected, describe(model));
+
+            // a snapshot in the history keeps the release count and the release's number
+            int version = model.Version;
+            model.AddChangeFromSnapshot();
+            ModelFactory.NewEntity(model, "Shelf");
+            model.TakeSnapshot();
+            Assert.Equal(version, model.Version);
+            Assert.Equal(2, model.MinorVersion);
         }
 
         [Fact]
@@ -89,6 +98,29 @@ namespace LANNENEX.Tests
             derived.TakeSnapshot();
             Assert.Equal(new[] { "Customer", "Order", "Invoice" }, derived.Snapshot.Entities.Select(e => e.Name).ToArray());
             Assert.Equal(baseModel.Evolutions.Count, derived.Evolutions.Count);
+
+            // a release, then an index deletion last in the base, then a clash that refuses the
+            // import part way
+            CEntity indexed = new CEntity("Customer");
+            CIndex index = new CIndex { Name = "ByName" };
+            index.AddColumn(Snap(baseModel, "Customer"), "Name", EColumnSortOrder.ASC);
+            indexed.Indexes.Add(index);
+            baseModel.AddChange(new CNewIndex { Entity = indexed });
+            baseModel.AddChange(new CRelease { Comment = "one" });
+            engine.ImportModel(derived, baseModel);
+            Assert.Equal(baseModel.SequenceNumber, derived.ModelInfo.Base.SequenceNumber);
+            baseModel.AddChange(new CDeleteIndex { EntityName = "Customer", IndexName = "ByName" });
+            engine.ImportModel(derived, baseModel);
+            Assert.Equal(baseModel.SequenceNumber, derived.ModelInfo.Base.SequenceNumber);
+            ModelFactory.NewEntity(derived, "Shelf");
+            ModelFactory.NewEntity(baseModel, "Shelf");
+            ModelFactory.NewEntity(baseModel, "Stock");
+            Assert.ThrowsAny<CModelException>(() => engine.ImportModel(derived, baseModel));
+            Assert.Equal(baseModel.SequenceNumber - 2, derived.ModelInfo.Base.SequenceNumber);
+            derived.AddChange(new CDeleteEntity { EntityName = "Shelf" });
+            engine.ImportModel(derived, baseModel);
+            derived.TakeSnapshot();
+            Assert.Equal(new[] { "Invoice", "Shelf", "Stock" }, derived.Snapshot.Entities.Where(e => !e.Deleted).Select(e => e.Name).Skip(2).ToArray());
 
             Assert.Throws<CModelException>(() => engine.ImportModel(derived, ModelFactory.Shop()));
         }
@@ -163,6 +195,21 @@ namespace LANNENEX.Tests
             view.WhereClause = "upper(Name) = 'CID'";
             result = new CViewInstance(model, view);
             Assert.Equal(new[] { "Cid" }, result.Instances.Select(id => name.ValueOf(id)).ToArray());
+
+            // "is null" on a value that no instance was given, the ID column, and a column named
+            // otherwise than its attribute
+            view.ViewAttributes.Find(a => a.Name == "Name").Name = "Who";
+            view.WhereClause = "Balance is null and Age is not null";
+            result = new CViewInstance(model, view);
+            Assert.Equal(3, result.Instances.Count);
+            Dictionary<string, string> row = result.GetInstanceColumns(result.Instances[0]).Where(c => c.Key.type == EColumnType.Attribute).ToDictionary(c => c.Key.name, c => c.Value);
+            Assert.Equal(result.Related[result.Instances[0]][0], row["ID"]);
+            Assert.Equal("Ann", row["Who"]);
+
+            // a rename reaches a filter that compares with a number
+            view.WhereClause = "Age >= 18";
+            model.AddChange(new CRenameAttribute { EntityName = "Customer", AttributeName = "Age", NewAttributeName = "Years" });
+            Assert.Equal("\"Years\">=18", view.WhereClause);
 
             view.WhereClause = "Nobody >= 18";
             Assert.ThrowsAny<CExpressionException>(() => new CViewInstance(model, view));

@@ -73,6 +73,24 @@ namespace LANNENEX.Tests
             Assert.Contains("alter table [t_shp_u_Order] add [c_u_Note] nvarchar(80) null", later);
         }
 
+        [Fact]
+        public void NumericViewFiltersAndSpecializationColumnsReachEveryScript()
+        {
+            CModel model = GeneratorTests.Example();
+            CView adults = new CView { Name = "Adults", EntityName = "Customer", WhereClause = "Age >= 18 and Balance is null" };
+            model.Publish.Views.Add(adults);
+            adults.AddAllFromAttributes(model);
+            string mysql = Script("LANNENEX.Code.MySQL.CMySQLCodeGenerator", model);
+            Assert.Contains("FROM \"t_shp_u_Customer\" \"t\" WHERE \"t\".\"c_u_Age\">=18 and \"t\".\"c_u_Balance\" is null", mysql);
+            Assert.Contains("ALTER TABLE \"t_shp_u_VipCustomer\" ADD CONSTRAINT \"fk_shp_u_VipCustomer_r_Customer\" FOREIGN KEY (\"c_r_Customer\")", mysql);
+            string postgres = Script("LANNENEX.Code.Postgres.CPostgreSQLCodeGenerator", model);
+            Assert.Contains("\"t\".\"c_u_Age\">=18 and \"t\".\"c_u_Balance\" is null", postgres);
+            Assert.Contains("alter table \"public\".\"t_shp_u_VipCustomer\" add constraint \"fk_shp_u_VipCustomer_r_Customer\" foreign key (\"c_r_Customer\")", postgres);
+            string tsql = Script("LANNENEX.Code.TSQL.CSqlServerCodeGenerator", model);
+            Assert.Contains("\"t\".\"c_u_Age\">=18 and \"t\".\"c_u_Balance\" is null", tsql);
+            Assert.Contains("alter table [t_shp_u_VipCustomer] add constraint [fk_shp_u_VipCustomer_r_Customer] foreign key ([c_r_Customer])", tsql);
+        }
+
         static CRelation Relation(ECardinality one, ECardinality other)
         {
             return new CRelation("R", new CNode { Name = "A", EntityName = "A", Cardinality = one }, new CNode { Name = "B", EntityName = "B", Cardinality = other });

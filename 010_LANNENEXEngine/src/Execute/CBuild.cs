@@ -271,7 +271,7 @@ namespace LANNENEX.Engine.Execute
         private static IDataSource LinkNullComparision(IDataContext context, Parser.CParserToken token, bool negate, EFilterOperation comparision)
         {
             IDataSource left = Link(context, token.Exits[0]);
-            IDataSource right = new CConstantValue(EDataType.dtString, null);
+            IDataSource right = new CConstantValue(EDataType.dtUnknown, null);
 
             return new COperatorComparsion(left, new CComparer(negate, comparision, left, right), right);
         }

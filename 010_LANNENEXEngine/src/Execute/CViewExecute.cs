@@ -454,6 +454,11 @@ namespace LANNENEX.Engine.Execute
 		/// </summary>
 		public string ValueOf(string instanceID)
 		{
+			// A view attribute with no attribute name is the ID: its extender's value, the instance ID.
+			if (null == m_viewAttribute.AttributeName)
+			{
+				return (null == m_viewAttribute.ExtendWithName ? m_parentViewInstance.GetFrom() : m_parentViewInstance.GetExtendWith(m_viewAttribute.ExtendWithName)).ValueOf(instanceID);
+			}
 			if (null == m_viewAttribute.ExtendWithName)
 			{
 				return m_parentViewInstance.GetFrom().GetAttribute(m_viewAttribute.AttributeName).ValueOf(instanceID);
@@ -484,11 +489,15 @@ namespace LANNENEX.Engine.Execute
 		/// </remarks>
 		public string GetInstance(string viewID)
 		{
+			if (null == m_viewAttribute.AttributeName)
+			{
+				return ValueOf(viewID);
+			}
 			if (null != m_viewAttribute.ExtendWithName)
 			{
 				return m_parentViewInstance.GetExtendWith(m_viewAttribute.ExtendWithName).GetAttribute(m_viewAttribute.AttributeName).GetInstance(viewID);
 			}
-			return m_parentViewInstance.GetFrom().GetAttribute(m_viewAttribute.Name).GetInstance(viewID);
+			return m_parentViewInstance.GetFrom().GetAttribute(m_viewAttribute.AttributeName).GetInstance(viewID);
 		}
 		/// <summary>
 		/// Constructor.
