@@ -159,7 +159,8 @@ using System.IO;
 			code += "\t[ServiceContract]\r\n";
 			code += "\tinterface " + Interface.SafeName + "Def\r\n";
 			code += "\t{\r\n";
-			Interface.Methods.ForEach(method =>
+			// The contract lists the methods that WriteMethod implements: the public ones.
+			Interface.Methods.FindAll(method => !method.IsPrivate).ForEach(method =>
 			                          	{
 			                          		code += "\t\t[OperationContract]\r\n";
 			                          		code += "\t\t" + WriteDataContractReturn(method) + " " + method.SafeName + "(" +

@@ -74,6 +74,9 @@ namespace LANNENEX.Code.Postgres
       // run.
       m_codePages.Add( _pageProp, new Dictionary<string, string>() );
       BeginCode( modelBeforeSnapshot );
+      // The views are dropped before the change steps, which may alter the columns they read;
+      // End fills this page and creates them again after the steps.
+      m_codePages[_pageProp].Add( "drop views", string.Empty );
     }
     
     protected string OnNewEntity( CModel model, CNewEntity newEntity )
@@ -311,9 +314,10 @@ namespace LANNENEX.Code.Postgres
       foreach ( CView view in views )
       {
         CSQLView v = new CSQLView( _sql, model, view );
-        // Each view is dropped and created again, so the page keys must stay distinct per view
+        // Each view is dropped on the page before the change steps, a dependent view before the
+        // views it reads, and created again here, so the page keys must stay distinct per view
         // name. The dictionary Add throws on a duplicate key.
-        m_codePages[_pageProp].Add( "drop view " + view.Name, PadLines( _sql.DropView( v ), "  " ) );
+        m_codePages[_pageProp]["drop views"] = PadLines( _sql.DropView( v ), "  " ) + m_codePages[_pageProp]["drop views"];
         m_codePages[_pageProp].Add( "create view " + view.Name, PadLines( _sql.CreateView( v ), "  " ) );
       }
     }

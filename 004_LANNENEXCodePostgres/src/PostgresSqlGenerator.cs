@@ -67,7 +67,7 @@ namespace LANNENEX.Code.Postgres
       // a table is not complete without an id
       // every table gets a primary key constraint on its id column.
       {
-        // The pk constraint name is made unique by a per-prefix sequence in the public schema,
+        // The pk constraint name is made unique by a per-prefix sequence in the chosen schema,
         // which must exist before the script runs; execute is needed because the name is built at
         // run time.
         result+=
@@ -75,7 +75,7 @@ namespace LANNENEX.Code.Postgres
           +_properties.schema
           +@"""."""+table.MakeName()
           +@""" add constraint "+@"""pk_"+table.Model.ModelInfo.Prefix+"_"
-          +@"' || nextval('""public"".""pk_"+table.Model.ModelInfo.Prefix
+          +@"' || nextval('"""+_properties.schema+@""".""pk_"+table.Model.ModelInfo.Prefix
           +@"_constraint_seq""'::regclass) || '"+@""" primary key ("""
           +table.GetID().MakeName()
           +@""");';

@@ -186,5 +186,13 @@ namespace LANNENEX.CodeGenerator.AJAX
             get { return this._userLogin; }
             set { this._userLogin = value; }
         }
+
+        public override void CopySettings(CPropertyList source)
+        {
+            _environment = (source as AJAXGeneratorProperties)._environment;
+            _generateSampleCode = (source as AJAXGeneratorProperties)._generateSampleCode;
+            _supportTicket = (source as AJAXGeneratorProperties)._supportTicket;
+            _userLogin = (source as AJAXGeneratorProperties)._userLogin;
+        }
     }
 }

@@ -103,7 +103,7 @@ namespace LANNENEX.Engine
                             catch (MissingMethodException) { }
                             catch (System.Reflection.TargetInvocationException) { }
             }
-            catch (BadImageFormatException e)
+            catch (Exception e) when (e is BadImageFormatException || e is System.IO.IOException)
             {
                 throw new CEngineException("LANNENEX.Engine.CEngine.GenerateCode: failed loading or using code generator " +
                     fileName, e);

@@ -12,8 +12,9 @@ namespace LANNENEX.CodeGenerators
     public static class CSerializer
     {
         /// <summary>
-        /// Loads the saved settings into the generator. A generator with no saved settings, or
-        /// settings that no longer read, keeps its defaults.
+        /// Copies the saved settings into the generator's own properties, which may drive more than
+        /// themselves. A generator with no saved settings, or settings that no longer read, keeps
+        /// its defaults.
         /// </summary>
         public static void Deserialize(ICodeGenerator generator)
         {
@@ -23,7 +24,7 @@ namespace LANNENEX.CodeGenerators
                 return;
             try
             {
-                generator.GeneratorProperties = (CPropertyList)new XmlSerializer(type).Deserialize(new StringReader(saved.SerializedXml));
+                generator.GeneratorProperties.CopySettings((CPropertyList)new XmlSerializer(type).Deserialize(new StringReader(saved.SerializedXml)));
             }
             catch (InvalidOperationException)
             { }

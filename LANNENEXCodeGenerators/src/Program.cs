@@ -25,9 +25,19 @@ namespace LANNENEX.CodeGenerators
                 return 0;
             }
 
+            ICodeGenerator codeGenerator;
+            try
+            {
+                codeGenerator = engine.LoadCodeGenerator(args[0]);
+            }
+            catch (CEngineException e)
+            {
+                // A key that names no generator: the engine's message is what the user needs.
+                Console.Error.WriteLine(e.Message);
+                return 1;
+            }
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            ICodeGenerator codeGenerator = engine.LoadCodeGenerator(args[0]);
             CSerializer.Deserialize(codeGenerator);
             InputCompletion i = new InputCompletion(new List<string>(args).GetRange(1, args.Length - 1).ToArray());
             i.Generator = codeGenerator;

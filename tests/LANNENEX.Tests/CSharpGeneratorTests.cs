@@ -38,11 +38,15 @@ namespace LANNENEX.Tests
             CCSharpProperties properties = (CCSharpProperties)generator.GeneratorProperties;
             properties.generateWS = false;
             properties.generateWCF = true;
-            Dictionary<string, string> files = GeneratorTests.Generate(generator, GeneratorTests.Example());
+            CModel model = GeneratorTests.Example();
+            model.Publish.Interfaces[0].Methods.Find(m => m.Name == "DeleteCustomer").IsPrivate = true;
+            Dictionary<string, string> files = GeneratorTests.Generate(generator, model);
             Assert.DoesNotContain("shp.WS.ShopService.asmx", files.Keys);
             Assert.Contains("shp.DB.ShopService.cs", files.Keys);
             Assert.Contains(files.Keys, name => name.EndsWith(".svc"));
             Assert.Contains(files.Values, text => text.Contains("[OperationContract]") && text.Contains("RenameCustomer("));
+            // a private method is neither implemented nor in the service contract
+            Assert.DoesNotContain("DeleteCustomer", files["shp.WS.ShopService.svc.cs"]);
         }
     }
 }

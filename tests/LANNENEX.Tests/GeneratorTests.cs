@@ -9,7 +9,7 @@ namespace LANNENEX.Tests
     /// <summary>The generator plug-ins, found and run as the generator program does.</summary>
     public class GeneratorTests
     {
-        static readonly string BinFolder = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(ModelFactory.ExampleFile), "../bin"));
+        public static readonly string BinFolder = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(ModelFactory.ExampleFile), "../bin"));
 
         public static ICodeGenerator Load(string typeName)
         {

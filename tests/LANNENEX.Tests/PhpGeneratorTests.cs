@@ -40,6 +40,9 @@ namespace LANNENEX.Tests
         {
             Dictionary<string, string> files = Generate("PostgresForPHP");
             Assert.Contains("pg_prepare($this->ConnectionResource", files["shp.DB.ShopService.php"]);
+            // set and delete report the rows that they changed
+            Assert.DoesNotContain("$rv = 1;", files["shp.DB.ShopService.php"]);
+            Assert.Contains("$rv = ((int)pg_affected_rows($pg_result));", files["shp.DB.ShopService.php"]);
             Assert.Contains("$ConnectionResource = pg_connect(shp_ConnectionString);", files["shp.WS.ShopService.php"]);
         }
 

@@ -52,7 +52,16 @@ namespace LANNENEX.Tests
             Assert.Contains("create index \"idx_shp_u_Customer_CustomerName\" on \"public\".\"t_shp_u_Customer\" (\"c_u_Name\")", sql);
             Assert.Contains("create view \"public\".\"v_shp_CustomerOrders\"", sql);
 
-            string later = Script("LANNENEX.Code.Postgres.CPostgreSQLCodeGenerator", GeneratorTests.ExampleWithHistory());
+            // the views are dropped before the change steps and created again after them
+            Assert.True(sql.IndexOf("drop view \"public\".\"v_shp_CustomerOrders\"") < sql.IndexOf("-- #1 "));
+            Assert.True(sql.IndexOf("create view") > sql.LastIndexOf("-- #"));
+
+            ICodeGenerator generator = GeneratorTests.Load("LANNENEX.Code.Postgres.CPostgreSQLCodeGenerator");
+            // as the dialog's property grid sets it
+            System.ComponentModel.TypeDescriptor.GetProperties(generator.GeneratorProperties)["schema"].SetValue(generator.GeneratorProperties, "lib");
+            string later = GeneratorTests.Generate(generator, GeneratorTests.ExampleWithHistory()).Values.Single();
+            Assert.Contains("nextval('\"lib\".\"pk_shp_constraint_seq\"'", later);
+            Assert.DoesNotContain("\"public\"", later);
             Assert.Contains("rename column \"c_u_Age\" to \"c_u_Years\"", later);
             Assert.Contains("rename column \"c_u_Notes\" to \"d_u_Notes\"", later);
             Assert.Contains("add column \"c_u_Note\" varchar(80) null", later);

@@ -1,4 +1,8 @@
+using System;
+using System.ComponentModel;
 using System.IO;
+using System.Linq;
+using LANNENEX.Engine;
 using LANNENEX.CodeGenerator.AJAX;
 using LANNENEX.CodeGenerators;
 using Xunit;
@@ -44,6 +48,42 @@ namespace LANNENEX.Tests
             AJAXGeneratorProperties loaded = (AJAXGeneratorProperties)next.GeneratorProperties;
             Assert.Equal(eTargetEnvironment.PHP, loaded.TagetEnv);
             Assert.True(loaded.UserLogin);
+
+            // properties that drive the generator itself: the next run's output follows them
+            ICodeGenerator mysql = GeneratorTests.Load("LANNENEX.Code.MySQL.CMySQLCodeGenerator");
+            TypeDescriptor.GetProperties(mysql.GeneratorProperties)["OmitCarriageReturn"].SetValue(mysql.GeneratorProperties, true);
+            CSerializer.Serialize(mysql);
+            ICodeGenerator again = GeneratorTests.Load("LANNENEX.Code.MySQL.CMySQLCodeGenerator");
+            CSerializer.Deserialize(again);
+            Assert.DoesNotContain("\r\n", GeneratorTests.Generate(again, GeneratorTests.Example()).Values.Single());
+        }
+
+        [Fact]
+        public void AjaxScriptCallsTheServicesByTheirSafeNames()
+        {
+            CModel model = GeneratorTests.Example();
+            model.AddChange(new CRenameAttribute { EntityName = "Customer", AttributeName = "Born", NewAttributeName = "Born On" });
+            model.Publish.Interfaces[0].Name = "Shop Front";
+            string js = GeneratorTests.Generate(new AJAXCodeGenerator(), model)["Shop_Front.js"];
+            Assert.Contains("\"Born_On\": Shop_Front.JSONHelper.DateToString(", js);
+            Assert.Contains("result[\"Born_On\"] = Shop_Front.JSONHelper.StringToDate(result[\"Born_On\"]);", js);
+            Assert.DoesNotContain("Shop Front.", js);
+        }
+
+        [Fact]
+        public void GeneratorProgramReportsAKeyThatNamesNoGenerator()
+        {
+            TextWriter console = Console.Error;
+            StringWriter error = new StringWriter();
+            Console.SetError(error);
+            try
+            {
+                foreach (string key in new[] { Path.Combine(GeneratorTests.BinFolder, "LANNENEX.Code.MySQL.dll") + "|X.Y", Path.Combine(GeneratorTests.BinFolder, "None.dll") })
+                    Assert.Equal(1, typeof(InputCompletion).Assembly.EntryPoint.Invoke(null, new object[] { new[] { key, ModelFactory.ExampleFile, ModelFactory.NewFolder() } }));
+            }
+            finally { Console.SetError(console); }
+            Assert.Contains("no type X.Y implementing LANNENEX.Engine.ICodeGenerator was found in", error.ToString());
+            Assert.Contains("failed loading or using code generator " + Path.Combine(GeneratorTests.BinFolder, "None.dll"), error.ToString());
         }
 
         [Fact]

@@ -313,9 +313,7 @@ namespace LANNENEX.Code.PHP.Generators
       statements.AddRange(ToolboxPrepareBindExec(sql_stmt, tryStmt = Try(),
                                                  Var(ToolboxGetIDParameter(method).SafeName)));
 
-      // The method returns 1 whether or not a row matched, because the affected row count is not
-      // checked.
-      tryStmt.CodeBlock.Add(Stmt(Assign(ReturnVar, @_(1))));
+      tryStmt.CodeBlock.Add(Stmt(Assign(ReturnVar, CastInt(Call("pg_affected_rows", pg_result)))));
       tryStmt.CodeBlock.Add(Stmt(pg_result_close));
     }
 
@@ -414,7 +412,7 @@ namespace LANNENEX.Code.PHP.Generators
       TryStatement tryStmt;
       statements.AddRange(ToolboxPrepareBindExec(sql_stmt, tryStmt = Try(), bindParams.ToArray()));
 
-      tryStmt.CodeBlock.Add(Stmt(Assign(ReturnVar, @_(1))));
+      tryStmt.CodeBlock.Add(Stmt(Assign(ReturnVar, CastInt(Call("pg_affected_rows", pg_result)))));
       tryStmt.CodeBlock.Add(Stmt(pg_result_close));
     }
 

@@ -114,14 +114,13 @@ namespace LANNENEX.CodeGenerator.AJAX.JQuery
                 // of an undefined value.
                 if (nullable.HasValue && !nullable.Value)
                 {
-                    // Date arguments are wrapped in DateToString. This wrapper uses the raw
-                    // interface name, not CSafeName.Safe, so the two must agree for the call to
-                    // resolve.
-                    data.Add("\"" + arg.Name + "\": " + (edt.HasValue && edt.Value == EDataType.dtDateTime ? this.LANNENEXInterface.Name + ".JSONHelper.DateToString(" : "") + "(typeof(args[\"" + arg.Name + "\"]) !== 'undefined' ? args[\"" + arg.Name + "\"] : null)" + (edt.HasValue && edt.Value == EDataType.dtDateTime ? ")" : ""));
+                    // Date arguments are wrapped in DateToString. The keys are the safe names that
+                    // the web services take.
+                    data.Add("\"" + CSafeName.Safe(arg.Name) + "\": " + (edt.HasValue && edt.Value == EDataType.dtDateTime ? CSafeName.Safe(this.LANNENEXInterface.Name) + ".JSONHelper.DateToString(" : "") + "(typeof(args[\"" + arg.Name + "\"]) !== 'undefined' ? args[\"" + arg.Name + "\"] : null)" + (edt.HasValue && edt.Value == EDataType.dtDateTime ? ")" : ""));
                 }
                 else 
                 {
-                    data.Add("\"" + arg.Name + "\": " + (edt.HasValue && edt.Value == EDataType.dtDateTime ? this.LANNENEXInterface.Name + ".JSONHelper.DateToString(" : "") + "args[\"" + arg.Name + "\"]" + (edt.HasValue && edt.Value == EDataType.dtDateTime ? ")" : ""));
+                    data.Add("\"" + CSafeName.Safe(arg.Name) + "\": " + (edt.HasValue && edt.Value == EDataType.dtDateTime ? CSafeName.Safe(this.LANNENEXInterface.Name) + ".JSONHelper.DateToString(" : "") + "args[\"" + arg.Name + "\"]" + (edt.HasValue && edt.Value == EDataType.dtDateTime ? ")" : ""));
                 }
             }
             return String.Join(", ", data.ToArray());
@@ -170,7 +169,7 @@ namespace LANNENEX.CodeGenerator.AJAX.JQuery
             var result = "";
             for (var i = 0; i < this.LANNENEXMethod.ReturnSet.Count; i++)
             {
-                result += Generator.Indent(indentDepth) + "var yourVariable" + (i + 1).ToString() + " = result[\"" + this.LANNENEXMethod.ReturnSet[i].Name + "\"]; \r\n";
+                result += Generator.Indent(indentDepth) + "var yourVariable" + (i + 1).ToString() + " = result[\"" + CSafeName.Safe(this.LANNENEXMethod.ReturnSet[i].Name) + "\"]; \r\n";
             }
             return result;
         }
@@ -184,7 +183,7 @@ namespace LANNENEX.CodeGenerator.AJAX.JQuery
             result += Generator.Indent(indentDepth) + "for (var i=0; i<results.length; i++) {\r\n";
             for (var i = 0; i < this.LANNENEXMethod.ReturnSet.Count; i++)
             {
-                result += Generator.Indent(indentDepth + 1) + "var yourVariable" + (i + 1).ToString() + " = results[i][\"" + this.LANNENEXMethod.ReturnSet[i].Name + "\"]; \r\n";
+                result += Generator.Indent(indentDepth + 1) + "var yourVariable" + (i + 1).ToString() + " = results[i][\"" + CSafeName.Safe(this.LANNENEXMethod.ReturnSet[i].Name) + "\"]; \r\n";
             }
             result += Generator.Indent(indentDepth) + "}\r\n";
             return result;

@@ -91,7 +91,7 @@ namespace LANNENEX.CodeGenerator.AJAX.JQuery
 				// and StringToDate turns them back into Date objects before the callback sees
 				// them.
 				if (output.SourceDataType(LANNENEXModel, LANNENEXMethod) == EDataType.dtDateTime)
-					result += Generator.Indent(indentDepth + 4) + "result[\"" + output.Name + "\"] = " + CSafeName.Safe(LANNENEXInterface.Name) + ".JSONHelper.StringToDate(result[\"" + output.Name + "\"]);\r\n";
+					result += Generator.Indent(indentDepth + 4) + "result[\"" + CSafeName.Safe(output.Name) + "\"] = " + CSafeName.Safe(LANNENEXInterface.Name) + ".JSONHelper.StringToDate(result[\"" + CSafeName.Safe(output.Name) + "\"]);\r\n";
 			}
             // The callback is invoked with `this` bound to context when one is given; otherwise it
             // is called plainly, with `this` left as the global object.

@@ -106,7 +106,7 @@ namespace LANNENEX.CodeGenerator.AJAX.JQuery
 				foreach (CReturn output in LANNENEXMethod.ReturnSet)
 				{
 					if (output.SourceDataType(LANNENEXModel, LANNENEXMethod) == EDataType.dtDateTime)
-						result += Generator.Indent(indentDepth + 5) + "results[i][\"" + output.Name + "\"] = " + CSafeName.Safe(LANNENEXInterface.Name) + ".JSONHelper.StringToDate(results[i][\"" + output.Name + "\"]);\r\n";
+						result += Generator.Indent(indentDepth + 5) + "results[i][\"" + CSafeName.Safe(output.Name) + "\"] = " + CSafeName.Safe(LANNENEXInterface.Name) + ".JSONHelper.StringToDate(results[i][\"" + CSafeName.Safe(output.Name) + "\"]);\r\n";
 				}
 				result += Generator.Indent(indentDepth + 4) + "}\r\n";
 				result += Generator.Indent(indentDepth + 4) + "if(context) onsuccess.call(context, results, args); else onsuccess(results, args);\r\n";
