@@ -208,8 +208,8 @@ namespace LANNENEX.Engine
 		public CDBNamingArgs(string modelPrefix, string tableType, string tableName, string columnType, string columnName)
 		{
 			// Type codes: tableType "u" means entity and "r" means relation. columnType "id" means
-			// id, "u" means attribute and "r" or "p" (a specialization's link) means foreign key. Any other code leaves the
-			// matching field empty.
+			// id, "u" means attribute and "r" or "p" (a specialization's link) means foreign key.
+			// Any other code leaves the matching field empty.
 			ModelPrefix = modelPrefix;
 			// Each CompareTo call below throws if its string argument is null.
 			Id = columnType.CompareTo("id") == 0;
