@@ -32,11 +32,7 @@ namespace LANNENEX.Tests
             model.AddChange(new CSortAttribute { EntityName = "Customer", AttributeName = "Name", NewPosition = 2 });
             ModelFactory.NewEntity(model, "Vip", ModelFactory.Attribute("Level", EDataType.dtInt, false));
             model.AddChange(new CNewSpecialization { Specialization = new CSpecialization("VipExtendsCustomer", "Vip", "Customer") });
-            CEntity indexed = new CEntity("Customer");
-            CIndex index = new CIndex { Name = "ByName" };
-            index.AddColumn(Snap(model, "Customer"), "Name", EColumnSortOrder.ASC);
-            indexed.Indexes.Add(index);
-            model.AddChange(new CNewIndex { Entity = indexed });
+            ModelFactory.NewIndex(model, "Customer", "ByName", "Name");
             CEntity data = new CEntity("Customer");
             data.AddNewInstance(Snap(model, "Customer"), new Dictionary<string, string> { { "Name", "Ann" }, { "Years", "30" } });
             model.AddChange(new CNewInstance { Entity = data });
@@ -101,11 +97,7 @@ namespace LANNENEX.Tests
 
             // a release, then an index deletion last in the base, then a clash that refuses the
             // import part way
-            CEntity indexed = new CEntity("Customer");
-            CIndex index = new CIndex { Name = "ByName" };
-            index.AddColumn(Snap(baseModel, "Customer"), "Name", EColumnSortOrder.ASC);
-            indexed.Indexes.Add(index);
-            baseModel.AddChange(new CNewIndex { Entity = indexed });
+            ModelFactory.NewIndex(baseModel, "Customer", "ByName", "Name");
             baseModel.AddChange(new CRelease { Comment = "one" });
             engine.ImportModel(derived, baseModel);
             Assert.Equal(baseModel.SequenceNumber, derived.ModelInfo.Base.SequenceNumber);

@@ -39,6 +39,15 @@ namespace LANNENEX.Tests
             model.AddChange(new CNewRelation { Relation = new CRelation(name, n1, n2) });
         }
 
+        public static void NewIndex(CModel model, string entityName, string name, string column)
+        {
+            CEntity indexed = new CEntity(entityName);
+            CIndex index = new CIndex { Name = name };
+            index.AddColumn(model.Snapshot.Entities.Find(e => e.Name == entityName && !e.Deleted), column, EColumnSortOrder.ASC);
+            indexed.Indexes.Add(index);
+            model.AddChange(new CNewIndex { Entity = indexed });
+        }
+
         /// <summary>Customer (name, age, balance, born, active, notes, photo) and Order (total) joined by CustomerOrder.</summary>
         public static CModel Shop()
         {
