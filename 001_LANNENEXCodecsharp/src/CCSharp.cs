@@ -393,8 +393,8 @@ namespace LANNENEX.Code.csharp
 		protected string StringLiteralise(string str)
 		{
 			// Backslashes are escaped first so later escapes are not doubled, e.g. a\"b becomes
-			// "a\\\"b". Carriage returns and tabs are left as they are.
-			return str == null ? "null" : "\"" + str.Replace(@"\", @"\\").Replace("\n", @"\n").Replace("\"", @"\""") + "\"";
+			// "a\\\"b". Tabs are left as they are.
+			return str == null ? "null" : "\"" + str.Replace(@"\", @"\\").Replace("\r", @"\r").Replace("\n", @"\n").Replace("\"", @"\""") + "\"";
 		}
 	}
 }
