@@ -140,7 +140,7 @@ using System.IO;
 			// Outside ASP.NET hosting there is no HttpContext, so the generated code falls back to
 			// the system temp path.
 			code += "\t\t\tif (System.Web.Hosting.HostingEnvironment.IsHosted)\r\n\t\t\t{\r\n";
-			code += "\t\t\t\tstring wsAppData = HttpContext.Current.Server.MapPath(\".\") + \"\\\\App_Data\";\r\n";
+			code += "\t\t\t\tstring wsAppData = HttpContext.Current != null ? HttpContext.Current.Server.MapPath(\".\") + \"\\\\App_Data\" : Path.Combine(System.Web.Hosting.HostingEnvironment.MapPath(\"~\"), \"App_Data\");\r\n";
 			code += "\t\t\t\tif (!Directory.Exists(wsAppData))\r\n";
 			code += "\t\t\t\t\tDirectory.CreateDirectory(wsAppData);\r\n";
 			code += "\t\t\t\tobj.TempDir = wsAppData;\r\n";
