@@ -71,6 +71,7 @@ namespace LANNENEX.Code.PHP.Extensions
                 if (useTicket)
                 {
                     Variables.Add(ClsVar(Visibility.PUBLIC, ticket));
+                    __construct.Parameters.Add(Var(ticket), null);
                     __construct.CodeBlock.Add(Stmt(
                         Assign(This.InstAttr(ticket), Var(ticket))
                         ));
@@ -79,11 +80,13 @@ namespace LANNENEX.Code.PHP.Extensions
                 if (usePassword)
                 {
                     Variables.Add(ClsVar(Visibility.PUBLIC, userid));
+                    __construct.Parameters.Add(Var(userid), null);
                     __construct.CodeBlock.Add(Stmt(
                         Assign(This.InstAttr(userid), Var(userid))
                         ));
 
                     Variables.Add(ClsVar(Visibility.PUBLIC, password));
+                    __construct.Parameters.Add(Var(password), null);
                     __construct.CodeBlock.Add(Stmt(
                         Assign(This.InstAttr(password), Var(password))
                         ));
