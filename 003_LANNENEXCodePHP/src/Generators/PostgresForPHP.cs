@@ -406,7 +406,7 @@ namespace LANNENEX.Code.PHP.Generators
       statements.Add(Stmt(Assign(sql_stmt,
                                  @_("UPDATE \"" + method.Table.MakeName() + "\" " +
                                     "SET " + String.Join(",", columns.ToArray()) + " " +
-                                    "WHERE \"" + uniqueParam.Column.MakeName() + "\"=$" + bindParams.Count.ToString()))));
+                                    "WHERE \"" + ToolboxGetIDParameter(method).Column.MakeName() + "\"=$" + bindParams.Count.ToString()))));
 
 
       TryStatement tryStmt;
