@@ -360,8 +360,6 @@ namespace LANNENEX.Code.PHP
 									ThrowException("Login failed, invalid ticket!")
 								)
 							);
-
-							wsfunc.CodeBlock.Add(Stmt(Assign(ReturnVar[ticket], Var(ticket))));
 						}
 
 						if (userLogin)
@@ -375,9 +373,6 @@ namespace LANNENEX.Code.PHP
 									ThrowException("Login failed, invalid userid or password!")
 								)
 							);
-
-							wsfunc.CodeBlock.Add(Stmt(Assign(ReturnVar[userid], Var(userid))));
-							wsfunc.CodeBlock.Add(Stmt(Assign(ReturnVar[password], Var(password))));
 						}
 
 						foreach (KeyValuePair<string, CIFMethod2.VariableInfo> parameter in methodInfo.Parameters)
@@ -448,6 +443,17 @@ namespace LANNENEX.Code.PHP
 							Stmt(Assign(ReturnVar, castToAnytype))
 						);
 
+						if (supportTicket)
+						{
+							wsfunc.CodeBlock.Add(Stmt(Assign(ReturnVar[ticket], ThisAttr(ticket))));
+						}
+
+						if (userLogin)
+						{
+							wsfunc.CodeBlock.Add(Stmt(Assign(ReturnVar[userid], ThisAttr(userid))));
+							wsfunc.CodeBlock.Add(Stmt(Assign(ReturnVar[password], ThisAttr(password))));
+						}
+
 						foreach (KeyValuePair<string, CIFMethod2.VariableInfo> parameter in methodInfo.Parameters)
 						{
 							if (typeof(string).Equals(parameter.Value.Type) || typeof(byte[]).Equals(parameter.Value.Type))
@@ -493,6 +499,15 @@ namespace LANNENEX.Code.PHP
 						}
 
 						wsfunc.CodeBlock.AddStatement(Return(ReturnVar));
+
+						// The request declares the credentials too, or SoapClient leaves them out.
+						if (supportTicket)
+							methodInfo.Parameters.Add(ticket, new CIFMethod2.VariableInfo { Name = ticket, Type = typeof(string) });
+						if (userLogin)
+						{
+							methodInfo.Parameters.Add(userid, new CIFMethod2.VariableInfo { Name = userid, Type = typeof(string) });
+							methodInfo.Parameters.Add(password, new CIFMethod2.VariableInfo { Name = password, Type = typeof(string) });
+						}
 						wsdl.AddMethod(methodInfo);
 					}
 				}
