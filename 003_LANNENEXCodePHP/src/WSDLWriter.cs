@@ -70,8 +70,8 @@ namespace LANNENEX.Code.PHP
             }
             else if (typeof(int).Equals(varInf.Type) || typeof(long).Equals(varInf.Type))
             {
-                // Both int and long are written as s:int.
-                type = "s:int";
+                // int is written as s:int and long as s:long.
+                type = typeof(long).Equals(varInf.Type) ? "s:long" : "s:int";
                 if (varInf.Nullable)
                     nillable = "true";
             }
