@@ -17,9 +17,9 @@ namespace LANNENEX.Code.PHP.lang.expressions.literals
                 return Null.ToString();
             }
 
-            // Uses the current culture, so in some cultures the decimal separator is a comma,
-            // which is not a valid PHP float.
-            return Value.Value.ToString();
+            // Uses the invariant culture, so the decimal separator is always a dot,
+            // as a valid PHP float requires.
+            return Value.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }
