@@ -53,7 +53,7 @@ namespace LANNENEX.Code.PHP.lang.statements
             {
                 ret += Modifier.ToString();
             }
-            ret += "function ";
+            ret += ReturnReference ? "function &" : "function ";
             ret += Name.ToString();
 
             List<Expression> parameters = new List<Expression>();
