@@ -363,7 +363,10 @@ namespace LANNENEX.Code.Postgres
       sql += "  v_newcolname := 'd' || v_attnum || colname;\r\n";
       // For varchar, PostgreSQL stores the length in atttypmod plus a 4-byte header. So an
       // atttypmod of 54 gives varchar(50), and the caller must pass the typmod, not the length.
-      sql += "  if newcoltype = 'varchar' then v_newcoltype := 'varchar(' || (atttypmod-4) || ')'; else v_newcoltype := newcoltype; end if;\r\n";
+      sql += "  if newcoltype = 'varchar' then v_newcoltype := 'varchar(' || (atttypmod-4) || ')';\r\n";
+      // For numeric, it packs the precision and the scale as ((precision << 16) | scale) + 4.
+      sql += "  elsif newcoltype = 'numeric' and atttypmod > 0 then v_newcoltype := 'numeric(' || ((atttypmod-4) >> 16) || ',' || ((atttypmod-4) & 65535) || ')';\r\n";
+      sql += "  else v_newcoltype := newcoltype; end if;\r\n";
       // A changed type or a shrinking length cannot be done in place. The old column is kept under
       // its new name, a fresh column is added, and the values are cast across, so a failing cast
       // loses no data.

@@ -1353,6 +1353,12 @@ end if;
         // nvarchar(50) is passed as 54; the helper compares against the catalog value in that
         // form.
         case "nvarchar": return ( column.DataSize ?? 0 ) + 4;
+        // Postgres atttypmod for numeric packs precision and scale as ((precision << 16) | scale)
+        // plus the 4-byte header.
+        case "decimal":
+          if (!column.HasDataSize) { return -1; }
+          return ( ( ( column.DataSize ?? 0 ) << 16 )
+            | ( column.HasDataScale ? Convert.ToInt32( column.DataScale ) : 0 ) ) + 4;
         // -1 is the atttypmod value for types without a length modifier.
         default: return -1;
       }
