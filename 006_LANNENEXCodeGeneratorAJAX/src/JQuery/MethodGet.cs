@@ -95,7 +95,10 @@ namespace LANNENEX.CodeGenerator.AJAX.JQuery
 			}
             // The callback is invoked with `this` bound to context when one is given; otherwise it
             // is called plainly, with `this` left as the global object.
-            result += Generator.Indent(indentDepth + 4) + "if(context) onsuccess.call(context, result, args); else onsuccess(result, args);\r\n";
+            if (LANNENEXMethod.ReturnSet.Count > 0)
+                result += Generator.Indent(indentDepth + 4) + "if(context) onsuccess.call(context, result, args); else onsuccess(result, args);\r\n";
+            else
+                result += Generator.Indent(indentDepth + 4) + "if(context) onsuccess.call(context, args); else onsuccess(args);\r\n";
 			result += Generator.Indent(indentDepth + 3) + "}\r\n";
 			result += Generator.Indent(indentDepth + 2) + "},\r\n";
 			result += Generator.Indent(indentDepth + 2) + "error: function(x, msg) {\r\n";
