@@ -137,7 +137,10 @@ namespace LANNENEX.MySQL
             if (this.AutoIncrement)
                 ret += " AUTO_INCREMENT";
 
-            // Unique is not written by this method; only Primary adds a key clause.
+            // Unique and Primary each add a key clause.
+            if (this.Unique)
+                ret += " UNIQUE";
+
             if (this.Primary)
                 ret += " PRIMARY KEY";
 
