@@ -7,18 +7,18 @@ namespace LANNENEX.MySQL.Constraints
     {
         #region - Constructors
         /// <summary>
-        /// The name is always PRIMARY, so the output begins "PRIMARY" KEY, with the name quoted.
+        /// The name is always PRIMARY, so the output begins with the PRIMARY KEY keywords.
         /// </summary>
         public PrimaryKeyConstraint(MySQL mySQL) : base(mySQL, "PRIMARY") { }
         #endregion
 
         #region - Methods
         /// <summary>
-        /// Writes the quoted name, then KEY, then the columns; any USING clause goes last.
+        /// Writes PRIMARY KEY, then the columns; any USING clause goes last.
         /// </summary>
         public override string ToString(string idnt)
         {
-            string str = this.Name + " KEY (" + this.JoinColumnNames() + ")";
+            string str = "PRIMARY KEY (" + this.JoinColumnNames() + ")";
 
             if (this.IndexType.HasValue)
                 str += " USING " + this.IndexType.Value;
