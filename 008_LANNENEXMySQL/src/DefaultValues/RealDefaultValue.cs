@@ -16,9 +16,9 @@ namespace LANNENEX.MySQL.DefaultValues
         #region - Methods
         public override string ToString(string idnt)
         {
-            // Formatted with the current culture, so the decimal mark depends on that culture,
-            // e.g. 1.5 or 1,5.
-            return this.DefaultValue.HasValue ? this.DefaultValue.Value.ToString() : "NULL";
+            // Formatted with the invariant culture, so the decimal mark is always a period,
+            // e.g. 1.5.
+            return this.DefaultValue.HasValue ? this.DefaultValue.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) : "NULL";
         }
         #endregion
     }
