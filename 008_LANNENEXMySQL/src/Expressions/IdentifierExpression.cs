@@ -69,8 +69,10 @@ namespace LANNENEX.MySQL.Expressions
                     this.Expressions.Add(new IntegerLiteralExpression(this.MySQL, (int)obj));
                 else if (typeof(long).Equals(obj.GetType()))
                     this.Expressions.Add(new IntegerLiteralExpression(this.MySQL, (long)obj));
-                else if (typeof(float).Equals(obj.GetType()) || typeof(double).Equals(obj.GetType()))
-                    this.Expressions.Add(new RealLiteralExpression(this.MySQL, System.Convert.ToSingle(obj)));
+                else if (typeof(float).Equals(obj.GetType()))
+                    this.Expressions.Add(new RealLiteralExpression(this.MySQL, (float)obj));
+                else if (typeof(double).Equals(obj.GetType()))
+                    this.Expressions.Add(new RawExpression(this.MySQL, ((double)obj).ToString("R", System.Globalization.CultureInfo.InvariantCulture)));
                 else
                     this.Expressions.Add(new RawExpression(this.MySQL, obj.ToString()));
             }
@@ -136,9 +138,9 @@ namespace LANNENEX.MySQL.Expressions
     {
         #region - Constructors
         /// <summary>
-        /// A null value writes NULL; the number is formatted with the current culture.
+        /// A null value writes NULL; the number is formatted with the invariant culture.
         /// </summary>
-        public RealLiteralExpression(MySQL mySQL, float? value) : base(mySQL, value.HasValue ? value.Value.ToString() : "NULL") { }
+        public RealLiteralExpression(MySQL mySQL, float? value) : base(mySQL, value.HasValue ? value.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) : "NULL") { }
         #endregion
     }
     #endregion
