@@ -101,7 +101,7 @@ namespace LANNENEX.MySQL.Expressions
             var selmap = new List<string>();
             // Aliases are only used when the counts match, so one missing alias drops all of them.
             for (int i = 0; i < SelectionExpressions.Count; i++)
-                selmap.Add(As.Count == SelectionExpressions.Count ? SelectionExpressions[i].ToString(idnt) + " AS " + As[i] : SelectionExpressions[i].ToString(idnt));
+                selmap.Add(As.Count == SelectionExpressions.Count && As[i] != null ? SelectionExpressions[i].ToString(idnt) + " AS " + As[i] : SelectionExpressions[i].ToString(idnt));
             combined += " " + JoinItems(selmap);
 
             if (Into.Count > 0)
