@@ -43,7 +43,7 @@ namespace LANNENEX.MySQL
 
         public override string ToString(string idnt)
         {
-            return base.ToString();
+            return GetType().ToString();
         }
 
         public string Escape(string value)
