@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using LANNENEX.MySQL.Expressions;
 
 namespace LANNENEX.MySQL.Statements
@@ -95,7 +96,8 @@ namespace LANNENEX.MySQL.Statements
                         // through AddRow renders as NULL.
                         if (val == null || val == DBNull.Value) valStrs.Add("NULL");
                         else if (val.GetType().IsSubclassOf(typeof(Expression))) valStrs.Add(((Expression)val).ToString(idnt));
-                        else if (val.GetType().Equals(typeof(int)) || val.GetType().Equals(typeof(long)) || val.GetType().Equals(typeof(float)) || val.GetType().Equals(typeof(double))) valStrs.Add(new AtomExpression(MySQL, val.ToString()).ToString(idnt));
+                        else if (val.GetType().Equals(typeof(int)) || val.GetType().Equals(typeof(long)) || val.GetType().Equals(typeof(float)) || val.GetType().Equals(typeof(double))) valStrs.Add(new AtomExpression(MySQL, (val is float || val is double) ? ((IFormattable)val).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(val, CultureInfo.InvariantCulture)).ToString(idnt));
+                        else if (val is bool) valStrs.Add(new AtomExpression(MySQL, (bool)val ? "TRUE" : "FALSE").ToString(idnt));
                         else valStrs.Add(new StringLiteralExpression(MySQL, val.ToString()).ToString(idnt));
                     }
                     rowStrs.Add("(" + JoinItems(valStrs) + ")");
