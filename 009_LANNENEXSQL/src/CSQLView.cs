@@ -399,7 +399,7 @@ namespace LANNENEX.SQL
 
         public void UpdatePostProcess()
         {
-            if (_postProcess != "{0}")
+            if (_postProcess != null && _postProcess != "{0}")
             {
                 CBuild ttNode = new CBuild(_view.View, _postProcess, true);
                 ttNode.TraverseNames(ReplaceTextTags);
