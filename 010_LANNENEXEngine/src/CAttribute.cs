@@ -622,6 +622,8 @@ namespace LANNENEX.Engine
                     // Values are normalised through the data type before comparison, so for
                     // example two spellings of the same number count as equal.
                     string thisValue = InvariantValue(changes.ContainsKey(instance) ? changes[instance] : (Instances.ContainsKey(instance) ? Instances[instance] : null));
+                    if (thisValue == null)
+                        continue;
                     foreach (KeyValuePair<string,string> change in changes)
                         if (change.Key.CompareTo(instance) != 0 && String.Compare(InvariantValue(change.Value), thisValue) == 0)
                             throw new CInstanceMustBeUniqueException(GetType().Name + ": Attribute '" + Name + "' of instance '" + instance + "' must be unique! Collides with instance '" + change.Key + "'.");
