@@ -20,12 +20,13 @@ namespace LANNENEX.Engine
 
         public void Save(Type propertyInstance, string product, string version, string license, string serializedXml)
         {
-            // A property not found in the loaded list is created for the save but not added to
+            // A property not found in the loaded list is created for the save and added to
             // Generators.
             CCodeGeneratorProperty property = Get(propertyInstance);
             if (property == null)
             {
                 property = new CCodeGeneratorProperty(propertyInstance.FullName);
+                m_generators.Add(property);
             }
             property.Product = product;
             property.Version = version;
