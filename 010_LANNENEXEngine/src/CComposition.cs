@@ -297,7 +297,7 @@ namespace LANNENEX.Engine
                     // The interface names are compared as well, because equal method names can
                     // appear in different interfaces.
                     if (interf != null && interf.Name.CompareTo(GetInterface(modelEvent.Model, call).Name) == 0
-                        && !FoundSource(modelEvent.Model, FindDatasetIndex(call) - 1, call, method, argument))
+                        && !FoundSource(modelEvent.Model, FindDatasetIndex(call), call, method, argument))
                     {
                         CMember member = new CMember();
                         member.SourceDataset = call.Dataset.Name;
@@ -469,7 +469,7 @@ namespace LANNENEX.Engine
                             {
                                 CMethod nextMethod = FindInterface(modelEvent.Model, Calls[j].InterfaceName).Methods.Find(new CModelFinder(Calls[j].MethodName).FindMethod);
                                 CArgument argument = nextMethod.Arguments.Find(new CModelFinder(member.Name).FindArgument);
-                                if (!FoundSource(modelEvent.Model, j - 1, Calls[j], member, nextMethod, argument))
+                                if (!FoundSource(modelEvent.Model, j, Calls[j], member, nextMethod, argument))
                                 {
                                     CMember inputMember = new CMember();
                                     inputMember.SourceDataset = Calls[j].Dataset.Name;
