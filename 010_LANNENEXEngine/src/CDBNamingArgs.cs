@@ -173,9 +173,9 @@ namespace LANNENEX.Engine
 		/// </summary>
 		public bool IsIdColumn()
 		{
-			// Needs Id set with no attribute name. The five-argument constructor sets Attribute
-			// whenever Id is true, so this holds there only when columnName is empty.
-			return Id && string.IsNullOrEmpty(Attribute);
+			// Needs Id set. The five-argument constructor also sets Attribute to the column
+			// name whenever Id is true.
+			return Id;
 		}
 		
 		/// <summary>
