@@ -304,10 +304,13 @@ namespace LANNENEX.Engine
 						}
 						this.Attributes.Add(entAttribute);
 					}
-					entAttribute.Instances.Add(id, attribute.Value);
+					entAttribute.Instances[id] = attribute.Value;
 				}
 			}
-			this.Instances.Add(id);
+			if (!this.Instances.Contains(id))
+			{
+				this.Instances.Add(id);
+			}
 		}
 
 		/// <summary>
