@@ -186,10 +186,10 @@ namespace LANNENEX.Engine
             CNode node = (CNode)evnt.Element;
             CRelation relation = evnt.Model.Snapshot.Relations.Find(new CModelFinderByRef(node).FindRelationByNode);
 
-            // NodeName and RelationName are not checked for null first, so an extension that
-            // refers only to a view or a specialization throws here; the relation found by node is
-            // also used without a null check.
-            if (NodeName.CompareTo(node.Name) == 0 &&
+            // NodeName and the relation found by node are checked for null first, so an extension
+            // that refers only to a view or a specialization is skipped here.
+            if (NodeName != null && relation != null &&
+                NodeName.CompareTo(node.Name) == 0 &&
                 relation.Name.CompareTo(RelationName) == 0)
             {
                 // The relink event is fired before ViewName is cleared, so its listeners still see
@@ -209,7 +209,7 @@ namespace LANNENEX.Engine
             CEntity entity = (CEntity)evnt.Element;
             // Only an extension that takes its name from the entity itself, through neither a view
             // nor a node, follows the entity rename.
-            if (entity == GetEntity(modelEvent.Model) &&
+            if (entity == TryGetEntity(modelEvent.Model) &&
                 Name.CompareTo(entity.Name) == 0 &&
                 ViewName == null &&
                 NodeName == null)
