@@ -9,10 +9,15 @@ namespace LANNENEX.Engine
         {
             if (Entity != null)
             {
-                // Find returns null when the entity is missing, and the call then throws
-                // NullReferenceException. The copied instances are checked before the base rules
+                // Find returns null when the entity is missing, and there is then no effect.
+                // The copied instances are checked before the base rules
                 // run.
-                model.Snapshot.Entities.Find(new CModelFinder(Entity.Name).FindEntity).VerifyCopyInstances(Entity);
+                var entity = model.Snapshot.Entities.Find(new CModelFinder(Entity.Name).FindEntity);
+                if (entity == null)
+                {
+                    return false;
+                }
+                entity.VerifyCopyInstances(Entity);
             }
             return base.HasEffect(model);
         }
