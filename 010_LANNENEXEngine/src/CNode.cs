@@ -310,9 +310,9 @@ namespace LANNENEX.Engine
 		public int NumberOfRelations(string entityInstanceID)
 		{
 			int nr = 0;
-			// A null refID loaded from XML makes CompareTo throw here and in GetRelationInstances.
+			// A refID loaded from XML may be null, so string.Compare is used here and in GetRelationInstances.
 			foreach (string refID in References.Values)
-				if (refID.CompareTo(entityInstanceID) == 0)
+				if (string.Compare(refID, entityInstanceID) == 0)
 					nr++;
 			return nr;
 		}
@@ -321,7 +321,7 @@ namespace LANNENEX.Engine
 		{
 			List<string> list = new List<string>();
 			foreach (KeyValuePair<string, string> reference in References)
-				if (reference.Value.CompareTo(entityInstanceID) == 0)
+				if (string.Compare(reference.Value, entityInstanceID) == 0)
 					list.Add(reference.Key);
 			return list;
 		}
