@@ -208,6 +208,7 @@ namespace LANNENEX.Engine
 			// Removed before inserting, so the index applies to the list without the moved
 			// attribute.
 			entity.Attributes.Remove(attribute);
+			deleted.Remove(attribute);
 
 			// Only -1 appends. Any other value must lie between 0 and the remaining live count, or
 			// Insert throws ArgumentOutOfRangeException.
@@ -217,8 +218,8 @@ namespace LANNENEX.Engine
 			}
 			else
 			{
-				// Deleted attributes always end up after every live one. Moving a deleted
-				// attribute removes it from the cache only once, so it is added twice.
+				// Deleted attributes other than the moved one end up after every live one. A moved
+				// deleted attribute is taken out of the cache, so it is added only once.
 				entity.Attributes.Insert(NewPosition, attribute);
 			}
 
