@@ -249,7 +249,8 @@ namespace LANNENEX.Engine
         }
 
         /// <summary>
-        /// Removes every pair that uses the deleted instance ID, as key or as value. Removals are
+        /// Removes every pair that uses the deleted instance ID, as key for a sub instance or as
+        /// value for a super instance. Removals are
         /// collected first because a Dictionary cannot change while it is being enumerated.
         /// </summary>
         protected override void OnDeleteInstanceEvent(CModelEvent modelEvent)
@@ -260,7 +261,8 @@ namespace LANNENEX.Engine
             {
                 List<string> delete = new List<string>();
                 foreach(KeyValuePair<string,string> kvp in this.Specialized)
-                    if(kvp.Value.CompareTo(diEvent.ID) == 0 || kvp.Key.CompareTo(diEvent.ID) == 0)
+                    if((this.SuperEntity.CompareTo(ent.Name) == 0 && kvp.Value.CompareTo(diEvent.ID) == 0)
+                        || (this.SubEntity.CompareTo(ent.Name) == 0 && kvp.Key.CompareTo(diEvent.ID) == 0))
                         if(!delete.Contains(kvp.Key))
                             delete.Add(kvp.Key);
                 foreach(string del in delete)
