@@ -251,6 +251,7 @@ namespace LANNENEX.Engine
                     element is CSpecialization && (element as CSpecialization).Name == tl.name)
                 {
                     this.Links.Remove(tl);
+                    this.Dirty = true;
                     return;
                 }
             }
@@ -260,6 +261,7 @@ namespace LANNENEX.Engine
         {
             while (this.Links.Count > 0)
                 this.Links.RemoveAt(0);
+            this.Dirty = true;
         }
 
         /// <summary>
