@@ -61,7 +61,7 @@ namespace LANNENEX.Engine
         public List<String> GroupBy
         {
             get { return m_groupBy; }
-            set { m_groupBy = value; Dirty = false; }
+            set { m_groupBy = value; Dirty = true; }
         }
 
         public override void FromXML(CXmlReader reader, XmlNode node)
