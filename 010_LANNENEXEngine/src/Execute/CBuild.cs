@@ -40,7 +40,7 @@ namespace LANNENEX.Engine.Execute
         /// </summary>
         public IDataSource Build()
         {
-            if (_parser.Top == null || _context == null)
+            if (_parser == null || _parser.Top == null || _context == null)
             {
                 return null;
             }
