@@ -114,7 +114,7 @@ namespace LANNENEX.Engine.Execute
 
             if (dataLeft == null || dataRight == null)
             {
-                return dataLeft == null ? (dataRight == null ? 0 : -1) : (dataRight == null ? 0 : 1);
+                return dataLeft == null ? (dataRight == null ? 0 : -1) : 1;
             }
 
             try
@@ -166,7 +166,7 @@ namespace LANNENEX.Engine.Execute
             // LIKE to regex: "_" becomes one character and "%" any run, so "a%c" is "a.*c". Only
             // the listed metacharacters are escaped.
             Match match = Regex.Match(data,
-                filter.Replace("[", "\\[").Replace("]", "\\]").Replace("(", "\\(").Replace(")", "\\)").Replace("*", "\\*").Replace("+", "\\+").Replace("?", "\\?").Replace("-", "\\-").Replace("^", "\\^").Replace("$", "\\$").Replace("_", ".").Replace("%", ".*"));
+                filter.Replace("\\", "\\\\").Replace(".", "\\.").Replace("{", "\\{").Replace("}", "\\}").Replace("|", "\\|").Replace("[", "\\[").Replace("]", "\\]").Replace("(", "\\(").Replace(")", "\\)").Replace("*", "\\*").Replace("+", "\\+").Replace("?", "\\?").Replace("-", "\\-").Replace("^", "\\^").Replace("$", "\\$").Replace("_", ".").Replace("%", ".*"));
 
             // The match must cover the whole value; a partial match elsewhere in the string does
             // not count.
