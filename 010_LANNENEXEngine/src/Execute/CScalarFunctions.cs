@@ -14,6 +14,7 @@ namespace LANNENEX.Engine.Execute
 		private ScalarFunction3Arg _func3;
 		private string _aggregatedValue = null;
 		private int _aggregatedCounter = 0;
+		private long _aggregatedSum = 0;
 		private bool _isAggregateFunction = false;
 
 		public EDataType ValueType
@@ -499,14 +500,17 @@ namespace LANNENEX.Engine.Execute
 			{
 				_aggregatedCounter++;
 				// The running mean is the first value; each later value updates it as ((n-1)*mean
-				// + value)/n.
+				// + value)/n, and an integer mean as sum/n, so that no truncation is carried on.
 				if (_aggregatedCounter == 1)
 					_aggregatedValue = value;
 				else
 					switch (Sources[0].ValueType)
 					{
 						// Avg = (Aggregatecount-1 * average + new_value) / Aggregatecount
-						case EDataType.dtInt: _aggregatedValue = ((((_aggregatedCounter - 1) * Convert.ToInt64(_aggregatedValue)) + Convert.ToInt64(value)) / _aggregatedCounter).ToString(); break;
+						case EDataType.dtInt:
+							if (_aggregatedCounter == 2) _aggregatedSum = Convert.ToInt64(_aggregatedValue);
+							_aggregatedSum += Convert.ToInt64(value);
+							_aggregatedValue = (_aggregatedSum / _aggregatedCounter).ToString(); break;
 						// Worked example: mean 2 after 2 values, new value 5, n=3 gives (2*2+5)/3
 						// = 3.
 						case EDataType.dtDecimal: _aggregatedValue = ((((_aggregatedCounter - 1) * Convert.ToDecimal(_aggregatedValue)) + Convert.ToDecimal(value)) / _aggregatedCounter).ToString(); break;
