@@ -10,6 +10,7 @@ namespace LANNENEX.Engine.Parser
     public class CLEX
     {
         private CLEXInput _input;
+        private int _depth;
         
         public string Refactor(List<CLEXToken> list)
         {
@@ -76,7 +77,7 @@ namespace LANNENEX.Engine.Parser
         /// IS NULL and IS NOT NULL come before shorter forms so they match whole.
         /// </summary>
         private static string _rxOperator = 
-			"(e|E)(s|S)(c|C)(a|A)(p|P)(e|E)|" +
+			"(e|E)(s|S)(c|C)(a|A)(p|P)(e|E)\\s|" +
 			"(i|I)(s|S)\\s+(n|N)(o|O)(t|T)\\s+(n|N)(u|U)(l|L)(l|L)|" + // IS NOT NULL
             "(i|I)(s|S)\\s+(n|N)(u|U)(l|L)(l|L)|" + // IS NULL
             "(n|N)(o|O)(t|T)\\s+(l|L)(i|I)(k|K)(e|E)\\s|" + // NOT LIKE
@@ -153,6 +154,10 @@ namespace LANNENEX.Engine.Parser
             {
                 // Consumes the closing bracket and returns null so the enclosing Parse call stops
                 // and hands its tokens to MakeBlock.
+                if (this._depth == 0)
+                {
+                    throw new Exception("Lexical: unmatched ')' in '" + this._input.Remaining + "'!");
+                }
                 this._input.Cursor++;
                 return null;
             }
@@ -252,7 +257,15 @@ namespace LANNENEX.Engine.Parser
         {
             // Skips "(" before parsing the contents; the nested Parse consumes the matching ")".
             this._input.Cursor++;
-            return new CLEXToken(ELEXToken.Block) { Children = this.Parse() };
+            this._depth++;
+            try
+            {
+                return new CLEXToken(ELEXToken.Block) { Children = this.Parse() };
+            }
+            finally
+            {
+                this._depth--;
+            }
         }
 
         public CLEX()
