@@ -49,10 +49,10 @@ namespace LANNENEX.Engine.Parser
 						}
 					case ELEXToken.NumericConstant:
 						{
-							// Parsed with the invariant culture but formatted with the current
-							// one, so "1.5" may come back as "1,5".
+							// Parsed and formatted with the invariant culture, so "1.5" comes
+							// back as "1.5".
 							double d = Convert.ToDouble(_token, CultureInfo.InvariantCulture);
-							return (d).ToString();
+							return (d).ToString(CultureInfo.InvariantCulture);
 						}
 					case ELEXToken.StringConstant:
 						{
