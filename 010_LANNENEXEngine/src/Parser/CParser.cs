@@ -111,16 +111,16 @@ namespace LANNENEX.Engine.Parser
         }
 
         /// <summary>
-        /// Picks the loosest-binding token, which becomes the root of this list. Comparison is
-        /// strict, so on a tie the first one wins; "a - b - c" splits at the first "-", which
-        /// groups it as a - (b - c).
+        /// Picks the loosest-binding token, which becomes the root of this list. On a tie between
+        /// two-exit operators the last one wins, so "a - b - c" splits at the second "-", which
+        /// groups it as (a - b) - c; on any other tie the first one wins.
         /// </summary>
         protected CParserToken FindHighestPrecedence(List<CParserToken> list)
         {
             CParserToken highest = null;
             foreach (CParserToken l in list)
             {
-                highest = highest == null || highest.Precedence < l.Precedence ? l : highest;
+                highest = highest == null || highest.Precedence < l.Precedence || highest.Precedence == l.Precedence && highest.Type == EParserToken.Operator && l.Type == EParserToken.Operator && highest.NumberOfExits == 2 && l.NumberOfExits == 2 ? l : highest;
             }
             return highest;
         }
@@ -328,6 +328,10 @@ namespace LANNENEX.Engine.Parser
         public string RefactorTop()
         {
             List<CLEXToken> tokens = new List<CLEXToken>();
+            if (Top == null)
+            {
+                return string.Empty;
+            }
             Refactor(tokens, Top);
             CLEX clex = new CLEX();
             
@@ -364,7 +368,7 @@ namespace LANNENEX.Engine.Parser
                 case EParserToken.NumericConstant:
                     // Numbers are rewritten in invariant culture so the text does not depend on
                     // the current locale's decimal separator; "1.50" comes back as "1.5".
-                    list.Add(new CLEXToken(ELEXToken.NumericConstant, System.Convert.ToDouble(top.Token).ToString(System.Globalization.CultureInfo.InvariantCulture)));
+                    list.Add(new CLEXToken(ELEXToken.NumericConstant, System.Convert.ToDouble(top.Token, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture)));
                     break;
 
                 case EParserToken.Operator:
@@ -386,7 +390,7 @@ namespace LANNENEX.Engine.Parser
 
                         if (top.Exits.Count > 1)
                         {
-                            RefactorOperatorChild(list, top, 1, RightHasHigherPrecedence(top, top.Exits[1]));
+                            RefactorOperatorChild(list, top, 1, top.Type == EParserToken.Enumerator ? RightHasHigherPrecedence(top, top.Exits[1]) : !RightHasHigherPrecedence(top.Exits[1], top));
                         }
                     }
                     break;
