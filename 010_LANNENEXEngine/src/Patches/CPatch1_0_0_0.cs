@@ -62,7 +62,7 @@ namespace LANNENEX.Engine.Patches
 					//holding the ID of the extend with
 					if ((idNode != null) && (extendWithNode != null))
 					{
-						System.Xml.XmlElement attrNode = document.CreateElement("lannenex:attributeName");
+						System.Xml.XmlElement attrNode = document.CreateElement("lannenex:attributeName", manager.LookupNamespace("lannenex"));
 						// The new attribute name is the extend-with name plus "ID", e.g.
 						// "Customer" becomes "CustomerID".
 						attrNode.InnerText = extendWithNode.InnerText + "ID";
@@ -122,9 +122,9 @@ namespace LANNENEX.Engine.Patches
 				// breaks the query.
 				foreach (System.Xml.XmlNode attrNode in viewNode.SelectNodes("./lannenex:viewAttribute[lannenex:extendWithName='" + curEW + "']", manager))
 				{
-					//a non-view has the id when there is no attribute name, a view when there is one
+					//a non-view has the id when there is no attribute name, a view when it is 'ID'
 					if ((!isView && (attrNode.SelectSingleNode("./lannenex:attributeName", manager) == null)) ||
-						(isView && (attrNode.SelectSingleNode("./lannenex:attributeName['ID']", manager) != null)))
+						(isView && (attrNode.SelectSingleNode("./lannenex:attributeName[.='ID']", manager) != null)))
 					{
 						hasID = true;
 						break;
@@ -192,8 +192,9 @@ namespace LANNENEX.Engine.Patches
 
 		protected System.Xml.XmlNode NewIDAttr(System.Xml.XmlDocument document, string extendWithName, string attributeName)
 		{
-			System.Xml.XmlElement newAttribute = document.CreateElement("lannenex:viewAttribute");
-			System.Xml.XmlElement nameNode = document.CreateElement("lannenex:name");
+			string ns = Manager(document).LookupNamespace("lannenex");
+			System.Xml.XmlElement newAttribute = document.CreateElement("lannenex:viewAttribute", ns);
+			System.Xml.XmlElement nameNode = document.CreateElement("lannenex:name", ns);
 
 			// A null extend-with name gives the view's own "ID"; otherwise e.g. "OrderID".
 			nameNode.InnerText = (extendWithName != null ? extendWithName : "") + "ID";
@@ -201,13 +202,13 @@ namespace LANNENEX.Engine.Patches
 
 			if (extendWithName != null)
 			{
-				System.Xml.XmlElement extendWithNameNode = document.CreateElement("lannenex:extendWithName");
+				System.Xml.XmlElement extendWithNameNode = document.CreateElement("lannenex:extendWithName", ns);
 				extendWithNameNode.InnerText = extendWithName;
 				newAttribute.InsertAfter(extendWithNameNode, nameNode);
 
 				if (attributeName != null)
 				{
-					System.Xml.XmlElement attrNode = document.CreateElement("lannenex:attributeName");
+					System.Xml.XmlElement attrNode = document.CreateElement("lannenex:attributeName", ns);
 					attrNode.InnerText = attributeName;
 					newAttribute.InsertAfter(attrNode, extendWithNameNode);
 				}
