@@ -168,7 +168,7 @@ namespace LANNENEX.Engine
                     if (a != null)
                     {
                         CAttribute newAttribute = Entity.AddAttribute(attribute.Name, (EDataType)attribute.DataType,
-                            attribute.DataSize, attribute.MustBeUnique, attribute.MustExist, attribute.DefaultValue,
+                            attribute.DataSize, attribute.Size.Scale, attribute.MustBeUnique, attribute.MustExist, attribute.DefaultValue,
                             attribute.CheckConstraint, attribute.Description);
                         // The foreign-key link gets its own copy, so the change does not hold the
                         // caller's object.
