@@ -77,6 +77,17 @@ namespace LANNENEX.Tests
             Assert.ThrowsAny<CModelException>(() => model.AddChange(new CDeleteEntity { EntityName = "Nobody" }));
             Assert.ThrowsAny<CModelException>(() => model.AddChange(new CRenameAttribute { EntityName = "Customer", AttributeName = "Age", NewAttributeName = "Name" }));
             Assert.Equal(changes, model.Evolutions.Count);
+
+            // a unique value may be missing in many instances, but not be the same in two
+            ModelFactory.NewEntity(model, "Card", new CAttribute { Name = "Code", DataType = EDataType.dtString, MustExist = false, MustBeUnique = true });
+            CEntity cards = new CEntity("Card");
+            cards.AddNewInstance(Snap(model, "Card"), new Dictionary<string, string> { { "Code", null } });
+            cards.AddNewInstance(Snap(model, "Card"), new Dictionary<string, string> { { "Code", null } });
+            model.AddChange(new CNewInstance { Entity = cards });
+            cards = new CEntity("Card");
+            cards.AddNewInstance(Snap(model, "Card"), new Dictionary<string, string> { { "Code", "A" } });
+            cards.AddNewInstance(Snap(model, "Card"), new Dictionary<string, string> { { "Code", "A" } });
+            Assert.ThrowsAny<CModelException>(() => model.AddChange(new CNewInstance { Entity = cards }));
         }
 
         [Fact]
@@ -197,6 +208,12 @@ namespace LANNENEX.Tests
             Dictionary<string, string> row = result.GetInstanceColumns(result.Instances[0]).Where(c => c.Key.type == EColumnType.Attribute).ToDictionary(c => c.Key.name, c => c.Value);
             Assert.Equal(result.Related[result.Instances[0]][0], row["ID"]);
             Assert.Equal("Ann", row["Who"]);
+
+            // subtraction groups from the left, and a dot in a like pattern is only a dot
+            view.WhereClause = "Age - 20 - 5 = 5";
+            Assert.Equal(new[] { "Ann" }, new CViewInstance(model, view).Instances.Select(id => name.ValueOf(id)).ToArray());
+            view.WhereClause = "Name like 'A.n'";
+            Assert.Empty(new CViewInstance(model, view).Instances);
 
             // a rename reaches a filter that compares with a number
             view.WhereClause = "Age >= 18";

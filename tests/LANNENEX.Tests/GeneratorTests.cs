@@ -29,7 +29,7 @@ namespace LANNENEX.Tests
             return new CEngine().LoadModelFromFile(ModelFactory.ExampleFile);
         }
 
-        /// <summary>The example model with a later history, saved and loaded again as the generator program does: a rename, a delete and a new attribute, and a renamed entity.</summary>
+        /// <summary>The example model with a later history, saved and loaded again as the generator program does: a rename, a delete and a new attribute, a renamed entity and a wider decimal.</summary>
         public static CModel ExampleWithHistory()
         {
             CModel model = Example();
@@ -39,6 +39,10 @@ namespace LANNENEX.Tests
             order.Attributes.Add(new CAttribute { Name = "Note", DataType = EDataType.dtString, MustExist = false, MustBeUnique = false, Size = new CAttribute.CDataSize(80) });
             model.AddChange(new CNewAttribute { Entity = order });
             model.AddChange(new CRenameEntity { EntityName = "Product", NewEntityName = "Article" });
+            CEntity customer = new CEntity(model.Snapshot.Entities.Find(e => e.Name == "Customer"));
+            CAttribute balance = customer.Attributes.Find(a => a.Name == "Balance");
+            balance.Size = new CAttribute.CDataSize(14, 3);
+            model.AddChange(new CEditAttribute(customer, balance));
             string file = Path.GetTempFileName();
             new CEngine().SaveModelToFile(model, file);
             return new CEngine().LoadModelFromFile(file);

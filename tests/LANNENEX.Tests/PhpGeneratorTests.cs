@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using LANNENEX.Code.PHP;
+using LANNENEX.Code.PHP.Generators;
+using LANNENEX.Engine;
 using Xunit;
 
 namespace LANNENEX.Tests
@@ -44,6 +46,21 @@ namespace LANNENEX.Tests
             Assert.DoesNotContain("$rv = 1;", files["shp.DB.ShopService.php"]);
             Assert.Contains("$rv = ((int)pg_affected_rows($pg_result));", files["shp.DB.ShopService.php"]);
             Assert.Contains("$ConnectionResource = pg_connect(shp_ConnectionString);", files["shp.WS.ShopService.php"]);
+        }
+
+        [Fact]
+        public void ProxySendsTheTicketAndLoginThatItIsGiven()
+        {
+            ICodeGenerator generator = GeneratorTests.Load("LANNENEX.Code.PHP.Generators.MySQLforPHP");
+            PHPProperties properties = (PHPProperties)generator.GeneratorProperties;
+            properties.supportTicket = true;
+            properties.userLogin = true;
+            Dictionary<string, string> files = GeneratorTests.Generate(generator, GeneratorTests.Example());
+            string proxy = files["shp.Proxy.ShopService.php"];
+            Assert.Contains("public function __construct($url, $ticket, $userid, $password)", proxy);
+            Assert.Contains("$rv = array('ID'=>$ID);\r\n\t\t$rv['ticket'] = $this->ticket;\r\n\t\t$rv['userid'] = $this->userid;\r\n\t\t$rv['password'] = $this->password;\r\n", proxy);
+            // SoapClient sends only what the request declares
+            Assert.Contains("name=\"password\" type=\"s:string\"", files["shp.WSDL.ShopService.xml"]);
         }
 
         [Fact]

@@ -28,6 +28,10 @@ namespace LANNENEX.Tests
             Assert.Contains("VIEW \"v_shp_CustomerOrders\" (\"ID\", \"Placed\", \"Total\", \"CustomerName\")", sql);
             Assert.Contains("AND c_u_sequenceNumber = 8;", sql);
             Assert.EndsWith("CALL sp_install_lannenex_model;\r\nGO -- 'end-of-command\r\nDELIMITER ;\r\n-- End\r\n", sql);
+
+            CModel model = GeneratorTests.Example();
+            ModelFactory.NewEntity(model, "Card", new CAttribute { Name = "Code", DataType = EDataType.dtString, Size = new CAttribute.CDataSize(20), MustExist = true, MustBeUnique = true });
+            Assert.Contains("\"c_u_Code\" VARCHAR(20) NOT NULL UNIQUE", Script("LANNENEX.Code.MySQL.CMySQLCodeGenerator", model));
         }
 
         [Fact]
@@ -38,6 +42,7 @@ namespace LANNENEX.Tests
             Assert.Contains("ALTER TABLE \"t_shp_u_Customer\" DROP COLUMN \"c_u_Notes\";", sql);
             Assert.Contains("ALTER TABLE \"t_shp_u_Order\" ADD COLUMN \"c_u_Note\" VARCHAR(80) NULL;", sql);
             Assert.Contains("ALTER TABLE \"t_shp_u_Product\" RENAME TO \"t_shp_u_Article\";", sql);
+            Assert.Contains("ALTER TABLE \"t_shp_u_Customer\" MODIFY COLUMN \"c_u_Balance\" DECIMAL(14, 3) NULL;", sql);
             // each change is its own logged step, run once
             Assert.True(sql.IndexOf("c_u_sequenceNumber = 9;") < sql.IndexOf("CHANGE COLUMN \"c_u_Age\""));
             Assert.True(sql.IndexOf("c_u_sequenceNumber = 10;") < sql.IndexOf("DROP COLUMN \"c_u_Notes\""));
@@ -65,6 +70,8 @@ namespace LANNENEX.Tests
             Assert.Contains("rename column \"c_u_Age\" to \"c_u_Years\"", later);
             Assert.Contains("rename column \"c_u_Notes\" to \"d_u_Notes\"", later);
             Assert.Contains("add column \"c_u_Note\" varchar(80) null", later);
+            // the decimal is widened with its precision and scale
+            Assert.Contains("\"f_lannenex_shp_altercolumn_helper\"('lib','t_shp_u_Customer','c_u_Balance','numeric',917511);", later);
         }
 
         [Fact]
