@@ -5,7 +5,7 @@ using Xunit;
 
 namespace LANNENEX.Tests
 {
-    /// <summary>Job 9: the C# data layer, web services and WCF services.</summary>
+    /// <summary>The C# data layer, web services and WCF services.</summary>
     public class CSharpGeneratorTests
     {
         [Fact]

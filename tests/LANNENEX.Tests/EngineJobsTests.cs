@@ -8,7 +8,7 @@ using Xunit;
 
 namespace LANNENEX.Tests
 {
-    /// <summary>The engine's jobs 2 to 7, each from its public call.</summary>
+    /// <summary>The engine's work on models, each from its public call.</summary>
     public class EngineJobsTests
     {
         static CEntity Snap(CModel model, string name)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace LANNENEX.Tests
 {
-    /// <summary>Jobs 11 and 12: PHP classes and WSDL for MySQL and PostgreSQL, and the PHP writer's rules.</summary>
+    /// <summary>PHP classes and WSDL for MySQL and PostgreSQL, and the PHP writer's rules.</summary>
     public class PhpGeneratorTests
     {
         static readonly string[] Functions = {

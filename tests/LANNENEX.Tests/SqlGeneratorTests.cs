@@ -6,7 +6,7 @@ using Xunit;
 
 namespace LANNENEX.Tests
 {
-    /// <summary>The DDL generators (jobs 10, 13, 14) and the SQL library's rules they rest on.</summary>
+    /// <summary>The DDL generators for MySQL, PostgreSQL and SQL Server, and the SQL library's rules they rest on.</summary>
     public class SqlGeneratorTests
     {
         static string Script(string typeName, CModel model)
