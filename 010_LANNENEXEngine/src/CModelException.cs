@@ -4,12 +4,13 @@ namespace LANNENEX.Engine
 {
     /// <summary>
     /// Exception that might be thrown by any of the model classes
+    /// Base type for model errors; CChangeNotAddedException derives from it.
     /// </summary>
     public class CModelException : Exception
     {
         public CModelException()
+            : base()
         {
-
         }
 
         /// <summary>
@@ -18,7 +19,13 @@ namespace LANNENEX.Engine
         public CModelException(string message)
             : base(message)
         {
+        }
 
+        /// <summary>
+        /// The inner exception keeps the original failure when a lower-level error is wrapped.
+        /// </summary>
+        public CModelException(string message, Exception innerException) : base(message, innerException)
+        {
         }
     }
 }
