@@ -116,7 +116,7 @@ namespace LANNENEX.Interface
 
             // A relation whose foreign key cannot be implemented is rejected before any SQL table
             // is built.
-            if (!CSQLForeignKey.RelationImplementsFK(relation))
+            if (!CSQLForeignKey.RelationImplementsTable(relation))
                 throw new CIFException(GetType().Name + ": method '" + method.Name + "' cannot implement relation '" + method.RelationName + "'. Remove this method from the interface before generating code!");		
 
 

@@ -301,7 +301,7 @@ namespace LANNENEX.SQL
 
 			// This overload is for relations stored as their own table; the node names the entity
 			// this column points to.
-			if(!CSQLForeignKey.RelationImplementsFK(relation))
+			if(!CSQLForeignKey.RelationImplementsTable(relation))
 				throw new CSQLException(GetType().Name + ": relation '" + relation.Name + "' is not implemented as a table!");
 
 			CEntity pkEntity = model.Snapshot.Entities.Find(new CModelFinder(node.EntityName).FindEntity);

@@ -23,7 +23,7 @@ namespace LANNENEX.SQL
 			
 			// A relation stored as its own table is dropped whole; otherwise only its FK column in
 			// the entity table is dropped.
-			if(CSQLForeignKey.RelationImplementsFK(relation))
+			if(CSQLForeignKey.RelationImplementsTable(relation))
 				InitUsingRelation(relation);
 			else
 			{

@@ -238,7 +238,7 @@ namespace LANNENEX.SQL
 				throw new CSQLException(GetType().Name + ": relation '" + editRelation.Relation.Name + "' not found in model!");
 			}
 
-			if (CSQLForeignKey.RelationImplementsFK(oldRelation))
+			if (CSQLForeignKey.RelationImplementsTable(oldRelation))
 			{
 				InitUsingRelation(oldRelation);
 			}
@@ -255,7 +255,7 @@ namespace LANNENEX.SQL
 			}
 
 			_changedRelation = new CSQLDDL(code, Model);
-			if (CSQLForeignKey.RelationImplementsFK(editRelation.Relation))
+			if (CSQLForeignKey.RelationImplementsTable(editRelation.Relation))
 			{
 				_changedRelation.InitUsingRelation(editRelation.Relation);
 

@@ -59,11 +59,11 @@ namespace LANNENEX.SQL
 		}
 
 		/// <summary>
-		/// RelationImplementsFK
+		/// RelationImplementsTable
 		/// </summary>
 		/// <param name="relation"></param>
 		/// <returns></returns>
-		public static bool RelationImplementsFK(CRelation relation)
+		public static bool RelationImplementsTable(CRelation relation)
 		{
 			// Equal cardinalities on both ends, or optional on both ends, need a separate relation
 			// table instead of a foreign key column.
@@ -97,13 +97,13 @@ namespace LANNENEX.SQL
 		}
 
 		/// <summary>
-		/// RelationImplementsUniqueFK
+		/// RelationImplementsUniqueTable
 		/// </summary>
 		/// <param name="relation"></param>
 		/// <returns></returns>
-		public static bool RelationImplementsUniqueFK(CRelation relation)
+		public static bool RelationImplementsUniqueTable(CRelation relation)
 		{
-			if (!RelationImplementsFK(relation))
+			if (!RelationImplementsTable(relation))
 			{
 				return false;
 			}
@@ -119,10 +119,10 @@ namespace LANNENEX.SQL
 		/// <returns></returns>
 		public static CNode GetNodeImplementingFK(CRelation relation)
 		{
-			if (RelationImplementsFK(relation))
+			if (RelationImplementsTable(relation))
 			{
 				// Returns null for relations implemented as their own table. Callers must check
-				// RelationImplementsFK first.
+				// RelationImplementsTable first.
 				return null;
 			}
 
@@ -142,7 +142,7 @@ namespace LANNENEX.SQL
 		public static CNode GetNodeImplementingPK(CRelation relation)
 		{
 			// Null under the same rule as GetNodeImplementingFK.
-			if (RelationImplementsFK(relation))
+			if (RelationImplementsTable(relation))
 			{
 				return null;
 			}
@@ -185,7 +185,7 @@ namespace LANNENEX.SQL
 			{
 				// Only relations implemented as a column can belong to a single table. Relations
 				// implemented as their own table always give false.
-				if (!RelationImplementsFK(relation))
+				if (!RelationImplementsTable(relation))
 				{
 					return GetNodeImplementingFK(relation).EntityName.CompareTo(tableName) == 0;
 				}

@@ -151,7 +151,7 @@ namespace LANNENEX.SQL
 
 				// A relation table yields four keys: from id, then the relation table's matching
 				// foreign key, its other foreign key, then the join table id.
-				if (CSQLForeignKey.RelationImplementsFK(relation))
+				if (CSQLForeignKey.RelationImplementsTable(relation))
 				{
 					_chain.Add(new CSQLKey(_view.FromTable, _view.FromTable.Columns.Find(new CSQLColumnFinder(string.Empty).FindID)));
 

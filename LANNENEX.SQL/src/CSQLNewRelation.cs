@@ -53,7 +53,7 @@ namespace LANNENEX.SQL
 
 			// A relation implemented as its own table creates that table. Otherwise one foreign
 			// key column is added to the table of the holding side.
-			if (CSQLForeignKey.RelationImplementsFK(newRelation.Relation))
+			if (CSQLForeignKey.RelationImplementsTable(newRelation.Relation))
 			{
 				InitUsingRelation(_newRelation.Relation);
 			}

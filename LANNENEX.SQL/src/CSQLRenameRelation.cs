@@ -33,7 +33,7 @@ namespace LANNENEX.SQL
 
             // A relation that has its own table is set up from the relation. Otherwise it is set
             // up from the entity at the other end from the node that holds the key.
-            if (CSQLForeignKey.RelationImplementsFK(rel))
+            if (CSQLForeignKey.RelationImplementsTable(rel))
                 InitUsingRelation(rel);
             else
                 InitUsingEntity(Model.Snapshot.Entities.Find(new CModelFinder(CSQLForeignKey.GetOtherNode(rel, CSQLForeignKey.GetNodeImplementingFK(rel)).EntityName).FindEntity));

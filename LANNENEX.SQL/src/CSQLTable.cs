@@ -68,7 +68,7 @@ namespace LANNENEX.SQL
             _model = model;
             // A relation with its own table becomes a relationship table; otherwise the table is
             // the entity that holds the FK.
-            if (CSQLForeignKey.RelationImplementsFK(relation))
+            if (CSQLForeignKey.RelationImplementsTable(relation))
             {
                 InitUsingRelation(relation);
             }
@@ -135,7 +135,7 @@ namespace LANNENEX.SQL
                         {
                             // Each referencing table is added once, keyed by state, type and name,
                             // since several relations can lead to the same table.
-                            if (_referencedBy.Find(new CSQLTableFinder("t", CSQLForeignKey.RelationImplementsFK(relation) ? "r" : "u", CSQLForeignKey.RelationImplementsFK(relation) ? relation.Name : CSQLForeignKey.GetNodeImplementingFK(relation).EntityName).Find) == null)
+                            if (_referencedBy.Find(new CSQLTableFinder("t", CSQLForeignKey.RelationImplementsTable(relation) ? "r" : "u", CSQLForeignKey.RelationImplementsTable(relation) ? relation.Name : CSQLForeignKey.GetNodeImplementingFK(relation).EntityName).Find) == null)
                             {
                                 // Referencing tables are built without their own referencing
                                 // tables, which keeps this from recursing without end.

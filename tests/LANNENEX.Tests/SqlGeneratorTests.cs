@@ -117,7 +117,7 @@ namespace LANNENEX.Tests
         {
             // one customer, many orders: the order holds a mandatory key
             CRelation r = Relation(ECardinality.one, ECardinality.zeroToMany);
-            Assert.False(CSQLForeignKey.RelationImplementsFK(r));
+            Assert.False(CSQLForeignKey.RelationImplementsTable(r));
             Assert.False(r.IsAnEntity());
             Assert.True(CSQLForeignKey.NodeImplementsFK(r.Node2, r.Node1));
             Assert.False(CSQLForeignKey.NodeImplementsFK(r.Node1, r.Node2));
@@ -134,7 +134,7 @@ namespace LANNENEX.Tests
             Assert.True(CSQLForeignKey.FKIsUnqiue(single.Node2, single.Node1));
             // many to many: a relation table, as the engine sees it
             CRelation many = Relation(ECardinality.zeroToMany, ECardinality.oneToMany);
-            Assert.True(CSQLForeignKey.RelationImplementsFK(many));
+            Assert.True(CSQLForeignKey.RelationImplementsTable(many));
             Assert.True(many.IsAnEntity());
         }
     }
