@@ -12,7 +12,7 @@ namespace LANNENEX.SQL
 		private string  _type = string.Empty; // u = user-defined data, id = entity-id, r = relation-fk, p = specialization-fk
 		private string _dataType = string.Empty; // int, decimal, datetime, ...
 		private int? _dataSize = null;
-		private int? _dateScale = null;
+		private int? _dataScale = null;
 		private string _specifiers = string.Empty; // identity(1,1) primary key clustered, ...
 		private bool _nullable = true; // kolonne kann null werden?
 		private CModel _model;
@@ -69,7 +69,7 @@ namespace LANNENEX.SQL
 		public int? DataSize{ get {return _dataSize;} set{_dataSize = value;} }
 
 		/// <summary>Liefert die Anzahl Stellen hinter dem Komma (nur bei Datentyp 'decimal' von Bedeutung).</summary>
-		public int? DataScale{ get{return _dateScale;} set{_dateScale = value;} }
+		public int? DataScale{ get{return _dataScale;} set{_dataScale = value;} }
 
 		/// <summary>SQL-Anweisungen die nach dem Typ angehängt werden. z.B. 'identity(1,1) primary key clustered'</summary>
 		public string Specifiers{ get{return _specifiers;} set{_specifiers = value;} }
@@ -227,7 +227,7 @@ namespace LANNENEX.SQL
 			_dataSize = attribute.DataSize;
 			// The scale is taken only when a size is set, so a decimal without size never carries
 			// a scale.
-			_dateScale = _dataSize == null ? null : attribute.Size.Scale;
+			_dataScale = _dataSize == null ? null : attribute.Size.Scale;
 			_specifiers = string.Empty;
 			// Null or false MustExist both leave the column nullable; only an explicit true makes
 			// it NOT NULL.
@@ -252,7 +252,7 @@ namespace LANNENEX.SQL
 			_type = string.Empty;
 			_dataType = string.Empty;
 			_dataSize = null;
-			_dateScale = null;
+			_dataScale = null;
 			_specifiers = string.Empty;
 			_nullable = true;
 
@@ -292,7 +292,7 @@ namespace LANNENEX.SQL
 			_type = string.Empty;
 			_dataType = string.Empty;
 			_dataSize = null;
-			_dateScale = null;
+			_dataScale = null;
 			_specifiers = string.Empty;
 			_nullable = true;
 			
@@ -328,7 +328,7 @@ namespace LANNENEX.SQL
 			_type = string.Empty;
 			_dataType = string.Empty;
 			_dataSize = null;
-			_dateScale = null;
+			_dataScale = null;
 			_specifiers = string.Empty;
 			_nullable = true;
 
@@ -372,7 +372,7 @@ namespace LANNENEX.SQL
 			_type = copyFrom.Type;
 			_dataType = copyFrom.DataType;
 			_dataSize = copyFrom.DataSize;
-			_dateScale = copyFrom.DataScale;
+			_dataScale = copyFrom.DataScale;
 			_specifiers = copyFrom.Specifiers;
 			_nullable = copyFrom.Nullable;
 			_unique = copyFrom.Unqiue;
