@@ -77,6 +77,7 @@ namespace LANNENEX.Code.csharp
 			
 			ret += "\t\tprivate string _tempDir = \".\";\r\n";
 			ret += "\t\tprivate bool _odbcCloseAfterUse;\r\n";
+			ret += "\t\tprivate int _odbcUseCount;\r\n";
 			ret += "\t\tprivate OdbcConnection _dbConnection = null;\r\n";
 			ret += "\t\tprivate OdbcTransaction _dbTransaction = null;\r\n";
 			ret += "\t\tprivate int? _dbTimeout = null;\r\n";
@@ -141,7 +142,7 @@ namespace LANNENEX.Code.csharp
 			ret += "\t\t}\r\n";
 			
 			ret += "\t\tprotected void DBConnect()\r\n\t\t{\r\n";
-			ret += "\t\t\tif (_odbcCloseAfterUse = (_dbConnection.State != ConnectionState.Open))\r\n\t\t\t{\r\n\t\t\t\t_dbConnection.Open();\r\n";
+			ret += "\t\t\tif (_odbcUseCount++ == 0 && (_odbcCloseAfterUse = (_dbConnection.State != ConnectionState.Open)))\r\n\t\t\t{\r\n\t\t\t\t_dbConnection.Open();\r\n";
 			ret += "\t\t\t\tif (IsMySql)\r\n\t\t\t\t{\r\n";
 			ret += "\t\t\t\t\tusing(OdbcCommand cmd = _dbConnection.CreateCommand())\r\n";
 			ret += "\t\t\t\t\t{\r\n";
@@ -151,7 +152,7 @@ namespace LANNENEX.Code.csharp
 				"\t\t\t\t\t}\r\n\t\t\t\t}\r\n\t\t\t}\r\n";
 			ret += "\t\t}\r\n";
 			
-			ret += "\t\tprotected void DBClose() { if (_odbcCloseAfterUse) _dbConnection.Close(); }\r\n";
+			ret += "\t\tprotected void DBClose() { if (--_odbcUseCount == 0 && _odbcCloseAfterUse) _dbConnection.Close(); }\r\n";
 			
 			return ret;
 		}
@@ -765,7 +766,7 @@ namespace LANNENEX.Code.csharp
 				codeIndent + "}\r\n";
 			
 			ret +=
-				codeIndent + "else if(!File.Exists(TempDir+\"/\"+transactionId))\r\n";
+				codeIndent + "else if(!File.Exists(TempDir+\"/\"+Path.GetFileName(transactionId)))\r\n";
 			ret +=
 				codeIndent + "{\r\n";
 			ret +=
@@ -778,7 +779,7 @@ namespace LANNENEX.Code.csharp
 			ret +=
 				codeIndent + "{\r\n";
 			ret +=
-				codeIndent + "	rv.transactionId = transactionId;\r\n";
+				codeIndent + "	rv.transactionId = Path.GetFileName(transactionId);\r\n";
 			ret +=
 				codeIndent + "}\r\n";
 			
@@ -881,7 +882,7 @@ namespace LANNENEX.Code.csharp
 			ret +=
 				codeIndent + "{\r\n";
 			ret +=
-				codeIndent + "	rv.transactionId = transactionId;\r\n";
+				codeIndent + "	rv.transactionId = Path.GetFileName(transactionId);\r\n";
 			ret +=
 				codeIndent + "}\r\n";
 			
@@ -889,7 +890,7 @@ namespace LANNENEX.Code.csharp
 				codeIndent + "using (FileStream readFS = File.Open(TempDir+\"/\"+rv.transactionId, FileMode.Open, FileAccess.Read))\r\n" +
 				codeIndent + "{\r\n";
 			ret +=
-				codeIndent + "	long cursor = ((long)startReadingAt > 0 ? ((long)startReadingAt < readFS.Length ? (long)startReadingAt : readFS.Length-1) : 0);\r\n";
+				codeIndent + "	long cursor = ((long)startReadingAt > 0 ? ((long)startReadingAt < readFS.Length ? (long)startReadingAt : readFS.Length) : 0);\r\n";
 			ret +=
 				codeIndent + "	if (cursor > 0) readFS.Seek(cursor, SeekOrigin.Begin);\r\n";
 			ret +=
@@ -1335,7 +1336,7 @@ namespace LANNENEX.Code.csharp
 					ret = "OdbcType.DateTime";
 					break;
 				case EDataType.dtFloat:
-					ret = "OdbcType.Real";
+					ret = "OdbcType.Double";
 					break;
 				case EDataType.dtDecimal:
 					ret = "OdbcType.Decimal";

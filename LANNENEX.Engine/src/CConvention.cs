@@ -172,24 +172,19 @@ namespace LANNENEX.Engine
 
 		public override void ToXML(CXmlWriter writer)
 		{
-			// A convention equal to the default writes nothing at all; loading then yields a fresh
-			// default, which gives the same result.
-			if (!IsDefault())
-			{
-				writer.WriteStartElement("lannenex:naming");
-				writer.WriteElementString("lannenex:convention", Name);
+			// Always written, so a conventions list keeps a default entry too; a model leaves out a
+			// default naming itself.
+			writer.WriteStartElement("lannenex:naming");
+			writer.WriteElementString("lannenex:convention", Name);
 
-				Style.ToXML(writer);
-				DbNaming.ToXML(writer);
-				MethodNaming.ToXML(writer);
+			Style.ToXML(writer);
+			DbNaming.ToXML(writer);
+			MethodNaming.ToXML(writer);
 
-				foreach (CCustomDataType cdt in CustomDataTypes)
-					cdt.ToXML(writer);
+			foreach (CCustomDataType cdt in CustomDataTypes)
+				cdt.ToXML(writer);
 
-				writer.WriteEndElement(); // lannenex::naming
-			}
-			// Cleared even when nothing was written, because a default convention is already fully
-			// represented.
+			writer.WriteEndElement(); // lannenex::naming
 			Dirty = false;
 		}
 

@@ -276,7 +276,9 @@ namespace LANNENEX.Engine
             writer.WriteStartElement("lannenex","model","http://www.selvoro/ns/lannenex/");
 
             this.ModelInfo.ToXML(writer);
-            this.Naming.ToXML(writer);
+            // A naming equal to the default writes nothing at all; loading then yields a fresh
+            // default, which gives the same result.
+            if (!this.Naming.IsDefault()) this.Naming.ToXML(writer);
             this.WriteEvolutionToXML(writer);
             this.Publish.ToXML(writer);
             this.Presentation.ToXML(writer);

@@ -105,6 +105,9 @@ namespace LANNENEX.Engine
 							// Convert.ToInt32 throws on text that is not a number.
 							m_releases = Convert.ToInt32(child.InnerText);
 							break;
+						case "lannenex:releaseSequenceNumber":
+							m_releaseSequenceNumber = Convert.ToInt32(child.InnerText);
+							break;
 						case "lannenex:entity":
 							CEntity aNewEntity = new CEntity();
 							aNewEntity.FromXML(reader, child);
@@ -143,6 +146,7 @@ namespace LANNENEX.Engine
 			writer.WriteStartElement("lannenex:snapshot");
 			base.ToXML(writer);
 			writer.WriteElementString("lannenex:releases", this.Releases.ToString());
+			writer.WriteElementString("lannenex:releaseSequenceNumber", this.ReleaseSequenceNumber.ToString());
 			foreach (CEntity anEntity in this.Entities)
 			{
 				anEntity.ToXML(writer);

@@ -29,6 +29,14 @@ namespace LANNENEX.Tests
                 "public returnRenameCustomer RenameCustomer(long ID, string NewName)" })
                 Assert.Contains(signature, db);
             Assert.Contains("runs a sequence of connected methods in a transaction: GetCustomer, SetCustomer", db);
+            // a method called by another one of the same object leaves the connection to the outer
+            // call; a transaction id names a file in TempDir; a chunk asked for at the end of the
+            // file is empty; a float is bound at double precision
+            Assert.Contains("if (_odbcUseCount++ == 0 && (_odbcCloseAfterUse", db);
+            Assert.Contains("DBClose() { if (--_odbcUseCount == 0 && _odbcCloseAfterUse)", db);
+            Assert.Contains("rv.transactionId = Path.GetFileName(transactionId);", db);
+            Assert.Contains("(long)startReadingAt : readFS.Length) : 0)", db);
+            Assert.Contains("cmd.Parameters.Add(\"c_u_Rating\", OdbcType.Double", db);
         }
 
         [Fact]

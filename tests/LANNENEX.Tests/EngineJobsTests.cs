@@ -66,6 +66,12 @@ namespace LANNENEX.Tests
             model.TakeSnapshot();
             Assert.Equal(version, model.Version);
             Assert.Equal(2, model.MinorVersion);
+            string file = Path.GetTempFileName();
+            new CEngine().SaveModelToFile(model, file);
+            model = new CEngine().LoadModelFromFile(file);
+            File.Delete(file);
+            model.TakeSnapshot();
+            Assert.Equal(2, model.MinorVersion);
         }
 
         [Fact]
@@ -215,6 +221,10 @@ namespace LANNENEX.Tests
             view.WhereClause = "Name like 'A.n'";
             Assert.Empty(new CViewInstance(model, view).Instances);
 
+            // a date difference counts the boundaries crossed, not the difference of one part
+            view.WhereClause = "datediff(dd, '2010-01-31', '2010-02-01') = 1 and datediff(mm, '2010-01-15', '2011-02-01') = 13";
+            Assert.Equal(3, new CViewInstance(model, view).Instances.Count);
+
             // a rename reaches a filter that compares with a number
             view.WhereClause = "Age >= 18";
             model.AddChange(new CRenameAttribute { EntityName = "Customer", AttributeName = "Age", NewAttributeName = "Years" });
@@ -224,6 +234,35 @@ namespace LANNENEX.Tests
             Assert.ThrowsAny<CExpressionException>(() => new CViewInstance(model, view));
             view.WhereClause = "Age >= ";
             Assert.Contains("requires 2 operands", Assert.ThrowsAny<Exception>(() => new CViewInstance(model, view)).Message);
+        }
+
+        [Fact]
+        public void ViewExtendersApplyInTurnAndJoinOnlyTheNestedViewsRows()
+        {
+            CModel model = ModelWithOrders();
+            CEntity orders = new CEntity("Order");
+            orders.AddNewInstance(Snap(model, "Order"), new Dictionary<string, string> { { "Total", "10" } });
+            orders.AddNewInstance(Snap(model, "Order"), new Dictionary<string, string> { { "Total", "3" } });
+            model.AddChange(new CNewInstance { Entity = orders });
+            CRelation placed = new CRelation("CustomerOrder", new CNode { Name = "Customer", EntityName = "Customer", Cardinality = ECardinality.one },
+                new CNode { Name = "Order", EntityName = "Order", Cardinality = ECardinality.zeroToMany });
+            foreach (string order in Snap(model, "Order").Instances)
+                placed.AddNewInstance(Snap(model, "Customer").Instances[0], order);
+            model.AddChange(new CNewInstance { Relation = placed });
+
+            CView big = new CView { Name = "Big", EntityName = "Order", WhereClause = "Total > 5" };
+            model.Publish.Views.Add(big);
+            big.AddAllFromAttributes(model);
+            // the first extender is optional and finds nothing for Bob and Cid; the second one is
+            // mandatory and joins only the rows that its nested view keeps
+            CView buyers = new CView { Name = "Buyers", EntityName = "Customer" };
+            buyers.Extenders.Add(new CExtendWith { Name = "Any", RelationName = "CustomerOrder", NodeName = "Order", Mandatory = false });
+            buyers.Extenders.Add(new CExtendWith { Name = "Bought", RelationName = "CustomerOrder", NodeName = "Order", ViewName = "Big", Mandatory = true });
+            buyers.ViewAttributes.Add(new CViewAttribute { Name = "Who", AttributeName = "Name" });
+            buyers.ViewAttributes.Add(new CViewAttribute { Name = "BigTotal", ExtendWithName = "Bought", AttributeName = "Total" });
+            model.Publish.Views.Add(buyers);
+            CViewInstance result = new CViewInstance(model, buyers);
+            Assert.Equal(new[] { "Ann:10", "Ann:10" }, result.Instances.Select(id => result.Attributes[0].ValueOf(id) + ":" + result.Attributes[1].ValueOf(id)).ToArray());
         }
 
         [Fact]
@@ -246,9 +285,10 @@ namespace LANNENEX.Tests
             string file = Path.GetTempFileName();
             try
             {
-                CConvention.SaveConventionsToFile(file, new CConventions(new[] { model.Naming }));
+                CConvention.SaveConventionsToFile(file, new CConventions(new[] { new CConvention(), model.Naming }));
                 CConventions loaded = CConvention.LoadConventionsFromFile(file);
-                Assert.Equal("Short", Assert.Single(loaded.List).Name);
+                Assert.Equal(new[] { "Default name convention", "Short" }, loaded.List.Select(c => c.Name).ToArray());
+                loaded.List.RemoveAt(0);
                 Assert.StartsWith("tb", loaded.List[0].DbNaming.TableName(model, customer));
                 Assert.Equal(db.TableName("c", "shp", "u", "Customer"), loaded.List[0].DbNaming.TableName("c", "shp", "u", "Customer"));
                 Assert.Equal("GetCustomer", loaded.List[0].MethodNaming.EntityMethodName(EOperation.opGet, "Customer"));

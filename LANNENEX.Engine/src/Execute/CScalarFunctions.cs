@@ -404,10 +404,39 @@ namespace LANNENEX.Engine.Execute
 		}
 		public static string DateDiff(string datePart, string startDate, string value)
 		{
-			// Only the chosen component is compared, not the elapsed time: "mm" between Jan 2010
-			// and Feb 2011 gives 2 - 1 = 1, not 13.
+			// Counts the boundaries of the chosen part that lie between the dates: "mm" between
+			// Jan 2010 and Feb 2011 gives 13, "dd" between Jan 31 and Feb 1 gives 1.
 			string start = DatePart(datePart, startDate);
 			string end = DatePart(datePart, value);
+			DateTime from = DateTime.Parse(startDate), to = DateTime.Parse(value);
+			switch (datePart)
+			{
+				case "month":
+				case "mm":
+				case "m":
+					return ((to.Year - from.Year) * 12 + Convert.ToInt32(end) - Convert.ToInt32(start)).ToString();
+				case "dayofyear":
+				case "dy":
+				case "y":
+				case "day":
+				case "dd":
+				case "d":
+					return (to.Date - from.Date).Days.ToString();
+				case "hour":
+				case "hh":
+					return (to.Ticks / TimeSpan.TicksPerHour - from.Ticks / TimeSpan.TicksPerHour).ToString();
+				case "minute":
+				case "mi":
+				case "n":
+					return (to.Ticks / TimeSpan.TicksPerMinute - from.Ticks / TimeSpan.TicksPerMinute).ToString();
+				case "second":
+				case "ss":
+				case "s":
+					return (to.Ticks / TimeSpan.TicksPerSecond - from.Ticks / TimeSpan.TicksPerSecond).ToString();
+				case "millisecond":
+				case "ms":
+					return (to.Ticks / TimeSpan.TicksPerMillisecond - from.Ticks / TimeSpan.TicksPerMillisecond).ToString();
+			}
 			return (Convert.ToInt32(end) - Convert.ToInt32(start)).ToString();
 		}
 

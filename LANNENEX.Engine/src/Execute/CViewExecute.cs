@@ -259,7 +259,7 @@ namespace LANNENEX.Engine.Execute
 					{
 						// The break keeps each nested row from being added twice when the extended
 						// IDs contain duplicates.
-						if (0 == sub.Value[0].CompareTo(extedid))
+						if (0 == sub.Value[0].CompareTo(extedid) && m_extenders[ext.Name].SubViewInstance.Instances.Contains(sub.Key))
 						{
 							// yes
 							limited.Add(sub.Key);
@@ -318,7 +318,7 @@ namespace LANNENEX.Engine.Execute
 						// fail!
 						if (false == ext.Mandatory)
 						{
-							break;
+							continue;
 						}
 						// A mandatory miss drops every row for this 'from' instance.
 						valid = false;
