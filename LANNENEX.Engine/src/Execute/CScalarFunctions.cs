@@ -409,6 +409,7 @@ namespace LANNENEX.Engine.Execute
 			string start = DatePart(datePart, startDate);
 			string end = DatePart(datePart, value);
 			DateTime from = DateTime.Parse(startDate), to = DateTime.Parse(value);
+			long unit = 0;
 			switch (datePart)
 			{
 				case "month":
@@ -421,22 +422,31 @@ namespace LANNENEX.Engine.Execute
 				case "day":
 				case "dd":
 				case "d":
-					return (to.Date - from.Date).Days.ToString();
+					unit = TimeSpan.TicksPerDay;
+					break;
 				case "hour":
 				case "hh":
-					return (to.Ticks / TimeSpan.TicksPerHour - from.Ticks / TimeSpan.TicksPerHour).ToString();
+					unit = TimeSpan.TicksPerHour;
+					break;
 				case "minute":
 				case "mi":
 				case "n":
-					return (to.Ticks / TimeSpan.TicksPerMinute - from.Ticks / TimeSpan.TicksPerMinute).ToString();
+					unit = TimeSpan.TicksPerMinute;
+					break;
 				case "second":
 				case "ss":
 				case "s":
-					return (to.Ticks / TimeSpan.TicksPerSecond - from.Ticks / TimeSpan.TicksPerSecond).ToString();
+					unit = TimeSpan.TicksPerSecond;
+					break;
 				case "millisecond":
 				case "ms":
-					return (to.Ticks / TimeSpan.TicksPerMillisecond - from.Ticks / TimeSpan.TicksPerMillisecond).ToString();
+					unit = TimeSpan.TicksPerMillisecond;
+					break;
 			}
+			// Years are the difference of the parts; the other units count whole units from the
+			// calendar's start.
+			if (unit > 0)
+				return (to.Ticks / unit - from.Ticks / unit).ToString();
 			return (Convert.ToInt32(end) - Convert.ToInt32(start)).ToString();
 		}
 
